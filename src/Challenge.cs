@@ -1,0 +1,154 @@
+using System.Collections.Generic;
+using UI;
+using UnityEngine;
+
+public class Challenge
+{
+  /// <summary>
+  /// Snapshot of a challenge as stored in PlayerPrefs. RulesValues follows rule order block by
+  /// block, as used by the restoring constructor.
+  /// </summary>
+  public class SavedInfo
+  {
+    public SavedInfo(string id, int reward, bool completed)
+    {
+      this.Id = id;
+      this.Reward = reward;
+      this.Completed = completed;
+    }
+
+    public string Id { get; set; }
+
+    public int Reward { get; set; }
+
+    public bool Completed { get; set; }
+
+    public List<float> RulesValues { get; set; }
+
+    public Dictionary<Rule.EAttribute, float> AttributesValues { get; set; }
+  }
+
+  public class InProgress : BaseInProgress
+  {
+    public InProgress(ChallengeDataModel template)
+      : base(template.Rules)
+    {
+      this.Id = template.Id;
+      // Random.Range with ints excludes the upper bound, so the +1 makes RewardMax reachable. For
+      // example, a min of 10 and a max of 12 gives 10, 11 or 12.
+      this.Reward = Random.Range(template.RewardMin, template.RewardMax + 1);
+      this.Completed = false;
+      this.Template = template;
+    }
+
+    public InProgress(ChallengeDataModel template, Challenge.SavedInfo savedInfo)
+      : base(template.Rules)
+    {
+      this.Id = template.Id;
+      this.Reward = savedInfo.Reward;
+      this.Completed = savedInfo.Completed;
+      this.Template = template;
+      // Saved values are applied in flattened rule order. If the template's rules changed since
+      // saving, the count may not match, and a shorter list will throw.
+      int index1 = 0;
+      for (int idx = 0; idx < this.NumRulesBlocks; ++idx)
+      {
+        List<Rule> rulesByIdx = this.GetRulesByIdx(idx);
+        foreach (Rule rule in rulesByIdx)
+          rule.Value = savedInfo.RulesValues[index1++];
+      }
+      using (Dictionary<Rule.EAttribute, float>.KeyCollection.Enumerator enumerator = savedInfo.AttributesValues.Keys.GetEnumerator())
+      {
+        while (enumerator.MoveNext())
+        {
+          Rule.EAttribute current = enumerator.Current;
+          // This overwrites the fresh defaults, including XPLevel, and can also add attributes the
+          // current rules no longer use.
+          this.values[current] = savedInfo.AttributesValues[current];
+        }
+      }
+    }
+
+    public string Id { get; private set; }
+
+    public int Reward { get; private set; }
+
+    public bool Completed { get; set; }
+
+    public ChallengeDataModel Template { get; private set; }
+
+    public string Description
+    {
+      get
+      {
+        // Placeholders {0}, {1}, and so on are replaced with target values in order, counting
+        // rules flattened across blocks. Replacement stops at the first index that does not
+        // appear.
+        int index = 0;
+        string oldValue = "{0}";
+        string localizedEntry = MonoBehaviourSingleton<LocalizationManager>.Instance.GetLocalizedEntry("$" + this.Template.Description);
+        for (int length = localizedEntry.IndexOf(oldValue); length != -1; length = localizedEntry.IndexOf(oldValue))
+        {
+          Rule ruleByIdx = this.GetRuleByIdx(index);
+          localizedEntry = localizedEntry.Replace(oldValue, ruleByIdx.Value.ToString());
+          ++index;
+          oldValue = "{" + index.ToString() + "}";
+        }
+        return localizedEntry;
+      }
+    }
+
+    public float CurrentValue
+    {
+      get
+      {
+        // Progress shown is that of the first rule's attribute only, even for multi-rule
+        // challenges.
+        Rule ruleByIdx = this.GetRuleByIdx(0);
+        if (ruleByIdx != null)
+        {
+          Rule.EAttribute attribute = ruleByIdx.Attribute;
+          if (this.values.ContainsKey(attribute))
+          {
+            float num = 1f;
+            switch (attribute)
+            {
+              case Rule.EAttribute.sleepTime:
+              case Rule.EAttribute.healthyEating:
+                num = 1f;
+                break;
+            }
+            return this.values[attribute] / num;
+          }
+        }
+        return 0.0f;
+      }
+    }
+
+    public float TargetValue
+    {
+      get
+      {
+        Rule ruleByIdx = this.GetRuleByIdx(0);
+        if (ruleByIdx != null)
+          return ruleByIdx.Value;
+        return 0.0f;
+      }
+    }
+
+    /// <summary>
+    /// Maps a flat rule index across blocks. For example, with blocks of 2 and 3 rules, index 3 is
+    /// the second rule of the second block. Returns null when out of range.
+    /// </summary>
+    private Rule GetRuleByIdx(int idx)
+    {
+      for (int index = 0; index < this.rulesBlocks.Count; ++index)
+      {
+        if (idx < this.rulesBlocks[index].Count)
+          return this.rulesBlocks[index][idx];
+        idx -= this.rulesBlocks[index].Count;
+      }
+      return (Rule) null;
+    }
+  }
+}

@@ -1,0 +1,361 @@
+using PlayFab;
+using PlayFab.ClientModels;
+using System;
+using System.Collections.Generic;
+using UI;
+using UnityEngine;
+using Utils;
+
+public class ChallengeManager : DataManagerSingleton<ChallengeManager, ChallengeDataModel>, ManagerInterface
+{
+  /// <summary>
+  /// Holds exactly three active challenge slots, which are saved under keys challenge.0 to
+  /// challenge.2.
+  /// </summary>
+  private BaseInProgress[] inProgress = new BaseInProgress[3];
+  private const string challengesKey = "challengesLastDismissDate";
+  private const int numActiveChallanges = 3;
+  private bool ready;
+  private CounterListener listener = new CounterListener();
+
+  public override void Awake()
+  {
+    MonoBehaviourSingleton<GameEngine>.Instance.AddManager((ManagerInterface) this);
+    base.Awake();
+  }
+
+  public void Update()
+  {
+    this.listener.Update();
+  }
+
+  /// <summary>
+  /// Progress is only written to PlayerPrefs on these save points, on slot changes, and not on
+  /// every event.
+  /// </summary>
+  public override void OnDestroy()
+  {
+    base.OnDestroy();
+    for (int idx = 0; idx < 3; ++idx)
+    {
+      if (this.inProgress[idx] != null)
+        this.SaveInfo(idx);
+    }
+  }
+
+  public override void OnApplicationPause(bool paused)
+  {
+    base.OnApplicationPause(paused);
+    if (!paused)
+      return;
+    for (int idx = 0; idx < 3; ++idx)
+    {
+      if (this.inProgress[idx] != null)
+        this.SaveInfo(idx);
+    }
+  }
+
+  public override void SetData(string data)
+  {
+    base.SetData(data);
+    this.ready = true;
+  }
+
+  public bool Ready()
+  {
+    return this.ready;
+  }
+
+  public void Initialize()
+  {
+    this.StartControl(this.GetSavedInfo());
+    this.listener.Initialize(this.inProgress, new CounterListener.Callback(this.Evaluate));
+  }
+
+  public void PostInitialize()
+  {
+  }
+
+  public bool CanDismissChallenge
+  {
+    get
+    {
+      // With no stored date, the default is two days ago, so dismissal is allowed. An unparsable
+      // date also leaves the result at its default.
+      DateTime result = DateTime.Now.AddDays(-2.0);
+      if (MonoBehaviourSingleton<PlayFabManager>.Instance.HasReadOnlyData("challengesLastDismissDate"))
+      {
+        if (!DateTime.TryParse(MonoBehaviourSingleton<PlayFabManager>.Instance.GetReadOnlyData<string>("challengesLastDismissDate"), out result))
+          DebugLog.Warning("[ChallengeManager] Dismiss Date is invalid!");
+      }
+      // Requires at least one full 24-hour period since the last dismissal, not a new calendar
+      // day.
+      return (DateTime.Now - result).Days >= 1;
+    }
+  }
+
+  public BaseInProgress DismissChallenge(int idx)
+  {
+    if (!this.CanDismissChallenge)
+      return (BaseInProgress) null;
+    // The cloud call records the dismissal date, and the local swap below happens at once without
+    // waiting for it. If the call fails, the swap has still happened locally.
+    PlayFabClientAPI.ExecuteCloudScript(new ExecuteCloudScriptRequest()
+    {
+      FunctionName = "onSetChallengeDismissDate",
+      GeneratePlayStreamEvent = new bool?(true),
+      RevisionSelection = new CloudScriptRevisionOption?(CloudScriptRevisionOption.Specific),
+      SpecificRevision = new int?(MonoBehaviourSingleton<VersionManager>.Instance.GetData(CurrentBundleVersion.version).CloudScript)
+    }, (Action<ExecuteCloudScriptResult>) (result =>
+    {
+      Utils.DebugLog.Info("[ChallengeManager] dismissed challenge succesfully {0}", (object) PlayFabManager.PrintLog(result.Logs));
+      MonoBehaviourSingleton<PlayFabManager>.Instance.ProcessCloudScriptResult(result.FunctionResult, (PlayFabManager.GamificationResultType[]) null, true);
+    }), (Action<PlayFabError>) (error =>
+    {
+      MonoBehaviourSingleton<GUIManager>.Instance.HUDConfigSocialViewController.HideSocialChallengesView(new Action(() =>
+      {
+        string localizedEntry = MonoBehaviourSingleton<LocalizationManager>.Instance.GetLocalizedEntry("$save.connection.error.text");
+        MonoBehaviourSingleton<GUIManager>.Instance.ShowError(false, localizedEntry, (Action) null, (Action) null, (string) null);
+      }));
+      Utils.DebugLog.Error("[ChallengeManager] dismissed challenge with error {0}", (object) error.ErrorMessage);
+    }), (object) null);
+    // The replaced challenge is excluded from the draw, both by its Id and by its Type.
+    this.inProgress[idx] = this.CreateRandomChallenge(replacingIdx: idx);
+    this.SaveInfo(idx);
+    return this.inProgress[idx];
+  }
+
+  public BaseInProgress NewChallengeByClaim(int idx)
+  {
+    // This passes idx positionally as replacingIdx, so the claimed challenge's type is excluded
+    // too.
+    this.inProgress[idx] = this.CreateRandomChallenge(idx);
+    this.SaveInfo(idx);
+    return this.inProgress[idx];
+  }
+
+  public BaseInProgress[] InProgress
+  {
+    get
+    {
+      return this.inProgress;
+    }
+  }
+
+  public int TotalPendingClaims
+  {
+    get
+    {
+      int num = 0;
+      for (int index = 0; index < this.inProgress.Length; ++index)
+      {
+        // This assumes every slot holds an InProgress. A null slot, which is possible if no
+        // template was eligible, throws here.
+        if ((this.inProgress[index] as Challenge.InProgress).Completed)
+          ++num;
+      }
+      return num;
+    }
+  }
+
+  private void StartControl(Challenge.SavedInfo[] savedInfo)
+  {
+    for (int index = 0; index < 3; ++index)
+    {
+      // Missing saves, or saves whose template no longer exists, get a fresh random challenge,
+      // which is saved immediately.
+      if (savedInfo[index] == null)
+      {
+        this.inProgress[index] = this.CreateRandomChallenge();
+        this.SaveInfo(index);
+      }
+      else
+      {
+        ChallengeDataModel templateById = this.GetTemplateById(savedInfo[index].Id);
+        if (templateById == null)
+        {
+          this.inProgress[index] = this.CreateRandomChallenge();
+          this.SaveInfo(index);
+        }
+        else
+          this.inProgress[index] = (BaseInProgress) new Challenge.InProgress(templateById, savedInfo[index]);
+      }
+    }
+  }
+
+  private ChallengeDataModel GetTemplateById(string id)
+  {
+    return this.itemList.Find((Predicate<ChallengeDataModel>) (x => x.Id == id));
+  }
+
+  private Challenge.SavedInfo[] GetSavedInfo()
+  {
+    Challenge.SavedInfo[] savedInfoArray = new Challenge.SavedInfo[3];
+    for (int index = 0; index < 3; ++index)
+    {
+      string str = this.BuildKey(index);
+      // The base key, which holds the Id, marks the slot as saved. All the other fields use the
+      // base key as a prefix.
+      if (PlayerPrefs.HasKey(str))
+      {
+        savedInfoArray[index] = new Challenge.SavedInfo(PlayerPrefs.GetString(str + "Id"), PlayerPrefs.GetInt(str + "Reward"), PlayerPrefs.GetInt(str + "Completed") == 1);
+        int num = PlayerPrefs.GetInt(str + "NumRulesValues");
+        List<float> floatList = new List<float>();
+        for (int index1 = 0; index1 < num; ++index1)
+        {
+          float float1 = PlayerPrefs.GetFloat(str + "Rule:Value:" + index1.ToString());
+          floatList.Add(float1);
+        }
+        savedInfoArray[index].RulesValues = floatList;
+        int int1 = PlayerPrefs.GetInt(str + "NumAttributesValues");
+        Dictionary<Rule.EAttribute, float> dictionary = new Dictionary<Rule.EAttribute, float>();
+        for (int index1 = 0; index1 < int1; ++index1)
+        {
+          // Attributes are stored by their enum's integer value, so renumbering EAttribute would
+          // corrupt saved progress.
+          Rule.EAttribute int2 = (Rule.EAttribute) PlayerPrefs.GetInt(str + "Attribute:Idx:" + index1.ToString());
+          float float1 = PlayerPrefs.GetFloat(str + "Attribute:Value:" + index1.ToString());
+          dictionary[int2] = float1;
+        }
+        savedInfoArray[index].AttributesValues = dictionary;
+      }
+    }
+    return savedInfoArray;
+  }
+
+  private void SaveInfo(int idx)
+  {
+    string str1 = this.BuildKey(idx);
+    Challenge.InProgress inProgress = this.inProgress[idx] as Challenge.InProgress;
+    PlayerPrefs.SetString(str1, inProgress.Id);
+    PlayerPrefs.SetString(str1 + "Id", inProgress.Id);
+    PlayerPrefs.SetInt(str1 + "Reward", inProgress.Reward);
+    PlayerPrefs.SetInt(str1 + "Completed", inProgress.Completed ? 1 : 0);
+    int index1 = 0;
+    for (int blockIdx = 0; blockIdx < inProgress.NumRulesBlocks; ++blockIdx)
+    {
+      foreach (Rule rule in inProgress.GetRulesByIdx(blockIdx))
+      {
+        string str2 = str1 + "Rule:Value:" + index1.ToString();
+        PlayerPrefs.SetFloat(str2, rule.Value);
+        ++index1;
+      }
+    }
+    // The counts are written after the values. Leftover entries with higher indexes from a longer
+    // earlier challenge are ignored on load.
+    PlayerPrefs.SetInt(str1 + "NumRulesValues", index1);
+    int num = 0;
+    using (Dictionary<Rule.EAttribute, float>.KeyCollection.Enumerator enumerator = inProgress.AttributeValues.Keys.GetEnumerator())
+    {
+      while (enumerator.MoveNext())
+      {
+        Rule.EAttribute current = enumerator.Current;
+        PlayerPrefs.SetInt(str1 + "Attribute:Idx:" + num.ToString(), (int) current);
+        PlayerPrefs.SetFloat(str1 + "Attribute:Value:" + num.ToString(), inProgress.AttributeValues[current]);
+        ++num;
+      }
+    }
+    PlayerPrefs.SetInt(str1 + "NumAttributesValues", num);
+    PlayerPrefs.Save();
+  }
+
+  private void Evaluate()
+  {
+    for (int index = 0; index < 3; ++index)
+    {
+      // Completed challenges are skipped, so ChallengeComplete fires only once per challenge.
+      if (this.inProgress[index] != null && !(this.inProgress[index] as Challenge.InProgress).Completed)
+      {
+        Challenge.InProgress inProgress = this.inProgress[index] as Challenge.InProgress;
+        if (inProgress.Evaluate())
+        {
+          MonoBehaviourSingleton<GameEngine>.Instance.EventManager.Raise<GameEvents.ChallengeComplete>(new GameEvents.ChallengeComplete()
+          {
+            ChallengeInfo = inProgress
+          });
+          DebugLog.Info("[ChallengeManager] Challenge {0} completed!", (object) inProgress.Id);
+          inProgress.Completed = true;
+        }
+      }
+    }
+    MonoBehaviourSingleton<GameEngine>.Instance.EventManager.Raise<GameEvents.ChallengesEvaluated>(new GameEvents.ChallengesEvaluated());
+  }
+
+  private Challenge.InProgress CreateRandomChallenge(int replacingIdx = -1)
+  {
+    Challenge.InProgress inProgress = replacingIdx != -1 ? this.inProgress[replacingIdx] as Challenge.InProgress : (Challenge.InProgress) null;
+    List<ChallengeDataModel> challengeDataModelList = new List<ChallengeDataModel>();
+    foreach (ChallengeDataModel challengeDataModel in this.itemList)
+    {
+      bool flag = true;
+      // Types already held by the other slots are excluded so that no two active challenges share
+      // a Type. The slot being replaced does not count.
+      for (int index = 0; index < 3; ++index)
+      {
+        if (this.inProgress[index] != null && index != replacingIdx && (this.inProgress[index] as Challenge.InProgress).Template.Type == challengeDataModel.Type)
+        {
+          flag = false;
+          break;
+        }
+      }
+      if (inProgress != null && inProgress.Id == challengeDataModel.Id)
+        flag = false;
+      if (inProgress != null && inProgress.Template.Type == challengeDataModel.Type)
+        flag = false;
+      if (!this.IsAllUnlocked(challengeDataModel))
+        flag = false;
+      // A weight-loss challenge is not offered when the player is already at the minimum weight.
+      if (challengeDataModel.Type.Equals("lose_weight") && MonoBehaviourSingleton<FitnessManager>.Instance.CurrentWeight == MonoBehaviourSingleton<FitnessManager>.Instance.AbsoluteMinWeight)
+        flag = false;
+      if (flag)
+        challengeDataModelList.Add(challengeDataModel);
+    }
+    if (challengeDataModelList.Count > 0)
+    {
+      // The new challenge is not yet stored in its slot when Evaluate runs, so only the existing
+      // challenges are evaluated here.
+      Challenge.InProgress inProgress1 = new Challenge.InProgress(challengeDataModelList[UnityEngine.Random.Range(0, challengeDataModelList.Count)]);
+      this.Evaluate();
+      return inProgress1;
+    }
+    // Returns null when no template is eligible, and the caller stores that null in the slot.
+    return (Challenge.InProgress) null;
+  }
+
+  private bool IsAllUnlocked(ChallengeDataModel template)
+  {
+    foreach (Rule.EAttribute attributesOnEncodeRule in this.GetAttributesOnEncodeRule(template.Rules))
+    {
+      string nameByAttribute = Rule.GetNameByAttribute(attributesOnEncodeRule);
+      // Attributes tied to an activity require that activity to be purchased. Attributes with no
+      // activity name are always allowed.
+      if (nameByAttribute != null && !MonoBehaviourSingleton<ActivityManager>.Instance.GetActivity(nameByAttribute).Purchased())
+        return false;
+    }
+    return true;
+  }
+
+  public HashSet<Rule.EAttribute> GetAttributesOnEncodeRule(string rules)
+  {
+    HashSet<Rule.EAttribute> attributeSet = new HashSet<Rule.EAttribute>();
+    rules = rules.Replace("[", string.Empty);
+    rules = rules.Replace("]", string.Empty);
+    string[] strArray = rules.Split('&');
+    if (strArray.Length > 0)
+    {
+      foreach (string str in strArray)
+      {
+        foreach (string s in str.Split('|'))
+          attributeSet.Add((Rule.EAttribute) int.Parse(s.Split(':')[0]));
+      }
+    }
+    else
+      attributeSet.Add((Rule.EAttribute) int.Parse(rules.Split(':')[0]));
+    return attributeSet;
+  }
+
+  private string BuildKey(int idx)
+  {
+    return string.Format("challenge.{0}", (object) idx);
+  }
+}

@@ -1,0 +1,54 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+public class FoodItemsManager : DataManagerSingleton<FoodItemsManager, FoodItemDataModel>, ManagerInterface {
+	public override void Awake() {
+        MonoBehaviourSingleton<GameEngine>.Instance.AddManager(this);
+	    base.Awake();
+	}
+
+    public void Initialize() {
+        // Sorting by unlock level keeps later level-ordered lists in ascending order.
+        itemList.Sort((g1, g2) => g1.PlayerLevel.CompareTo(g2.PlayerLevel));
+    }
+
+    public void PostInitialize() {
+    }
+
+	public bool Ready() {
+		return true;
+	}
+
+	public FoodItemDataModel GetFoodDetails(string itemId) {
+		FoodItemDataModel data = itemList.Find(e => e.ItemId == itemId);
+		return data;
+	}
+
+    public FoodItemDataModel GetFoodDetailsByPrefab(string foodPrefabName)
+    {
+        FoodItemDataModel data = itemList.Find(e => e.PrefabName == foodPrefabName);
+        return data;
+    }
+
+	public List<FoodItemDataModel> GetFoodByPlayerLevelAndLocked(uint playerLevel) {
+	    // Returns foods the player's level already allows that are still locked.
+	    List<FoodItemDataModel> foodList = itemList.Where(e=>e.PlayerLevel <= playerLevel && !e.Unlocked()).ToList();
+		return foodList;
+	}
+
+	public List<FoodItemDataModel> GetFoodsByType(FoodItemDataModel.EnumFoodType type) {
+	    List<FoodItemDataModel> foodByType = itemList.Where(e=>e.EFoodType == type).ToList();
+		return foodByType;
+	}
+
+	public uint GetCoinsFoodCPL(string foodName)
+	{
+		var foodModel = GetFoodDetails(foodName);
+		var settingsModel = MonoBehaviourSingleton<SettingsGlobalsManager>.Instance.GetSettings("CostPerLevel");
+		var level = MonoBehaviourSingleton<PlayerManager>.Instance.Level;
+		// Unsigned subtraction: with the player's level above the food's level, it wraps to a huge
+		// cost instead of going negative. Example: rate 10, food level 5, player 3 gives 20.
+		return settingsModel.GetProperty<uint>(foodModel.EFoodType.ToString()) * (foodModel.PlayerLevel - level);
+	}
+}

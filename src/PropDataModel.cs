@@ -1,0 +1,108 @@
+using UnityEngine;
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+using System.Linq;
+
+using PlayFab.ClientModels;
+using PlayFab.Json;
+
+using BaseStat = StatsManager.BaseStat;
+using StringToFormula = Utils.StringToFormula;
+using DebugLog = Utils.DebugLog;
+
+public class PropDataModel : DurableShopItemDataModel {
+	List<PropEffectsDataModel> _effectList;
+	Dictionary<string, string> mDataDictionary;
+
+	Dictionary<string, List<BaseStat.Modifier>> mModifiers;
+
+	public PropDataModel() : base() {}
+
+	public PropDataModel(CatalogItem item) : base(item) {}
+
+	public string DescriptionStats {
+		get { return GetProperty(string.Empty); }
+		private set { SetProperty(value); }
+	}
+
+	public string Data {
+		get { return GetProperty(string.Empty); }
+		private set { SetProperty(value); }
+	}
+
+	public string ActivityId {
+		get { return GetProperty<string>(); }
+		private set { SetProperty(value); }
+	}
+
+	public List<PropEffectsDataModel> EffectList {
+		get {
+			if (_effectList == null) {
+				// Stays null when "Effects" is absent or not an array, so it is retried on every
+				// read and callers must handle null.
+				if (parsedData.ContainsKey("Effects")) {
+					var a = parsedData["Effects"] as JsonArray;
+					if (a != null) {
+						_effectList = new List<PropEffectsDataModel>();
+						foreach (JsonObject o in a) {
+							var e = new PropEffectsDataModel(o);
+							_effectList.Add(e);
+						}
+					} else {
+						DebugLog.Error("[{0}] error decoding data", GetType().Name);
+					}
+				}
+			}
+			return _effectList;
+		}
+	}
+
+	public Dictionary<string, string> DataDictionary {
+		get {
+			if (mDataDictionary == null) {
+				// Data is read as "key = value" pairs split by ';'; surrounding whitespace is
+				// trimmed from keys and values. A repeated key makes ToDictionary throw.
+				var pairs = Regex.Matches(Data, @"\s*(.*?)\s*=\s*(.*?)\s*(;|$)");
+				// The result is cached on first read, so later changes to Data are not reflected
+				// here.
+				mDataDictionary = pairs.OfType<Match>().ToDictionary(m => m.Groups[1].Value, m => m.Groups[2].Value);
+			}
+			return mDataDictionary;
+		}
+	}
+
+    public Dictionary<string, List<BaseStat.Modifier>> Modifiers {
+        get
+        {
+            // Cached only once built; with no "Modifiers" key this returns null on every read.
+            if (mModifiers == null && parsedData.ContainsKey("Modifiers"))
+            {
+                JsonArray jarray = parsedData["Modifiers"] as JsonArray;
+
+                mModifiers = ProcessModifiers(jarray);
+            }
+            return mModifiers;
+        }
+    }
+
+	public override bool Purchased () {
+		return MonoBehaviourSingleton<InventoryManager>.Instance.PropItemsDictionary.
+                                ContainsKey(ItemId);
+	}
+
+	/// <summary>
+	/// Returns null when no effect has this level. EffectList must be non-null or Find throws.
+	/// </summary>
+	public PropEffectsDataModel GetEffect(int level) {
+		var effe = EffectList.Find(e => e.Level == level);
+		return effe;
+	}
+	
+	/// <summary>
+	/// Tags are compared case-insensitively; a null Tag on any effect or a null argument throws.
+	/// </summary>
+	public PropEffectsDataModel GetEffect(string tag) {
+		var effe = EffectList.Find(e => e.Tag.ToLowerInvariant().Equals(tag.ToLowerInvariant()));
+		return effe;
+	}
+}
