@@ -1,0 +1,7 @@
+// Stand-in for NGUI: UIButtonColor, holds the button's default tint.
+using UnityEngine;
+
+public class UIButtonColor : UIWidgetContainer
+{
+	public Color defaultColor { get; set; }
+}
