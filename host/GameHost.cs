@@ -6,11 +6,12 @@ using UnityEngine;
 // The part of the Unity player the phone runs: builds the boot scene and advances frames.
 public static class GameHost
 {
-	// What the boot scene holds: the engine, every manager singleton and the scene singletons the
-	// game reaches before it could create them. GameEngine comes first so managers can register.
+	// What the boot scene holds besides GameEngine: every manager singleton and the scene singletons
+	// the game reaches before it could create them. They sit under GameEngine's object, which it
+	// keeps across scene loads.
 	static readonly Type[] BootTypes =
 	{
-		typeof(GameEngine), typeof(GameStateManager), typeof(PlayFabManager), typeof(UserDataManager),
+		typeof(GameStateManager), typeof(PlayFabManager), typeof(UserDataManager),
 		typeof(VersionManager), typeof(StatsManager), typeof(PlayerManager), typeof(InventoryManager),
 		typeof(ActivityManager), typeof(FoodItemsManager), typeof(PowerupItemsManager), typeof(CoinsItemsManager),
 		typeof(SpecialPackItemsManager), typeof(WardrobeItemsManager), typeof(AdsManager), typeof(IncentivesManager),
@@ -27,10 +28,18 @@ public static class GameHost
 		camera.tag = "MainCamera";
 		camera.AddComponent<Camera>();
 		camera.AddComponent<SmoothFollowCamera>();
-		new GameObject("UI Root").AddComponent<UI.GUIManager>();
+		UnityEngine.Object.DontDestroyOnLoad(camera);
+		GameObject uiRoot = new GameObject("UI Root");
+		uiRoot.layer = LayerMask.NameToLayer("UI");
+		new GameObject("UICamera").transform.parent = uiRoot.transform;
+		uiRoot.AddComponent<UI.GUIManager>();
+		GameObject engine = new GameObject("GameEngine");
+		engine.AddComponent<GameEngine>();
 		foreach (Type type in BootTypes)
 		{
-			new GameObject(type.Name).AddComponent(type);
+			GameObject manager = new GameObject(type.Name);
+			manager.transform.parent = engine.transform;
+			manager.AddComponent(type);
 		}
 	}
 
@@ -54,7 +63,7 @@ public static class GameHost
 		return condition();
 	}
 
-	public static bool InState<T>() where T : GameState
+	public static bool InState<T>()
 	{
 		return GameStateManager.Instance != null && GameStateManager.Instance.currentGameState is T;
 	}

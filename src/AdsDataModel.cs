@@ -1,6 +1,4 @@
 using UnityEngine;
-using DG.Tweening;
-using Fyber;
 
 /**
  * Ads and counter class

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using AquariumHero.Animation;
 
 /// <summary>
 /// Editor and runtime preview of body shapes. Blend shape 0 is skinny, 1 is fat and 2 is muscle.

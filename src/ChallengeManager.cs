@@ -109,7 +109,7 @@ public class ChallengeManager : DataManagerSingleton<ChallengeManager, Challenge
     }, (Action<ExecuteCloudScriptResult>) (result =>
     {
       Utils.DebugLog.Info("[ChallengeManager] dismissed challenge succesfully {0}", (object) PlayFabManager.PrintLog(result.Logs));
-      MonoBehaviourSingleton<PlayFabManager>.Instance.ProcessCloudScriptResult(result.FunctionResult, (PlayFabManager.GamificationResultType[]) null, true);
+      MonoBehaviourSingleton<PlayFabManager>.Instance.ProcessCloudScriptResult(result.FunctionResult, null, true);
     }), (Action<PlayFabError>) (error =>
     {
       MonoBehaviourSingleton<GUIManager>.Instance.HUDConfigSocialViewController.HideSocialChallengesView(new Action(() =>

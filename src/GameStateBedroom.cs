@@ -1,5 +1,4 @@
 using UnityEngine;
-using com.ootii.Geometry;
 using UI;
 using UI.Popups.Controllers;
 using Utils;

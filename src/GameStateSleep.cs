@@ -397,7 +397,7 @@ public class GameStateSleep : GameStateActivity<ActivityProp>
                     if (hit.collider.tag == "InteractiveObject")
                     {
                         InteractiveObject interactiveObject = hit.collider.GetComponent<InteractiveObject>();
-                        if (interactiveObject.Type == InteractiveObject.InteractiveType.LIGHT)
+                        if (interactiveObject.Type == InteractiveObject.InteractiveType.LIGHTS)
                         {
                             SetLights(hit.collider.gameObject);
                         }

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using AquariumHero.Animation;
 using Utils;
-using Cybenix;
 
 /// <summary>
 /// Lets the player drop one food or drink prop at a time onto the plate. The prefab is loaded from

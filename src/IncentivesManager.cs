@@ -7,7 +7,6 @@ using System.Linq;
 using TimeSpan = System.TimeSpan;
 using System;
 using Utils;
-using Mission;
 
 /// <summary>
 /// Spawns one free gift at a time on a server-configured interval and counts sessions toward the

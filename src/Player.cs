@@ -383,7 +383,7 @@ public class Player : MonoBehaviourSingleton<Player>, PlayerSkeletonInterface
         }
     }
 
-    public void PushFacialExpression(float expression, float time)
+    public void PushFacialExpression(float expression, float time = 1f)
     {
         // Zero or negative durations are ignored, as they would never expire.
         if (time > 0)

@@ -6,7 +6,6 @@ using System.Linq;
 using PlayFab.ClientModels;
 using PlayFab.Json;
 
-using BaseStat = StatsManager.BaseStat;
 using StringToFormula = Utils.StringToFormula;
 using DebugLog = Utils.DebugLog;
 
@@ -33,6 +32,10 @@ public class PropDataModel : DurableShopItemDataModel {
 	public string ActivityId {
 		get { return GetProperty<string>(); }
 		private set { SetProperty(value); }
+	}
+
+	public uint Level {
+		get { return GetProperty<uint>(0); }
 	}
 
 	public List<PropEffectsDataModel> EffectList {

@@ -1,4 +1,3 @@
-using OMF;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 

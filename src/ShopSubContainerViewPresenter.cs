@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using UI.Presenters;
-using Commons.Model;
 using UI;
 using System;
 

@@ -1,10 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using AquariumHero.Data;
 using Utils;
-using AquariumHero.View;
-using Cybenix;
 
 /// <summary>
 /// Owns every stat. Stats start in readyData once data is set, and InitializeStats moves them into

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using PlayFab.Json;
-using Cybenix;
 using Utils;
 
 /// <summary>
@@ -260,7 +259,7 @@ public class TutorialDataModel :  BaseDataModel {
 			// "coins" goes to the player as a reward and ignores the multiplier. Every other name
 			// must match an initialized stat, or stat is null at Consume.
 			if (name.Equals("coins")) {
-				MonoBehaviourSingleton<PlayerManager>.Instance.AddReward(IncentivesDataModel.EnumIncentiveType.COINS, (int)amount);
+				MonoBehaviourSingleton<PlayerManager>.Instance.AddReward(IncentivesDataModel.EnumIncentiveType.COINS, (int)amount, false);
 			} else {
 				
 	            var stat= MonoBehaviourSingleton<StatsManager>.Instance.GetStat(name);

@@ -114,8 +114,7 @@ namespace UnityEngine
 					foreach (Condition c in t.Conditions)
 						if (triggers.Contains(c.Parameter))
 							values[c.Parameter] = 0f;
-					foreach (StateMachineBehaviour b in layer.Current.Behaviours)
-						b.OnStateExit(this, Info(layer), index);
+					Notify(layer, (b, info) => b.OnStateExit(this, info, index));
 					Enter(layer, index, t.To);
 				}
 				else if (ended)
@@ -124,8 +123,7 @@ namespace UnityEngine
 					layer.NextEvent = 0;
 				}
 			}
-			foreach (StateMachineBehaviour b in layer.Current.Behaviours)
-				b.OnStateUpdate(this, Info(layer), index);
+			Notify(layer, (b, info) => b.OnStateUpdate(this, info, index));
 			FireEvents(layer, layer.Time);
 		}
 
@@ -134,8 +132,23 @@ namespace UnityEngine
 			layer.Current = state;
 			layer.Time = 0f;
 			layer.NextEvent = 0;
-			foreach (StateMachineBehaviour b in state.Behaviours)
-				b.OnStateEnter(this, Info(layer), index);
+			Notify(layer, (b, info) => b.OnStateEnter(this, info, index));
+		}
+
+		// As Unity: an exception in one behaviour is logged and the state machine goes on.
+		static void Notify(Layer layer, Action<StateMachineBehaviour, AnimatorStateInfo> call)
+		{
+			foreach (StateMachineBehaviour b in layer.Current.Behaviours)
+			{
+				try
+				{
+					call(b, Info(layer));
+				}
+				catch (Exception e)
+				{
+					Debug.LogException(e);
+				}
+			}
 		}
 
 		void FireEvents(Layer layer, float upTo)

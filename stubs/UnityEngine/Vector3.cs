@@ -3,7 +3,7 @@ using System;
 
 namespace UnityEngine
 {
-	public struct Vector3 : IEquatable<Vector3>
+	public struct Vector3
 	{
 		public float x;
 		public float y;
@@ -92,8 +92,7 @@ namespace UnityEngine
 
 		public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
 
-		public bool Equals(Vector3 other) => x == other.x && y == other.y && z == other.z;
-		public override bool Equals(object obj) => obj is Vector3 v && Equals(v);
+		public override bool Equals(object obj) => obj is Vector3 v && x == v.x && y == v.y && z == v.z;
 		public override int GetHashCode() => HashCode.Combine(x, y, z);
 		public override string ToString() => $"({x:F1}, {y:F1}, {z:F1})";
 	}

@@ -1,5 +1,4 @@
 using System;
-using UI.Helpers;
 using UI.Popups.Controllers;
 using UI.Presenters;
 using UnityEngine;

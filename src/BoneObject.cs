@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class BoneObject
+{
+	public HumanBodyBones name;
+	public Transform transform;
+}

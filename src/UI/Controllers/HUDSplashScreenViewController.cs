@@ -1,0 +1,41 @@
+using UI.Presenters;
+using UnityEngine;
+
+namespace UI.Controllers
+{
+	/// <summary>
+	/// The loading screen shown from boot until the bedroom opens. Hiding destroys it for good;
+	/// SplashScreenView is null from then on.
+	/// </summary>
+	public class HUDSplashScreenViewController : HUDBaseController
+	{
+		public HUDSplashScreenViewController()
+		{
+			InstantiateHud(UIPaths.KHUDSplashScreenView);
+		}
+
+		public static HUDSplashScreenViewController Create()
+		{
+			return new HUDSplashScreenViewController();
+		}
+
+		public BaseViewPresenter SplashScreenView
+		{
+			get { return HudView; }
+		}
+
+		public override void Hide()
+		{
+			if (HudView == null)
+			{
+				return;
+			}
+
+			HudView.Hide(() => {
+				GameObject.Destroy(HudView.gameObject);
+				HudView = null;
+			});
+			GUIManager.Instance.UnregisterViewController(this);
+		}
+	}
+}

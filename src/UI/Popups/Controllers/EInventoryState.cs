@@ -1,0 +1,11 @@
+namespace UI.Popups.Controllers
+{
+	/// <summary>
+	/// The item list the inventory popup shows.
+	/// </summary>
+	public enum EInventoryState
+	{
+		Food,
+		Powerups
+	}
+}

@@ -1,0 +1,48 @@
+using UI.Presenters;
+
+namespace UI.Popups.Controllers
+{
+	/// <summary>
+	/// Toggles music, sound and metric units through PlayerManager, which saves them.
+	/// </summary>
+	public class PopupSettingsViewController : PopupBaseController
+	{
+		private PopupSettingsViewPresenter _settingsView;
+
+		private PopupSettingsViewController() : base(UIPaths.KPopupSettingsView)
+		{
+			_settingsView = (PopupSettingsViewPresenter)View;
+			_settingsView.MusicButton.ButtonClicked += (s, e) => {
+				PlayerManager.Instance.ActiveMusic(!PlayerManager.Instance.MusicEnabled);
+				Refresh();
+			};
+			_settingsView.SoundButton.ButtonClicked += (s, e) => {
+				PlayerManager.Instance.ActiveAudio(!PlayerManager.Instance.AudioEnabled);
+				Refresh();
+			};
+			_settingsView.UnitsButton.ButtonClicked += (s, e) => {
+				PlayerManager.Instance.SaveMetricSystem(!PlayerManager.Instance.IsMetricSystem);
+				Refresh();
+			};
+		}
+
+		public static PopupSettingsViewController Create()
+		{
+			return new PopupSettingsViewController();
+		}
+
+		public override void ShowView()
+		{
+			Refresh();
+			base.ShowView();
+		}
+
+		private void Refresh()
+		{
+			LocalizationManager texts = LocalizationManager.Instance;
+			_settingsView.MusicButton.Label.text = texts.GetLocalizedEntry(PlayerManager.Instance.MusicEnabled ? "$settings.music.on.text" : "$settings.music.off.text");
+			_settingsView.SoundButton.Label.text = texts.GetLocalizedEntry(PlayerManager.Instance.AudioEnabled ? "$settings.sound.on.text" : "$settings.sound.off.text");
+			_settingsView.UnitsButton.Label.text = texts.GetLocalizedEntry(PlayerManager.Instance.IsMetricSystem ? "$settings.units.metric.text" : "$settings.units.imperial.text");
+		}
+	}
+}
