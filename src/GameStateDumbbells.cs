@@ -6,7 +6,7 @@ using Utils;
 
 /// <summary>
 /// Dumbbell curls. Each tap while the player is back in the stance lifts the next arm, left and
-/// right in turn, and counts a rep with the prop's Perfect effect (scaled by the streak). A tap in
+/// right in turn, and counts a rep with the prop's Rep effect (scaled by the streak). A tap in
 /// the middle of a lift is rushed: Mistake effect, until mistakesToFail rushed taps in a round fail
 /// it (Fail effect; the animator restarts the round through a new countdown).
 /// </summary>
@@ -30,13 +30,13 @@ public class GameStateDumbbells : GameStateActivity<ActivityPropDumbbell>
 	[DataBound]
 	private float coinsPerRep = 1f;
 
-	private PropEffectsDataModel _perfectEffect;
+	private PropEffectsDataModel _repEffect;
 	private PropEffectsDataModel _mistakeEffect;
 	private PropEffectsDataModel _failEffect;
 
-	private PropEffectsDataModel perfectEffect
+	private PropEffectsDataModel repEffect
 	{
-		get { return _perfectEffect ?? (_perfectEffect = propObject.DataModel.GetEffect("Perfect")); }
+		get { return _repEffect ?? (_repEffect = propObject.DataModel.GetEffect("Rep")); }
 	}
 
 	private PropEffectsDataModel mistakeEffect
@@ -158,7 +158,7 @@ public class GameStateDumbbells : GameStateActivity<ActivityPropDumbbell>
 				propObject.ShowVFX();
 			}
 		}
-		perfectEffect.ApplyEffects(multiplier);
+		repEffect.ApplyEffects(multiplier);
 
 		DebugLog.Info("[GameStateDumbbells] Rep {0} ({1} in a row) multiplier {2}", totalReps, repsInRow, multiplier);
 	}

@@ -60,9 +60,9 @@ public class GameStateInit : GameStateManager.GameState
 		initialized = true;
 		List<ManagerInterface> ordered = InitializationOrder(managers);
 
+		DebugLog.Info("[GameStateInit] Initializing {0}", string.Join(", ", ordered.ConvertAll(m => m.GetType().Name)));
 		foreach (ManagerInterface manager in ordered)
 		{
-			DebugLog.Info("[GameStateInit] Initializing {0}", manager.GetType().Name);
 			manager.Initialize();
 		}
 

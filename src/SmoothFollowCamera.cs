@@ -4,9 +4,9 @@ using UnityEngine;
 /// <summary>
 /// On the main camera: follows the player's camera target with the settings on top of its stack.
 /// The default settings are pushed first at start-up and stay at the bottom; an activity pushes its
-/// own settings and pops them when it ends. Settings values, by name: Height, Distance and
-/// SideOffset (metres from the target), Angle (pitch in degrees) and Damping (share of the way
-/// covered per second).
+/// own settings and pops them when it ends. Settings values, by name: Distance and Height (metres
+/// behind and above the target), LookAtHeight (the height above the target it looks at) and
+/// Damping (share of the way covered per second).
 /// </summary>
 public class SmoothFollowCamera : MonoBehaviour
 {
@@ -33,10 +33,12 @@ public class SmoothFollowCamera : MonoBehaviour
 		}
 
 		CameraSettingsDataModel current = settings[settings.Count - 1];
-		Vector3 offset = new Vector3(current.GetProperty<float>(0f, "SideOffset"), current.GetProperty<float>(1.5f, "Height"), -current.GetProperty<float>(5f, "Distance"));
-		float step = Mathf.Clamp01(current.GetProperty<float>(4f, "Damping") * Time.deltaTime);
+		float distance = current.GetProperty<float>(6f, "Distance");
+		float height = current.GetProperty<float>(2f, "Height");
+		float pitch = Mathf.Atan2(height - current.GetProperty<float>(1f, "LookAtHeight"), distance) * 57.29578f;
+		float step = Mathf.Clamp01(current.GetProperty<float>(3f, "Damping") * Time.deltaTime);
 
-		transform.position = Vector3.Lerp(transform.position, Player.Instance.cameraTransform.position + offset, step);
-		transform.rotation = Quaternion.Lerp(transform.rotation, Quaternion.Euler(current.GetProperty<float>(10f, "Angle"), 0f, 0f), step);
+		transform.position = Vector3.Lerp(transform.position, Player.Instance.cameraTransform.position + new Vector3(0f, height, -distance), step);
+		transform.rotation = Quaternion.Lerp(transform.rotation, Quaternion.Euler(pitch, 0f, 0f), step);
 	}
 }
