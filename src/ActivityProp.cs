@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Base of the activity props. Tagged ActivityProp so the states can find the prop in the scene.
+/// Base of the activity props.
 /// </summary>
 public class ActivityProp : MonoBehaviour {
 
@@ -9,7 +9,7 @@ public class ActivityProp : MonoBehaviour {
 	public	float			destroyDelay = 0.0f;
 
 	public	virtual void Awake() {
-		gameObject.tag = "ActivityProp";
+		Utils.DebugLog.Info("[ActivityProp] {0} created", name);
 	}
 
 	public	virtual void OnDestroy() {

@@ -115,9 +115,7 @@ public class GameStateEatandDrink : GameStateDrinkPowerup
 
 		if (foodObject != null)
 		{
-			GameObject.Destroy(foodObject);
-			foodObject = null;
-			GenerateFood.currentfoodObj = null;
+			RemoveFood();
 		}
 		if (propObject != null)
 		{
@@ -212,10 +210,24 @@ public class GameStateEatandDrink : GameStateDrinkPowerup
 			FoodItems = new List<GameObject> { foodObject }
 		});
 
+		RemoveFood();
+	}
+
+	/// <summary>
+	/// Removes the held item and what is left of it on the plate, so the next one can be placed.
+	/// </summary>
+	private void RemoveFood()
+	{
 		foodObject.transform.parent = null;
 		foodObject.SetActive(false);
 		GameObject.Destroy(foodObject);
 		foodObject = null;
-		GenerateFood.currentfoodObj = null;
+
+		if (GenerateFood.currentfoodObj != null)
+		{
+			GenerateFood.currentfoodObj.transform.parent = null;
+			GameObject.Destroy(GenerateFood.currentfoodObj);
+			GenerateFood.currentfoodObj = null;
+		}
 	}
 }

@@ -43,6 +43,7 @@ namespace UI
 		private HUDJumpRopeViewController _jumpRope;
 		private HUDYogaViewController _yoga;
 		private HUDBoxingViewController _boxing;
+		private HUDDumbbellsViewController _dumbbells;
 		private HUDBaseController _activityHUD;
 
 		private PopupAlertViewController _alert;
@@ -456,6 +457,10 @@ namespace UI
 			if (state is GameStateYoga)
 			{
 				return HUDYogaViewController;
+			}
+			if (state is GameStateDumbbells)
+			{
+				return (_dumbbells != null && _dumbbells.HudView != null) ? _dumbbells : (_dumbbells = HUDDumbbellsViewController.Create());
 			}
 			return null;
 		}

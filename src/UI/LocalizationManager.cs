@@ -21,6 +21,10 @@ namespace UI
 
 		public string GetLocalizedEntry(string key)
 		{
+			if (string.IsNullOrEmpty(key))
+			{
+				return string.Empty;
+			}
 			if (_entries == null)
 			{
 				_entries = LoadTable(_language);

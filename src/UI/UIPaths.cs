@@ -10,6 +10,7 @@ namespace UI
 		public const string KHUDJumpRopeView = "UI/HUDJumpRopeView";
 		public const string KHUDYogaView = "UI/HUDYogaView";
 		public const string KHUDBoxingView = "UI/HUDBoxingView";
+		public const string KHUDDumbbellsView = "UI/HUDDumbbellsView";
 		public const string KHUDSplashScreenView = "UI/HUDSplashScreenView";
 		public const string KHUDStatsBarsView = "UI/HUDStatsBarsView";
 		public const string KHUDGameStatesView = "UI/HUDGameStatesView";

@@ -577,6 +577,11 @@ namespace UnityEngine
 				if (mb.enableCalled && mb.started)
 					Message(mb, "LateUpdate");
 			});
+			ForEachBehaviour(mb =>
+			{
+				if (mb.enableCalled && mb.started)
+					Message(mb, "OnGUI");
+			});
 			RunDestroys();
 			Time.Advance();
 			Input.EndFrame();

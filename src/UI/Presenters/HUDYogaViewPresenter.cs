@@ -1,7 +1,7 @@
 namespace UI.Presenters
 {
 	/// <summary>
-	/// The yoga HUD: only the stop and tutorial buttons of every activity HUD.
+	/// An activity HUD with only the stop and tutorial buttons (yoga, dumbbells).
 	/// </summary>
 	public class HUDYogaViewPresenter : HUDActivityViewPresenter
 	{

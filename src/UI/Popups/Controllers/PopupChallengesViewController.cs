@@ -72,7 +72,7 @@ namespace UI.Popups.Controllers
 				if (challenge != null)
 				{
 					_challengesView.ChallengeLabels[i].text = string.Format(texts.GetLocalizedEntry(challenge.Completed ? "$challenges.completed.text" : "$challenges.progress.text"),
-						challenge.Description, challenge.CurrentValue, challenge.TargetValue, challenge.Reward);
+						challenge.Description, challenge.CurrentValue.ToString("0.#"), challenge.TargetValue.ToString("0.#"), challenge.Reward);
 				}
 			}
 		}

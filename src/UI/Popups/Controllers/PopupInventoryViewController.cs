@@ -63,14 +63,14 @@ namespace UI.Popups.Controllers
 			{
 				foreach (KeyValuePair<FoodItemDataModel, InventoryEntry> item in InventoryManager.Instance.FoodItemsDictionary)
 				{
-					names.Add(string.Format(texts.GetLocalizedEntry("$inventory.item.text"), item.Key.LocalizedDisplayName, item.Value.Amount));
+					names.Add(string.Format(texts.GetLocalizedEntry("$inventory.item.text"), Name(item.Key), item.Value.Amount));
 				}
 			}
 			else
 			{
 				foreach (KeyValuePair<PowerupDataModel, InventoryEntry> item in InventoryManager.Instance.PowerupItemsDictionary)
 				{
-					names.Add(string.Format(texts.GetLocalizedEntry("$inventory.item.text"), item.Key.LocalizedDisplayName, item.Value.Amount));
+					names.Add(string.Format(texts.GetLocalizedEntry("$inventory.item.text"), Name(item.Key) + " " + item.Key.LocalizedDisplayName, item.Value.Amount));
 					_shownPowerups.Add(item.Key);
 				}
 			}
@@ -85,6 +85,12 @@ namespace UI.Popups.Controllers
 					_inventoryView.ItemButtons[i].Label.text = names[i];
 				}
 			}
+		}
+
+		private static string Name(ShopItemDataModel item)
+		{
+			string name = item.DisplayName ?? item.ItemId;
+			return name.StartsWith("$") ? LocalizationManager.Instance.GetLocalizedEntry(name) : name;
 		}
 
 		private void OnItemClicked(int slot)
