@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Globalization;
 
@@ -32,31 +33,26 @@ public class Rule
 		dumbbellsLevel = 16,
 	}
 
-	private const string Treadmill = "com.fitthefat2.activity_treadmill";
-	private const string JumpRope = "com.fitthefat2.activity_jump_rope";
-	private const string Boxing = "com.fitthefat2.activity_boxing";
-	private const string Dumbbells = "com.fitthefat2.activity_dumbbells";
-
-	private static readonly Dictionary<EAttribute, string> activities = new Dictionary<EAttribute, string>
+	private static readonly Dictionary<EAttribute, Type> activities = new Dictionary<EAttribute, Type>
 	{
-		{ EAttribute.runDistance, Treadmill },
-		{ EAttribute.runDepleteStaminaWithouFailing, Treadmill },
-		{ EAttribute.treadmillLevel, Treadmill },
-		{ EAttribute.ropeSkipped, JumpRope },
-		{ EAttribute.jumpRopeLevel, JumpRope },
-		{ EAttribute.boxingPunches, Boxing },
-		{ EAttribute.boxingStreaks, Boxing },
-		{ EAttribute.boxingLevel, Boxing },
-		{ EAttribute.dumbbellReps, Dumbbells },
-		{ EAttribute.dumbbellsLevel, Dumbbells },
+		{ EAttribute.runDistance, typeof(GameStateTreadmill) },
+		{ EAttribute.runDepleteStaminaWithouFailing, typeof(GameStateTreadmill) },
+		{ EAttribute.treadmillLevel, typeof(GameStateTreadmill) },
+		{ EAttribute.ropeSkipped, typeof(GameStateJumpRope) },
+		{ EAttribute.jumpRopeLevel, typeof(GameStateJumpRope) },
+		{ EAttribute.boxingPunches, typeof(GameStateBoxing) },
+		{ EAttribute.boxingStreaks, typeof(GameStateBoxing) },
+		{ EAttribute.boxingLevel, typeof(GameStateBoxing) },
+		{ EAttribute.dumbbellReps, typeof(GameStateDumbbells) },
+		{ EAttribute.dumbbellsLevel, typeof(GameStateDumbbells) },
 	};
 
-	private static readonly Dictionary<string, EAttribute> levels = new Dictionary<string, EAttribute>
+	private static readonly Dictionary<Type, EAttribute> levels = new Dictionary<Type, EAttribute>
 	{
-		{ Treadmill, EAttribute.treadmillLevel },
-		{ JumpRope, EAttribute.jumpRopeLevel },
-		{ Boxing, EAttribute.boxingLevel },
-		{ Dumbbells, EAttribute.dumbbellsLevel },
+		{ typeof(GameStateTreadmill), EAttribute.treadmillLevel },
+		{ typeof(GameStateJumpRope), EAttribute.jumpRopeLevel },
+		{ typeof(GameStateBoxing), EAttribute.boxingLevel },
+		{ typeof(GameStateDumbbells), EAttribute.dumbbellsLevel },
 	};
 
 	public Rule(string ruleEncoded)
@@ -81,17 +77,24 @@ public class Rule
 	/// </summary>
 	public static EAttribute GetAttributeByName(string name)
 	{
-		PropDataModel prop = MonoBehaviourSingleton<ActivityManager>.Instance.GetProp(name);
+		ActivityManager manager = MonoBehaviourSingleton<ActivityManager>.Instance;
+		PropDataModel prop = manager.GetProp(name);
+		ActivityDataModel activity = manager.GetActivity(prop != null ? prop.ActivityId : name);
 		EAttribute attribute;
-		return levels.TryGetValue(prop != null ? prop.ActivityId : name, out attribute) ? attribute : EAttribute.none;
+		return activity != null && levels.TryGetValue(activity.GameStateClassType, out attribute) ? attribute : EAttribute.none;
 	}
 
 	/// <summary>
-	/// The ItemId of the activity the attribute needs; null when it needs none.
+	/// The ItemId of the gym activity the attribute needs; null when it needs none.
 	/// </summary>
 	public static string GetNameByAttribute(EAttribute attribute)
 	{
-		string name;
-		return activities.TryGetValue(attribute, out name) ? name : null;
+		Type state;
+		if (!activities.TryGetValue(attribute, out state))
+		{
+			return null;
+		}
+		ActivityDataModel activity = MonoBehaviourSingleton<ActivityManager>.Instance.FilteredActivityForGameState("GameStateGym").Find(a => a.GameStateClassType == state);
+		return activity != null ? activity.ItemId : null;
 	}
 }
