@@ -7,18 +7,15 @@ public class AchievementDataModel : BaseDataModel
 	public string AchievementId
 	{
 		get { return GetProperty<string>(string.Empty); }
-		private set { SetProperty<string>(value); }
 	}
 
 	public string Statistic
 	{
 		get { return GetProperty<string>(string.Empty); }
-		private set { SetProperty<string>(value); }
 	}
 
 	public int Target
 	{
 		get { return GetProperty<int>(0); }
-		private set { SetProperty<int>(value); }
 	}
 }

@@ -3,13 +3,9 @@ using UnityEngine;
 using Utils;
 
 /// <summary>
-/// The kitchen's activity, started by GameStateKitchen with the kitchen activity. It fits the
-/// eating prop (the hand hilts) to the player and waits for an item placed on the plate
-/// (GenerateFood): the player reaches for it (Drink for drinks, otherwise Eat); the hand that
-/// touches it reports it through SetFood, it goes to the mouth on the hilt (UseSpoon when the food
-/// needs one) and the EatFood animation event eats it: its effects, one less in the inventory,
-/// FoodEaten. With a full stomach the player refuses the item (FoodFull). Power-ups are drunk as in
-/// the bedroom.
+/// The kitchen's activity, started by GameStateKitchen. The player reaches for each item placed on
+/// the plate (GenerateFood), holds it on the hand that touched it (SetFood) and eats it at the
+/// EatFood animation event, or refuses it with a full stomach. Power-ups are drunk as in the bedroom.
 /// </summary>
 public class GameStateEatandDrink : GameStateDrinkPowerup
 {

@@ -82,6 +82,7 @@ public class GameStateInit : GameStateManager.GameState
 
 	public override void End()
 	{
+		DebugLog.Info("[GameStateInit] Done after waiting {0:0.0} s for the managers", waitTime);
 	}
 
 	private static List<ManagerInterface> InitializationOrder(List<ManagerInterface> managers)

@@ -6,11 +6,9 @@ using UnityEngine;
 using Utils;
 
 /// <summary>
-/// The player's saved values (PlayFab user data, as strings) and statistics. A value written this
-/// session is kept here and wins over the copy PlayFabManager holds from the server. Changed values
-/// reach the backend through PlayFabManager.SaveUserData/SaveStatistics on Save (GameEngine.SaveSettings),
-/// at most AutoSaveInterval seconds after a change, and at once while the application is paused or
-/// quitting, so values written by the other managers' pause handlers are not lost.
+/// The player's saved values (user data, as strings) and statistics. A value written this session
+/// wins over PlayFabManager's copy from the server. Changes are sent on Save, at most
+/// AutoSaveInterval seconds after a change, and at once while paused or quitting.
 /// </summary>
 public class UserDataManager : MonoBehaviourSingleton<UserDataManager>
 {

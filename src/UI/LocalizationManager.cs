@@ -7,8 +7,8 @@ namespace UI
 {
 	/// <summary>
 	/// Serves the texts of the current language from Resources/Localization/&lt;language&gt;.txt, a
-	/// table of "key=Text" lines (see notes/LOCALIZATION.md). Keys are given with or without their
-	/// leading "$". The table is read on first use, so the manager works before its Awake has run.
+	/// table of "key=Text" lines. Keys are given with or without their leading "$". The table is
+	/// read on first use, so the manager works before its Awake has run.
 	/// </summary>
 	public class LocalizationManager : MonoBehaviourSingleton<LocalizationManager>
 	{

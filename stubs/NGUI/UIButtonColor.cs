@@ -1,7 +1,7 @@
 // Stand-in for NGUI: UIButtonColor, holds the button's default tint.
 using UnityEngine;
 
-public class UIButtonColor : UIWidgetContainer
+public class UIButtonColor : MonoBehaviour
 {
 	public Color defaultColor { get; set; }
 }

@@ -6,7 +6,7 @@ public class UIScrollView : MonoBehaviour
 	public UICenterOnChild centerOnChild;
 
 	// Set while the pointer drags the list; the host only taps and clicks, so it never drags.
-	public bool isDragging { get; private set; }
+	public bool isDragging { get; }
 
 	public void Scroll(float delta)
 	{

@@ -6,7 +6,6 @@ public abstract class UITweener : MonoBehaviour
 {
 	public enum Method
 	{
-		Linear,
 		BounceIn,
 		BounceOut,
 	}

@@ -58,9 +58,7 @@ namespace OnePF
 
 		internal static void QueryInventorySucceeded(Inventory inventory) => Deliver(() => queryInventorySucceededEvent?.Invoke(inventory));
 		internal static void QueryInventoryFailed(string error) => Deliver(() => queryInventoryFailedEvent?.Invoke(error));
-		internal static void PurchaseSucceeded(Purchase purchase) => Deliver(() => purchaseSucceededEvent?.Invoke(purchase));
 		internal static void PurchaseFailed(int code, string error) => Deliver(() => purchaseFailedEvent?.Invoke(code, error));
-		internal static void ConsumeSucceeded(Purchase purchase) => Deliver(() => consumePurchaseSucceededEvent?.Invoke(purchase));
 		internal static void ConsumeFailed(string error) => Deliver(() => consumePurchaseFailedEvent?.Invoke(error));
 	}
 }

@@ -316,7 +316,7 @@ namespace PlayFab
 			{
 				payload.PlayerStatistics = Statistics(account);
 			}
-			return new LoginResult { PlayFabId = account.PlayFabId, NewlyCreated = created, InfoResultPayload = payload };
+			return new LoginResult { PlayFabId = account.PlayFabId, InfoResultPayload = payload };
 		}
 
 		public static GetUserDataResult GetUserData(bool readOnly)

@@ -34,11 +34,6 @@ namespace PlayFab.Json
 			}
 		}
 
-		public static T DeserializeObject<T>(string json)
-		{
-			return (T)DeserializeObject(json);
-		}
-
 		public static string SerializeObject(object value)
 		{
 			return JsonSerializer.Serialize(value, Options);

@@ -14,20 +14,10 @@ namespace UnityEngine
 	}
 
 	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
-	public abstract class PropertyAttribute : Attribute
+	public sealed class RangeAttribute : Attribute
 	{
-	}
-
-	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
-	public sealed class RangeAttribute : PropertyAttribute
-	{
-		public readonly float min;
-		public readonly float max;
-
 		public RangeAttribute(float min, float max)
 		{
-			this.min = min;
-			this.max = max;
 		}
 	}
 

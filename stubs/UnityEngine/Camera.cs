@@ -43,7 +43,7 @@ namespace UnityEngine
 
 		public Ray ScreenPointToRay(Vector3 position)
 		{
-			return new Ray(ScreenToWorldPoint(new Vector3(position.x, position.y, 0f)), Vector3.forward);
+			return new Ray();
 		}
 
 		private Vector3 ScreenToWorldPoint(Vector3 s)

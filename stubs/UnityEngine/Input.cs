@@ -28,23 +28,8 @@ namespace UnityEngine
 			return button == 0 && phase == Phase.Down;
 		}
 
-		public static bool GetMouseButton(int button)
-		{
-			return button == 0 && phase == Phase.Down;
-		}
-
-		public static bool GetMouseButtonUp(int button)
-		{
-			return button == 0 && phase == Phase.Up;
-		}
-
 		// A key press from the host is down, held and released within one frame.
 		public static bool GetKey(KeyCode key)
-		{
-			return keys.Contains(key);
-		}
-
-		public static bool GetKeyDown(KeyCode key)
 		{
 			return keys.Contains(key);
 		}

@@ -18,14 +18,6 @@ namespace UnityEngine
 
 	public struct Ray
 	{
-		public Ray(Vector3 origin, Vector3 direction)
-		{
-			this.origin = origin;
-			this.direction = direction;
-		}
-
-		public Vector3 origin { get; set; }
-		public Vector3 direction { get; set; }
 	}
 
 	public struct RaycastHit

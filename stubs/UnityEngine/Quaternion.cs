@@ -101,7 +101,5 @@ namespace UnityEngine
 			}
 			return d >= 359.9999f ? 0f : d + 0f;
 		}
-
-		public override string ToString() => $"({x:F1}, {y:F1}, {z:F1}, {w:F1})";
 	}
 }

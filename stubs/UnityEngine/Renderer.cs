@@ -11,11 +11,6 @@ namespace UnityEngine
 		public Material[] sharedMaterials
 		{
 			get { return (Material[])shared.Clone(); }
-			set
-			{
-				shared = value == null ? new Material[0] : (Material[])value.Clone();
-				instanced = false;
-			}
 		}
 
 		public Material sharedMaterial
@@ -37,11 +32,6 @@ namespace UnityEngine
 					instanced = true;
 				}
 				return (Material[])shared.Clone();
-			}
-			set
-			{
-				shared = value == null ? new Material[0] : (Material[])value.Clone();
-				instanced = true;
 			}
 		}
 
@@ -74,7 +64,7 @@ namespace UnityEngine
 	{
 		private readonly Dictionary<int, float> blendShapeWeights = new Dictionary<int, float>();
 
-		public Mesh sharedMesh { get; set; }
+		public Mesh sharedMesh { get; }
 
 		public float GetBlendShapeWeight(int index)
 		{

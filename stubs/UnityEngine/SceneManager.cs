@@ -3,13 +3,11 @@ namespace UnityEngine.SceneManagement
 {
 	public struct Scene
 	{
-		internal Scene(string name, bool isLoaded)
+		internal Scene(bool isLoaded)
 		{
-			this.name = name;
 			this.isLoaded = isLoaded;
 		}
 
-		public string name { get; }
 		public bool isLoaded { get; }
 	}
 
@@ -18,14 +16,9 @@ namespace UnityEngine.SceneManagement
 		internal const string BootScene = "Boot";
 		internal static string activeScene = BootScene;
 
-		public static Scene GetActiveScene()
-		{
-			return new Scene(activeScene, true);
-		}
-
 		public static Scene GetSceneByName(string name)
 		{
-			return new Scene(name, name == activeScene);
+			return new Scene(name == activeScene);
 		}
 
 		// Finishes on the next frame: destroys every root object not kept with DontDestroyOnLoad.

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine: StateMachineBehaviour (script on an animator state).
 namespace UnityEngine
 {
-	public abstract class StateMachineBehaviour : ScriptableObject
+	public abstract class StateMachineBehaviour : Object
 	{
 		public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
 		{

@@ -21,7 +21,5 @@ namespace UnityEngine
 			float dx = a.x - b.x, dy = a.y - b.y;
 			return (float)Math.Sqrt(dx * dx + dy * dy);
 		}
-
-		public override string ToString() => $"({x:F1}, {y:F1})";
 	}
 }

@@ -91,9 +91,5 @@ namespace UnityEngine
 		public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
 
 		public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
-
-		public override bool Equals(object obj) => obj is Vector3 v && x == v.x && y == v.y && z == v.z;
-		public override int GetHashCode() => HashCode.Combine(x, y, z);
-		public override string ToString() => $"({x:F1}, {y:F1}, {z:F1})";
 	}
 }

@@ -1,15 +1,11 @@
-// Stand-in for the Unity engine: YieldInstruction, Coroutine, WaitForSeconds, WaitForFixedUpdate, AsyncOperation, ResourceRequest.
+// Stand-in for the Unity engine: Coroutine, WaitForSeconds, WaitForFixedUpdate, AsyncOperation, ResourceRequest.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class YieldInstruction
-	{
-	}
-
-	public sealed class Coroutine : YieldInstruction
+	public sealed class Coroutine
 	{
 		internal readonly MonoBehaviour owner;
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
@@ -24,7 +20,7 @@ namespace UnityEngine
 		}
 	}
 
-	public sealed class WaitForSeconds : YieldInstruction
+	public sealed class WaitForSeconds
 	{
 		internal readonly float seconds;
 
@@ -34,12 +30,12 @@ namespace UnityEngine
 		}
 	}
 
-	public sealed class WaitForFixedUpdate : YieldInstruction
+	public sealed class WaitForFixedUpdate
 	{
 	}
 
 	// Finishes at the start of the frame after the one it was made in.
-	public class AsyncOperation : YieldInstruction
+	public class AsyncOperation
 	{
 		internal readonly int startFrame;
 		private readonly Action finish;

@@ -80,14 +80,5 @@ namespace UI.Controllers
 			_boxingView.HideStopButton();
 			_boxingView.HideTutorialButton();
 		}
-
-		public override GameObject GetButtonElement(UIButtonType type)
-		{
-			if (type == UIButtonType.ActivityStopButton)
-			{
-				return _boxingView.StopActivityButton.gameObject;
-			}
-			return null;
-		}
 	}
 }

@@ -10,6 +10,7 @@ namespace UI.Controllers
 	public class HUDGameStatesViewController : HUDBaseController
 	{
 		private HUDGameStatesViewPresenter _statesView;
+		private EGameState _room;
 
 		public HUDGameStatesViewController()
 		{
@@ -28,11 +29,9 @@ namespace UI.Controllers
 			return new HUDGameStatesViewController();
 		}
 
-		public EGameState Room { get; private set; }
-
 		public void SetRoom(EGameState room)
 		{
-			Room = room;
+			_room = room;
 			_statesView.BedroomButton.gameObject.SetActive(room != EGameState.Bedroom);
 			_statesView.GymButton.gameObject.SetActive(room != EGameState.Gym);
 			_statesView.KitchenButton.gameObject.SetActive(room != EGameState.Kitchen);
@@ -45,7 +44,7 @@ namespace UI.Controllers
 
 		private void GoTo(EGameState room)
 		{
-			if (room == Room || GUIManager.Instance.IsInventoryShown())
+			if (room == _room || GUIManager.Instance.IsInventoryShown())
 			{
 				return;
 			}

@@ -24,12 +24,12 @@ namespace UnityEngine.SocialPlatforms
 
 	public interface IScore
 	{
-		long value { get; set; }
+		long value { get; }
 	}
 
 	public interface IAchievement
 	{
-		string id { get; set; }
+		string id { get; }
 		void ReportProgress(Action<bool> callback);
 	}
 }

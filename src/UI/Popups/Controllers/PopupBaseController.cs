@@ -49,7 +49,7 @@ namespace UI.Popups.Controllers
 		}
 
 		/// <summary>
-		/// False when the popup must be answered with one of its buttons.
+		/// True when the popup took the back button; otherwise the game goes to the background.
 		/// </summary>
 		public virtual bool OnBackPressed()
 		{

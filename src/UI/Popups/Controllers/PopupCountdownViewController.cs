@@ -32,6 +32,9 @@ namespace UI.Popups.Controllers
 			HudView.StartCoroutine(Count(_run));
 		}
 
+		/// <summary>
+		/// The countdown cannot be cancelled: the back button is taken and ignored.
+		/// </summary>
 		public override bool OnBackPressed()
 		{
 			return true;

@@ -38,7 +38,7 @@ namespace UI.Popups.Controllers
 			return new PopupInventoryViewController();
 		}
 
-		public bool IsDrinking
+		private bool IsDrinking
 		{
 			get { return _drinking != null; }
 		}

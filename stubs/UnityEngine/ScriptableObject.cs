@@ -1,7 +1,0 @@
-// Stand-in for the Unity engine: ScriptableObject.
-namespace UnityEngine
-{
-	public class ScriptableObject : Object
-	{
-	}
-}
