@@ -31,11 +31,6 @@ public class UserDataManager : MonoBehaviourSingleton<UserDataManager>
 		DontDestroyOnLoad(gameObject);
 	}
 
-	public void Start()
-	{
-		Timers.StartSession();
-	}
-
 	public void LateUpdate()
 	{
 		if ((unsavedValues.Count > 0 || unsavedStatistics.Count > 0) && Time.time - lastSaveTime >= AutoSaveInterval)
