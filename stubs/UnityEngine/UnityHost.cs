@@ -12,6 +12,8 @@ namespace UnityEngine
 		public static string ResourcesFolder => Path.Combine(AppContext.BaseDirectory, "Resources");
 		public static string GameDataFolder => Path.Combine(AppContext.BaseDirectory, "data");
 		public static bool QuitRequested { get; internal set; }
+		// In the background the player runs no frames, as on a phone.
+		private static bool paused;
 
 		// Clears the whole world and starts again on the save folder dataFolder.
 		public static void Boot(string dataFolder)
@@ -23,6 +25,7 @@ namespace UnityEngine
 			LayerMask.Reset();
 			SceneManager.activeScene = SceneManager.BootScene;
 			QuitRequested = false;
+			paused = false;
 			Directory.CreateDirectory(dataFolder);
 			Application.persistentDataPath = Path.GetFullPath(dataFolder);
 			PlayerPrefs.Load(Application.persistentDataPath);
@@ -30,7 +33,8 @@ namespace UnityEngine
 
 		public static void Frame()
 		{
-			World.RunFrame();
+			if (!paused)
+				World.RunFrame();
 		}
 
 		public static void Post(Action action)
@@ -73,6 +77,7 @@ namespace UnityEngine
 
 		public static void Pause(bool paused)
 		{
+			UnityHost.paused = paused;
 			World.SendToAll("OnApplicationPause", paused, true);
 		}
 
