@@ -30,7 +30,7 @@ public class SessionTests
 
 	static void MoveSuspendTimeBack(double seconds)
 	{
-		PlayerPrefs.SetString("SuspendTime", DateTime.UtcNow.AddSeconds(-seconds).ToString());
+		PlayerPrefs.SetString("SuspendTime", DateTime.Parse(PlayerPrefs.GetString("SuspendTime")).AddSeconds(-seconds).ToString());
 	}
 
 	static void Command(string line)
@@ -108,5 +108,131 @@ public class SessionTests
 		Assert.InRange(StatsManager.Instance.GetCurrentResource(Food), food - 12.6f, food - 12.4f);
 		Assert.InRange(StatsManager.Instance.GetCurrentResource(Stamina), stamina + 24.9f, stamina + 25.1f);
 		Assert.InRange(UserDataManager.Instance.GetStatistic("TimePlayed"), 150, 152);
+	}
+
+	[Fact]
+	public void SaveSettingsSendsTheStatsAndAdFrequenciesToTheBackend()
+	{
+		GameSession.BootToBedroom(GameSession.NewFolder());
+		StatsManager.Instance.SetResource(Food, 55f);
+		GameEngine.Instance.SaveSettings();
+		GameHost.Frames(3);
+		Dictionary<string, UserDataRecord> saved = null;
+		PlayFabClientAPI.GetUserData(new GetUserDataRequest(), r => saved = r.Data, e => { });
+		GameHost.Frames(1);
+		Assert.InRange(float.Parse(saved["foodCurrentValue"].Value, System.Globalization.CultureInfo.InvariantCulture), 54.9f, 55f);
+		Assert.Equal("80", saved["staminaCurrentValue"].Value.Substring(0, 2));
+		Assert.Equal("2", saved["AdsWakingUp"].Value);
+		Assert.False(saved.ContainsKey("AdsOpeningGame"));
+	}
+
+	[Fact]
+	public void OnlyChangedUserDataTenKeysARequestAndOnlyChangedStatisticsAreSent()
+	{
+		GameSession.BootToBedroom(GameSession.NewFolder());
+		uint before = 0, after = 0;
+		Dictionary<string, string> data = new Dictionary<string, string>();
+		for (int i = 0; i < 23; i++)
+			data["Key" + i] = i.ToString();
+		PlayFabClientAPI.GetUserData(new GetUserDataRequest(), r => before = r.DataVersion, e => { });
+		PlayFabManager.Instance.SaveUserData(data);
+		PlayFabClientAPI.GetUserData(new GetUserDataRequest(), r => after = r.DataVersion, e => { });
+		GameHost.Frames(3);
+		Assert.Equal(before + 3, after);
+
+		data["Key5"] = "changed";
+		PlayFabClientAPI.GetUserData(new GetUserDataRequest(), r => before = r.DataVersion, e => { });
+		PlayFabManager.Instance.SaveUserData(data);
+		PlayFabClientAPI.GetUserData(new GetUserDataRequest(), r => after = r.DataVersion, e => { });
+		GameHost.Frames(3);
+		Assert.Equal(before + 1, after);
+
+		PlayFabManager.Instance.SaveStatistics(new Dictionary<string, int> { { "A", 1 }, { "B", 2 } });
+		GameHost.Frames(3);
+		PlayFabClientAPI.UpdatePlayerStatistics(new UpdatePlayerStatisticsRequest { Statistics = new List<StatisticUpdate> { new StatisticUpdate { StatisticName = "A", Value = 5 } } }, r => { }, e => { });
+		PlayFabManager.Instance.SaveStatistics(new Dictionary<string, int> { { "A", 1 }, { "B", 3 } });
+		List<StatisticValue> statistics = null;
+		PlayFabClientAPI.GetPlayerStatistics(new GetPlayerStatisticsRequest(), r => statistics = r.Statistics, e => { });
+		GameHost.Frames(1);
+		Assert.Equal(5, statistics.Find(v => v.StatisticName == "A").Value);
+		Assert.Equal(3, statistics.Find(v => v.StatisticName == "B").Value);
+	}
+
+	[Fact]
+	public void FoodAndStaminaFollowTheirRatesTheBarsFollowAndFullFoodWaits()
+	{
+		GameSession.BootToBedroom(GameSession.NewFolder());
+		StatsManager.Instance.SetResource(Food, 50.51f);
+		StatsManager.Instance.SetResource(Stamina, 40f);
+		GameHost.Frames(120);
+		Assert.InRange(StatsManager.Instance.GetCurrentResource(Food), 50.51f - 0.0139f - 0.0002f, 50.51f - 0.0139f + 0.0002f);
+		Assert.InRange(StatsManager.Instance.GetCurrentResource(Stamina), 40f + 0.0278f - 0.0003f, 40f + 0.0278f + 0.0003f);
+		Assert.Contains("Food: Food 50%", GameHost.Screen());
+
+		StatsManager.Instance.AddResource(Food, 100f);
+		GameHost.Frames(59 * 60);
+		Assert.Equal(100f, StatsManager.Instance.GetCurrentResource(Food));
+		GameHost.Frames(2 * 60);
+		Assert.True(StatsManager.Instance.GetCurrentResource(Food) < 100f);
+	}
+
+	[Fact]
+	public void FitnessChangesMoveTheWeightAndKeepTheBodyWithinItsLimit()
+	{
+		GameSession.BootToBedroom(GameSession.NewFolder());
+		List<GameEvents.WeightUpdateEvent> updates = new List<GameEvents.WeightUpdateEvent>();
+		GameEngine.Instance.EventManager.AddListener<GameEvents.WeightUpdateEvent>(updates.Add);
+		StatsManager.Instance.AddResource(StatDataModel.EnumStatsType.FAT, -10f);
+		Assert.Equal(67.5f, FitnessManager.Instance.CurrentWeight);
+		Assert.Equal(67.5f, updates[0].Weight);
+		Assert.Equal(5f * 2.20462f, updates[0].LbsLost, 3);
+		Assert.Contains("Weight: 67.5 kg", GameHost.Screen());
+
+		StatsManager.Instance.AddResource(StatDataModel.EnumStatsType.MUSCLE, 100f);
+		Assert.Equal(15f, StatsManager.Instance.GetCurrentResource(StatDataModel.EnumStatsType.FAT));
+		Assert.Equal(100f, StatsManager.Instance.GetCurrentResource(StatDataModel.EnumStatsType.MUSCLE));
+		Assert.Equal(5f, StatsManager.Instance.GetCurrentResource(StatDataModel.EnumStatsType.THIN));
+		StatsManager.Instance.AddResource(StatDataModel.EnumStatsType.THIN, 10f);
+		Assert.Equal(5f, StatsManager.Instance.GetCurrentResource(StatDataModel.EnumStatsType.THIN));
+	}
+
+	[Fact]
+	public void XpPastTheLevelRaisesItAndTheNextStartGrantsTheRewardsOnceAndTheModifiers()
+	{
+		string folder = GameSession.NewFolder();
+		GameSession.BootToBedroom(folder);
+		FinishTutorial();
+		GameHost.Frames(10);
+		uint coins = InventoryManager.Instance.Coins;
+		StatsManager.Instance.AddResource(StatDataModel.EnumStatsType.XP, 50f);
+		Assert.Equal(0.5f, PlayerManager.Instance.XpPercent);
+		StatsManager.Instance.AddResource(StatDataModel.EnumStatsType.XP, 1550f);
+		Assert.Equal(5, UserDataManager.Instance.GetStatistic("PlayerLevel"));
+		Assert.Equal(1f / 3f, PlayerManager.Instance.XpPercent, 4);
+		GameSession.Quit();
+
+		GameSession.BootToBedroom(folder);
+		GameHost.Frames(10);
+		Assert.Equal(5u, PlayerManager.Instance.Level);
+		Assert.Equal(120f, StatsManager.Instance.GetMaxResourceStorage(Stamina), 3);
+		Assert.Equal(coins + 50 + 75 + 100 + 125, InventoryManager.Instance.Coins);
+		GameSession.Quit();
+
+		GameSession.BootToBedroom(folder);
+		GameHost.Frames(10);
+		Assert.Equal(coins + 350, InventoryManager.Instance.Coins);
+	}
+
+	[Fact]
+	public void BackButtonClosesTheTopPopupOrMovesTheAppToTheBack()
+	{
+		GameSession.BootToBedroom(GameSession.NewFolder());
+		FinishTutorial();
+		Command("click SettingsButton");
+		Assert.Contains("Title: Settings", GameHost.Screen());
+		string log = Logged(() => Command("key Escape"));
+		Assert.DoesNotContain("Title: Settings", GameHost.Screen());
+		Assert.DoesNotContain("moveTaskToBack", log);
+		Assert.Contains("moveTaskToBack(True)", Logged(() => Command("key Escape")));
 	}
 }
