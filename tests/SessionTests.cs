@@ -94,8 +94,8 @@ public class SessionTests
 
 		MoveSuspendTimeBack(3600);
 		Command("resume");
-		Assert.InRange(StatsManager.Instance.GetCurrentResource(Food), food - 25.01f, food - 24.9f);
-		Assert.InRange(StatsManager.Instance.GetCurrentResource(Stamina), stamina + 49.9f, stamina + 50.1f);
+		Assert.InRange(StatsManager.Instance.GetCurrentResource(Food), food - 25.05f, food - 24.99f);
+		Assert.InRange(StatsManager.Instance.GetCurrentResource(Stamina), stamina + 49.99f, stamina + 50.05f);
 		Assert.False(PlayerPrefs.HasKey("SuspendTime"));
 
 		Timers._lastStartTime = DateTime.Now.AddSeconds(-50);
@@ -105,8 +105,8 @@ public class SessionTests
 		MoveSuspendTimeBack(1800);
 
 		GameSession.BootToBedroom(folder);
-		Assert.InRange(StatsManager.Instance.GetCurrentResource(Food), food - 12.6f, food - 12.4f);
-		Assert.InRange(StatsManager.Instance.GetCurrentResource(Stamina), stamina + 24.9f, stamina + 25.1f);
+		Assert.InRange(StatsManager.Instance.GetCurrentResource(Food), food - 12.55f, food - 12.49f);
+		Assert.InRange(StatsManager.Instance.GetCurrentResource(Stamina), stamina + 24.99f, stamina + 25.05f);
 		Assert.InRange(UserDataManager.Instance.GetStatistic("TimePlayed"), 150, 152);
 	}
 
