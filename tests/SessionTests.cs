@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using PlayFab;
@@ -120,8 +121,8 @@ public class SessionTests
 		Dictionary<string, UserDataRecord> saved = null;
 		PlayFabClientAPI.GetUserData(new GetUserDataRequest(), r => saved = r.Data, e => { });
 		GameHost.Frames(1);
-		Assert.InRange(float.Parse(saved["foodCurrentValue"].Value, System.Globalization.CultureInfo.InvariantCulture), 54.9f, 55f);
-		Assert.Equal("80", saved["staminaCurrentValue"].Value.Substring(0, 2));
+		Assert.InRange(float.Parse(saved["foodCurrentValue"].Value, CultureInfo.InvariantCulture), 54.9f, 55f);
+		Assert.InRange(float.Parse(saved["staminaCurrentValue"].Value, CultureInfo.InvariantCulture), 80f, 80.1f);
 		Assert.Equal("2", saved["AdsWakingUp"].Value);
 		Assert.False(saved.ContainsKey("AdsOpeningGame"));
 	}
@@ -234,5 +235,42 @@ public class SessionTests
 		Assert.DoesNotContain("Title: Settings", GameHost.Screen());
 		Assert.DoesNotContain("moveTaskToBack", log);
 		Assert.Contains("moveTaskToBack(True)", Logged(() => Command("key Escape")));
+	}
+
+	[Fact]
+	public void ModifiersAreSummedByIdAndStatsKeepTheirBounds()
+	{
+		GameSession.BootToBedroom(GameSession.NewFolder());
+		BaseStat stamina = StatsManager.Instance.GetStat(Stamina);
+		stamina.AddModifier(new BaseStat.Modifier("a", "Max", "0.5"));
+		stamina.AddModifier(new BaseStat.Modifier("b", "Max", "0.25 * 4"));
+		stamina.AddModifier(new BaseStat.Modifier("b", "Max", "3"));
+		Assert.Equal(150f, stamina.Max);
+		StatsManager.Instance.AddResource(Stamina, 500f);
+		Assert.Equal(150f, stamina.Value);
+		stamina.AddModifier(new BaseStat.Modifier("c", "Value", "2"));
+		StatsManager.Instance.SetResource(Stamina, 10f);
+		Assert.Equal(20f, stamina.Value);
+		stamina.RemoveModifier("a");
+		stamina.RemoveModifier("b");
+		stamina.AddModifier(new BaseStat.Modifier("d", "Max", "-2"));
+		Assert.Equal(100f, stamina.Max);
+		StatsManager.Instance.AddResource(Stamina, -500f);
+		Assert.Equal(0f, stamina.Value);
+	}
+
+	[Fact]
+	public void XpBelowAWholePointOverTheLevelKeepsItAndXpPastTheLastLevelStopsThere()
+	{
+		GameSession.BootToBedroom(GameSession.NewFolder());
+		StatsManager.Instance.AddResource(StatDataModel.EnumStatsType.XP, 100.5f);
+		Assert.Equal(1u, PlayerManager.Instance.Level);
+		Assert.Equal(1f, PlayerManager.Instance.XpPercent);
+		StatsManager.Instance.AddResource(StatDataModel.EnumStatsType.XP, 200000f);
+		Assert.Equal((uint)PlayerManager.Instance.MaxLevels, PlayerManager.Instance.Level);
+		Assert.Equal(200100.5f, StatsManager.Instance.GetCurrentResource(StatDataModel.EnumStatsType.XP));
+		StatsManager.Instance.SaveStats();
+		StatsManager.Instance.RestoreStats();
+		Assert.Equal(200100.5f, StatsManager.Instance.GetCurrentResource(StatDataModel.EnumStatsType.XP));
 	}
 }
