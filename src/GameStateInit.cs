@@ -1,13 +1,15 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using UI;
 using Utils;
 
 /// <summary>
 /// Runs once after login: fetches the catalog and the inventory, waits until every registered
 /// manager is ready, initializes them (settings, inventory, stats and the player's stat state
 /// before the managers that read them, challenges last), creates the Player, post-initializes the
-/// managers and opens the bedroom. The splash screen stays up until the bedroom hides it.
+/// managers and opens the bedroom. The saved language applies first; the splash screen shows a
+/// tip and stays up until the bedroom hides it.
 /// </summary>
 public class GameStateInit : GameStateManager.GameState
 {
@@ -35,6 +37,8 @@ public class GameStateInit : GameStateManager.GameState
 	{
 		DebugLog.Info("[GameStateInit] Fetching catalog and inventory");
 		PlayFabManager.Instance.FetchItemCatalog();
+		GameEngine.Instance.Localization = PlayerManager.Instance.Language;
+		GUIManager.Instance.HUDSplashScreenViewController.ShowTip(TipManager.Instance.GetRandomTip());
 	}
 
 	public override void Update()
@@ -74,7 +78,6 @@ public class GameStateInit : GameStateManager.GameState
 		}
 
 		Timers.StartSession();
-		GameEngine.Instance.Localization = PlayerManager.Instance.Language;
 		Camera.main.GetComponentInChildren<SmoothFollowCamera>().PushSettings(GameEngine.Instance.DefaultCameraSettings);
 
 		GameStateManager.Instance.ChangeGameState(new GameStateBedroom());

@@ -45,6 +45,7 @@ namespace UI
 		private HUDBoxingViewController _boxing;
 		private HUDDumbbellsViewController _dumbbells;
 		private HUDBaseController _activityHUD;
+		private HUDSelfieViewController _selfie;
 
 		private PopupAlertViewController _alert;
 		private PopupBaseController _progress;
@@ -57,7 +58,6 @@ namespace UI
 		private float _fade;
 		private float _fadeTarget;
 		private float _fadeSpeed;
-		private bool _selfieTutorial;
 
 		public void Start()
 		{
@@ -247,10 +247,17 @@ namespace UI
 
 		public void ActiveHUDSelfieTutorial(bool active)
 		{
-			if (active != _selfieTutorial)
+			if (_selfie == null)
 			{
-				_selfieTutorial = active;
-				DebugLog.Info("[GUIManager] Selfie tutorial {0}: this device has no selfie camera", active ? "on" : "off");
+				_selfie = HUDSelfieViewController.Create();
+			}
+			if (active)
+			{
+				_selfie.Show();
+			}
+			else
+			{
+				_selfie.Hide();
 			}
 		}
 

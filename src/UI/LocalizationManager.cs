@@ -41,6 +41,14 @@ namespace UI
 			return name;
 		}
 
+		/// <summary>
+		/// The languages that have a table, by table name.
+		/// </summary>
+		public List<string> Languages
+		{
+			get { return new List<TextAsset>(Resources.LoadAll<TextAsset>(TablesPath)).ConvertAll(table => table.name); }
+		}
+
 		public void LanguageChanged(string language)
 		{
 			_language = language;

@@ -15,6 +15,7 @@ namespace UI
 		public const string KHUDStatsBarsView = "UI/HUDStatsBarsView";
 		public const string KHUDGameStatesView = "UI/HUDGameStatesView";
 		public const string KHUDConfigSocialView = "UI/HUDConfigSocialView";
+		public const string KHUDSelfieView = "UI/HUDSelfieView";
 
 		public const string KPopupAlertView = "UI/Popups/PopupAlertView";
 		public const string KPopupProgressView = "UI/Popups/PopupProgressView";

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: AndroidJavaObject (the device's activity: back-to-home and the Google Fit bridge).
+// Stand-in for the Unity engine: AndroidJavaObject (the device's activity: back-to-home, the share sheet and the Google Fit bridge).
 using System;
 using System.IO;
 using System.Text.Json;
@@ -35,17 +35,22 @@ namespace UnityEngine
 					case "moveTaskToBack":
 						Debug.Log("[Device] moveTaskToBack(" + args[0] + "): the app goes to the background");
 						return true;
+					case "shareImage":
+						// The share sheet: the plugin captures the screen and sends it with the caption (args[0]).
+						Debug.Log("[Device] share sheet: screen image, caption \"" + args[0] + "\"");
+						SendLater((string)args[1], "ShareImage", "ACTION_SEND,true");
+						return null;
 					case "googleFitAvailable":
 					case "googleFitAuthorized":
 						return true;
 					case "authenticate":
-						SendLater((string)args[0], "DidAuthenticate", "authorized");
+						SendLater((string)args[0], "DidAuthenticate", HealthValue("access") ?? "authorized");
 						return null;
 					case "getNumberOfStepsSince":
-						SendLater((string)args[1], "StepsForYesterday", HealthValue("steps"));
+						SendLater((string)args[1], "StepsForYesterday", HealthValue("steps") ?? "0");
 						return null;
 					case "getNumberOfMinutesSince":
-						SendLater((string)args[1], "MinutesForYesterday", HealthValue("minutes"));
+						SendLater((string)args[1], "MinutesForYesterday", HealthValue("minutes") ?? "0");
 						return null;
 				}
 			}
@@ -65,14 +70,16 @@ namespace UnityEngine
 			});
 		}
 
-		// Steps and workout minutes the user recorded: <save folder>/health.json, {"steps":N,"minutes":N}.
+		// Steps and workout minutes the user recorded: <save folder>/health.json, {"steps":N,"minutes":N}; an
+		// optional "access" is Google Fit's answer to authenticate when the user has since withdrawn the app's
+		// access ("unauthorized"). Null when the file or the key is missing.
 		static string HealthValue(string key)
 		{
 			string path = Path.Combine(UnityHost.DataFolder, "health.json");
 			if (!File.Exists(path))
-				return "0";
+				return null;
 			using JsonDocument doc = JsonDocument.Parse(File.ReadAllText(path));
-			return doc.RootElement.TryGetProperty(key, out JsonElement v) ? v.GetInt32().ToString() : "0";
+			return doc.RootElement.TryGetProperty(key, out JsonElement v) ? v.ToString() : null;
 		}
 	}
 }

@@ -14,6 +14,22 @@ namespace UnityEngine
 			return Load(path, typeof(T)) as T;
 		}
 
+		// Every asset of that type in the folder, one per file name.
+		public static T[] LoadAll<T>(string path) where T : Object
+		{
+			string folder = Path.Combine(UnityHost.ResourcesFolder, (path ?? "").Replace('\\', '/').Trim('/'));
+			if (!Directory.Exists(folder))
+				return new T[0];
+			List<T> assets = new List<T>();
+			foreach (string name in new SortedSet<string>(Array.ConvertAll(Directory.GetFiles(folder), Path.GetFileNameWithoutExtension)))
+			{
+				T asset = Load<T>(path.TrimEnd('/') + "/" + name);
+				if (asset != null)
+					assets.Add(asset);
+			}
+			return assets.ToArray();
+		}
+
 		public static ResourceRequest LoadAsync<T>(string path) where T : Object
 		{
 			return new ResourceRequest(path, typeof(T));

@@ -5,7 +5,7 @@ namespace UI.Controllers
 {
 	/// <summary>
 	/// The loading screen shown from boot until the bedroom opens. Hiding destroys it for good;
-	/// SplashScreenView is null from then on.
+	/// SplashScreenView is null from then on. Once the title data is in, it shows a random tip.
 	/// </summary>
 	public class HUDSplashScreenViewController : HUDBaseController
 	{
@@ -22,6 +22,14 @@ namespace UI.Controllers
 		public BaseViewPresenter SplashScreenView
 		{
 			get { return HudView; }
+		}
+
+		public void ShowTip(TipDataModel tip)
+		{
+			if (HudView != null && tip != null)
+			{
+				((HUDSplashScreenViewPresenter)HudView).TipLabel.text = LocalizationManager.Instance.GetLocalizedEntry(tip.DisplayDescription);
+			}
 		}
 
 		public override void Hide()

@@ -1,12 +1,13 @@
 namespace UI.Presenters
 {
 	/// <summary>
-	/// The settings: music, sound and units toggles; each button's caption shows the setting.
+	/// The settings: music, sound, units and language toggles; each button's caption shows the setting.
 	/// </summary>
 	public class PopupSettingsViewPresenter : PopupViewPresenter
 	{
 		public ButtonViewPresenter MusicButton;
 		public ButtonViewPresenter SoundButton;
 		public ButtonViewPresenter UnitsButton;
+		public ButtonViewPresenter LanguageButton;
 	}
 }

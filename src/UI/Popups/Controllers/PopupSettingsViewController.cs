@@ -1,9 +1,11 @@
+using System.Collections.Generic;
 using UI.Presenters;
 
 namespace UI.Popups.Controllers
 {
 	/// <summary>
-	/// Toggles music, sound and metric units through PlayerManager, which saves them.
+	/// Toggles music, sound and metric units through PlayerManager, which saves them, and steps
+	/// through the languages that have a text table (GameEngine saves the choice).
 	/// </summary>
 	public class PopupSettingsViewController : PopupBaseController
 	{
@@ -22,6 +24,11 @@ namespace UI.Popups.Controllers
 			};
 			_settingsView.UnitsButton.ButtonClicked += (s, e) => {
 				PlayerManager.Instance.SaveMetricSystem(!PlayerManager.Instance.IsMetricSystem);
+				Refresh();
+			};
+			_settingsView.LanguageButton.ButtonClicked += (s, e) => {
+				List<string> languages = LocalizationManager.Instance.Languages;
+				GameEngine.Instance.Localization = languages[(languages.IndexOf(GameEngine.Instance.Localization) + 1) % languages.Count];
 				Refresh();
 			};
 		}
@@ -43,6 +50,7 @@ namespace UI.Popups.Controllers
 			_settingsView.MusicButton.Label.text = texts.GetLocalizedEntry(PlayerManager.Instance.MusicEnabled ? "$settings.music.on.text" : "$settings.music.off.text");
 			_settingsView.SoundButton.Label.text = texts.GetLocalizedEntry(PlayerManager.Instance.AudioEnabled ? "$settings.sound.on.text" : "$settings.sound.off.text");
 			_settingsView.UnitsButton.Label.text = texts.GetLocalizedEntry(PlayerManager.Instance.IsMetricSystem ? "$settings.units.metric.text" : "$settings.units.imperial.text");
+			_settingsView.LanguageButton.Label.text = string.Format(texts.GetLocalizedEntry("$settings.language.text"), texts.GetLocalizedEntry("$language.name"));
 		}
 	}
 }
