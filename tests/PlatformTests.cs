@@ -74,9 +74,12 @@ public class PlatformTests
 		Assert.Contains("MusicButton: Music: on", GameHost.Screen());
 		Assert.Contains("LanguageButton: Language: English", GameHost.Screen());
 
+		AudioSource fx = SoundManager.Instance.PlayFX("FX/Cadena Loop", 0.3f, true).GetComponent<AudioSource>();
 		Click("MusicButton");
 		Assert.Equal(0f, MusicVolume());
+		Assert.Equal(0.3f, fx.volume);
 		Click("SoundButton");
+		Assert.Equal(0f, fx.volume);
 		Click("UnitsButton");
 		Click("LanguageButton");
 		Assert.Contains("MusicButton: Music: off", GameHost.Screen());
