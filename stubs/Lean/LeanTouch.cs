@@ -17,5 +17,11 @@ namespace Lean
 			if (OnFingerDown != null)
 				OnFingerDown(finger);
 		}
+
+		// The finger events outlive a boot in one process (tests); they end with the touch component.
+		private void OnDestroy()
+		{
+			OnFingerDown = null;
+		}
 	}
 }
