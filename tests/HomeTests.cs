@@ -81,4 +81,167 @@ public class HomeTests
 		Input("tap Bed");
 		RunUntil(() => GameHost.InState<GameStateSleep>(), "sleep");
 	}
+
+	[Fact]
+	public void SleepRefillsStaminaWakesOnATapAndResumesAfterARelaunchWithTheTimeAway()
+	{
+		string folder = GameSession.NewFolder();
+		GameSession.BootToBedroom(folder);
+		RunUntil(() => GameObject.Find("Bed") != null, "the bed");
+		CloseMessages();
+		Input("tap Bed");
+		GameHost.Frames(5);
+		CloseMessages();
+		StatsManager.Instance.SetResource(StatDataModel.EnumStatsType.STAMINA, 20f);
+		Input("tap Bed");
+		RunUntil(() => InBaseState("Jump to Bed"), "the jump to bed");
+		RunUntil(() => InBaseState("Sleeping"), "asleep");
+		Assert.True(PlayerManager.Instance.IsSleeping);
+		Assert.True(Timers.ElapsedRestTime < 60);
+		float stamina = Stat(StatDataModel.EnumStatsType.STAMINA);
+		GameHost.Frames(60);
+		Assert.InRange(Stat(StatDataModel.EnumStatsType.STAMINA) - stamina, 0.7f, 1f);
+
+		GameSession.Quit();
+		PlayerPrefs.SetString("SuspendTime", DateTime.UtcNow.AddHours(-1).ToString());
+		GameSession.BootToBedroom(folder);
+		RunUntil(() => GameHost.InState<GameStateSleep>() && InBaseState("Sleeping"), "asleep after the relaunch");
+		Assert.InRange(Stat(StatDataModel.EnumStatsType.STAMINA), 65f, 75f);
+		RunUntil(() => !UI.GUIManager.Instance.TouchHUD(Vector3.zero), "the loading screen gone");
+		Input("tap PlayerBelly");
+		RunUntil(() => GameHost.InState<GameStateBedroom>() && InBaseState("Idle"), "awake in the bedroom");
+		Assert.False(PlayerManager.Instance.IsSleeping);
+	}
+
+	[Fact]
+	public void SleepIsRefusedWithFullStaminaAndEndsByItselfWhenStaminaFills()
+	{
+		Home();
+		StatsManager.Instance.SetResource(StatDataModel.EnumStatsType.STAMINA, 100f);
+		((GameStateBedroom)GameStateManager.Instance.currentGameState).StartSleepActivity();
+		RunUntil(() => InBaseState("Refuse to Sleep"), "the refusal");
+		RunUntil(() => GameHost.InState<GameStateBedroom>(), "back in the bedroom");
+		Assert.False(PlayerManager.Instance.IsSleeping);
+
+		StatsManager.Instance.SetResource(StatDataModel.EnumStatsType.STAMINA, 99.5f);
+		((GameStateBedroom)GameStateManager.Instance.currentGameState).StartSleepActivity();
+		RunUntil(() => InBaseState("Sleeping"), "asleep");
+		RunUntil(() => GameHost.InState<GameStateBedroom>(), "awake with full stamina");
+		Assert.False(PlayerManager.Instance.IsSleeping);
+	}
+
+	[Fact]
+	public void TheCheatMealPlaysAfterTheAloneTimeWithLowFoodBiteByBiteUntilFoodIsAboveTheLimit()
+	{
+		Home();
+		StatsManager.Instance.SetResource(StatDataModel.EnumStatsType.FOOD, 10f);
+		float fat = Stat(StatDataModel.EnumStatsType.FAT);
+		Timers._lastAloneDate = DateTime.Now.AddHours(-13);
+		Input("click GymButton");
+		RunUntil(() => GameHost.InState<GameStateGym>() && GameHost.Screen().Contains("BedroomButton: Bedroom"), "gym");
+		Input("click BedroomButton");
+		RunUntil(() => InBaseState("Cheat Meal"), "the cheat meal");
+		Transform hand;
+		Player.Instance.TryGetBone(HumanBodyBones.RightHand, out hand);
+		RunUntil(() => hand.childCount == 1, "the hamburger in hand");
+		RunUntil(() => InBaseState("Cheat Meal End"), "the end of the meal");
+		GameHost.Frames(30);
+		Assert.Equal(0, hand.childCount);
+		float bites = (float)Math.Round((Stat(StatDataModel.EnumStatsType.FOOD) - 10f) / 5f);
+		Assert.InRange(bites * 5f + 10f, 21f, 30f);
+		Assert.Equal(fat + bites * 0.5f, Stat(StatDataModel.EnumStatsType.FAT), 3);
+	}
+
+	[Fact]
+	public void TheCheatMealNeedsBothTheAloneTimeAndLowFoodAndATapInterruptsIt()
+	{
+		Home();
+		Func<bool> meal = () =>
+		{
+			Input("click GymButton");
+			RunUntil(() => GameHost.InState<GameStateGym>(), "gym");
+			Input("click BedroomButton");
+			RunUntil(() => GameObject.Find("Bed") != null, "the bed");
+			GameHost.Frames(5);
+			return InBaseState("Cheat Meal");
+		};
+		StatsManager.Instance.SetResource(StatDataModel.EnumStatsType.FOOD, 10f);
+		Timers._lastAloneDate = DateTime.Now.AddHours(-11);
+		Assert.False(meal());
+		StatsManager.Instance.SetResource(StatDataModel.EnumStatsType.FOOD, 30f);
+		Timers._lastAloneDate = DateTime.Now.AddHours(-13);
+		Assert.False(meal());
+		StatsManager.Instance.SetResource(StatDataModel.EnumStatsType.FOOD, 10f);
+		PowerupItemsManager.Instance.AppyEffect(PowerupDataModel.EnumPowerupType.NoWeightGain, 3600);
+		float fat = Stat(StatDataModel.EnumStatsType.FAT);
+		Assert.True(meal());
+		RunUntil(() => Stat(StatDataModel.EnumStatsType.FOOD) > 14f, "a bite");
+		float food = Stat(StatDataModel.EnumStatsType.FOOD);
+		Input("tap Bed");
+		GameHost.Frames(3);
+		Assert.True(InBaseState("Cheat Meal End"));
+		GameHost.Frames(240);
+		Assert.Equal(fat, Stat(StatDataModel.EnumStatsType.FAT));
+		Assert.InRange(Stat(StatDataModel.EnumStatsType.FOOD), food - 0.1f, food);
+	}
+
+	[Fact]
+	public void APowerupChosenInTheInventoryIsDrunkAppliedAndConsumed()
+	{
+		Home();
+		StatsManager.Instance.SetResource(StatDataModel.EnumStatsType.STAMINA, 30f);
+		Input("click InventoryButton");
+		GameHost.Frames(2);
+		Assert.Contains("Item1: Energy refill 1X x1", GameHost.Screen());
+		Input("click Item1");
+		RunUntil(() => InBaseState("Drink Powerup"), "drinking");
+		Assert.False(UI.GUIManager.Instance.IsInventoryShown());
+		RunUntil(() => GameHost.Screen().Contains("Item1: Food refill 1X x1"), "the inventory again");
+		Assert.Equal(100f, Stat(StatDataModel.EnumStatsType.STAMINA));
+		Assert.DoesNotContain(InventoryManager.Instance.PowerupItemsDictionary.Keys, powerup => powerup.ItemId == "com.fitthefat2.stamina1");
+		Assert.DoesNotContain("Item2: Food refill 1X x1", GameHost.Screen());
+	}
+
+	[Fact]
+	public void TouchingThePetPlaysTheReactionOfThePartOrTheConfusedOneAndEachEnds()
+	{
+		Home();
+		typeof(GameStateManager).GetProperty("LastChangeDate").SetValue(GameStateManager.Instance, DateTime.Now.AddSeconds(-10));
+		RunUntil(() => !Player.Instance.IsPlayingReaction(-1), "no reaction");
+		Input("tap PlayerHead");
+		GameHost.Frames(2);
+		Assert.True(Player.Instance.IsPlayingReaction(2));
+		RunUntil(() => !Player.Instance.IsPlayingReaction(-1), "the reaction ends");
+		Input("tap BedroomSpot");
+		GameHost.Frames(2);
+		Assert.True(Player.Instance.IsPlayingReaction(AnimationConstants.Reaction.ScratchHead));
+	}
+
+	[Fact]
+	public void TheKitchenHandsOverToEatingAndTheFoodOnThePlateIsEaten()
+	{
+		Home();
+		Input("click KitchenButton");
+		RunUntil(() => GameHost.InState<GameStateKitchen>() && UnityEngine.SceneManagement.SceneManager.GetSceneByName("Kitchen").isLoaded, "the kitchen");
+		// What the kitchen scene holds: its position marker, the plate and a food button.
+		new GameObject("PositionInkitchen").tag = "PositionInkitchen";
+		new GameObject("Plate").tag = "FoodPlacer";
+		new GameObject("Cup").tag = "DrinksPlacer";
+		GenerateFood button = new GameObject("Shop/Food/Apple").AddComponent<GenerateFood>();
+		RunUntil(() => GameHost.InState<GameStateEatandDrink>() && GameObject.Find("EatTable(Clone)") != null, "eating");
+		int fed = 0;
+		GameEngine.Instance.EventManager.AddListener<GameEvents.FoodEaten>(e => fed++);
+		float food = Stat(StatDataModel.EnumStatsType.FOOD), fat = Stat(StatDataModel.EnumStatsType.FAT);
+		button.PlaceFood();
+		button.PlaceFood();
+		RunUntil(() => InBaseState("Reach For Food"), "reaching for the apple");
+		GameObject.Find("EatTable(Clone)").GetComponent<ActivityPropEatObject>().OnTriggerEnter(GenerateFood.currentfoodObj.GetComponentInChildren<Collider>());
+		RunUntil(() => fed == 1, "the apple eaten");
+		Assert.InRange(Stat(StatDataModel.EnumStatsType.FOOD) - food, 9.9f, 10f);
+		Assert.Equal(fat + 0.1f, Stat(StatDataModel.EnumStatsType.FAT), 3);
+		Assert.True(Timers.ElapsedFoodTime < 60);
+		GameHost.Frames(10);
+		Assert.Equal(2, InventoryManager.Instance.FoodItemsDictionary.First(item => item.Key.ItemId == "food_apple").Value.Amount);
+		Assert.Null(GenerateFood.currentfoodObj);
+	}
 }
