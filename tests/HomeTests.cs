@@ -244,4 +244,74 @@ public class HomeTests
 		Assert.Equal(2, InventoryManager.Instance.FoodItemsDictionary.First(item => item.Key.ItemId == "food_apple").Value.Amount);
 		Assert.Null(GenerateFood.currentfoodObj);
 	}
+
+	[Fact]
+	public void TimedPowerupsAddToARunningTimerAndRestartAFinishedOneWhileRefillsFillTheBar()
+	{
+		GameSession.BootToBedroom(GameSession.NewFolder());
+		PowerupItemsManager powerups = PowerupItemsManager.Instance;
+		Assert.Equal(0, powerups.RemainingTimeNoWeightGain);
+		PowerupDataModel weight = powerups.GetPowerupDetails("com.fitthefat2.weight1");
+		weight.ApplyEffects();
+		Assert.InRange(powerups.RemainingTimeNoWeightGain, 86399, 86400);
+		weight.ApplyEffects();
+		Assert.InRange(powerups.RemainingTimeNoWeightGain, 172799, 172800);
+		UserDataManager.Instance.SetUserData<long>("ElapsedNoWeightGainTime", Utils.TimeUtils.Timestamp - 200000);
+		Assert.Equal(0, powerups.RemainingTimeNoWeightGain);
+		weight.ApplyEffects();
+		Assert.InRange(powerups.RemainingTimeNoWeightGain, 86399, 86400);
+
+		Assert.Equal(0, powerups.RemainingTimeDoubleWeightLoss);
+		powerups.GetPowerupDetails("com.fitthefat2.fatloss2").ApplyEffects();
+		Assert.InRange(powerups.RemainingTimeDoubleWeightLoss, 172799, 172800);
+
+		StatsManager.Instance.SetResource(StatDataModel.EnumStatsType.FOOD, 10f);
+		powerups.GetPowerupDetails("com.fitthefat2.hunger1").ApplyEffects();
+		Assert.Equal(100f, Stat(StatDataModel.EnumStatsType.FOOD));
+		Assert.False(powerups.HasInfiniteFood);
+	}
+
+	[Fact]
+	public void FoodAddsFatWhileThereIsFatElseTakesThinAndNoWeightGainKeepsTheWeight()
+	{
+		GameSession.BootToBedroom(GameSession.NewFolder());
+		FoodItemDataModel sandwich = FoodItemsManager.Instance.GetFoodDetails("food_sandwich");
+		StatsManager.Instance.SetResource(StatDataModel.EnumStatsType.FOOD, 10f);
+		float fat = Stat(StatDataModel.EnumStatsType.FAT), thin = Stat(StatDataModel.EnumStatsType.THIN);
+		sandwich.ApplyEffects();
+		Assert.Equal(35f, Stat(StatDataModel.EnumStatsType.FOOD), 2);
+		Assert.Equal(fat + 0.5f, Stat(StatDataModel.EnumStatsType.FAT), 3);
+		Assert.Equal(thin, Stat(StatDataModel.EnumStatsType.THIN));
+
+		StatsManager.Instance.SetResource(StatDataModel.EnumStatsType.FAT, 0f);
+		sandwich.ApplyEffects();
+		Assert.Equal(0f, Stat(StatDataModel.EnumStatsType.FAT));
+		Assert.Equal(thin - 0.3f, Stat(StatDataModel.EnumStatsType.THIN), 3);
+
+		PowerupItemsManager.Instance.AppyEffect(PowerupDataModel.EnumPowerupType.NoWeightGain, 3600);
+		sandwich.ApplyEffects();
+		Assert.Equal(0f, Stat(StatDataModel.EnumStatsType.FAT));
+		Assert.Equal(thin - 0.3f, Stat(StatDataModel.EnumStatsType.THIN), 3);
+		Assert.Equal(85f, Stat(StatDataModel.EnumStatsType.FOOD), 1);
+	}
+
+	[Fact]
+	public void TheSpecialAnimationFollowsTheInactivityAndHungerWins()
+	{
+		GameSession.BootToBedroom(GameSession.NewFolder());
+		System.Reflection.MethodInfo play = typeof(SpecialAnimationManager).GetMethod("PlayAnimationAfterInactivity", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+		Func<double, float, int[], bool> plays = (seconds, food, ids) =>
+		{
+			Player.Instance.StopCurrentReaction();
+			StatsManager.Instance.SetResource(StatDataModel.EnumStatsType.FOOD, food);
+			Timers._lastAloneDate = DateTime.Now.AddSeconds(-seconds);
+			play.Invoke(SpecialAnimationManager.Instance, null);
+			return ids.Length == 0 ? !Player.Instance.IsPlayingReaction(-1) : ids.Any(id => Player.Instance.IsPlayingReaction(id));
+		};
+		Assert.True(plays(10, 50f, new int[0]));
+		Assert.True(plays(30, 50f, new[] { 11, 12, 18, 16 }));
+		Assert.True(plays(7200, 50f, new[] { 7, 11, 10 }));
+		Assert.True(plays(172800, 50f, new[] { 16, 12, 15 }));
+		Assert.True(plays(7200, 0f, new[] { 13 }));
+	}
 }
