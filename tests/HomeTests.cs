@@ -243,6 +243,8 @@ public class HomeTests
 		GameHost.Frames(10);
 		Assert.Equal(2, InventoryManager.Instance.FoodItemsDictionary.First(item => item.Key.ItemId == "food_apple").Value.Amount);
 		Assert.Null(GenerateFood.currentfoodObj);
+		Input("click BedroomButton");
+		RunUntil(() => GameHost.InState<GameStateBedroom>() && GameObject.Find("Bed") != null, "back in the bedroom");
 	}
 
 	[Fact]
