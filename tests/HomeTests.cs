@@ -300,7 +300,9 @@ public class HomeTests
 	[Fact]
 	public void TheSpecialAnimationFollowsTheInactivityAndHungerWins()
 	{
+		Timers._lastAloneDate = DateTime.Now.AddHours(-2);
 		GameSession.BootToBedroom(GameSession.NewFolder());
+		RunUntil(() => new[] { 7, 11, 10 }.Any(id => Player.Instance.IsPlayingReaction(id)), "the animation after an hour away");
 		System.Reflection.MethodInfo play = typeof(SpecialAnimationManager).GetMethod("PlayAnimationAfterInactivity", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
 		Func<double, float, int[], bool> plays = (seconds, food, ids) =>
 		{
