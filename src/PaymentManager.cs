@@ -173,8 +173,8 @@ public class PaymentManager : MonoBehaviourSingleton<PaymentManager>, ManagerInt
 	public void RestorePurchases()
     {
         MonoBehaviourSingleton<GUIManager>.Instance.ShowProgressWindow(GUIManager.ProgressType.AwardItems);
-        string message = "[PaymentManager] Restore not available in this platform!";
-        DebugLog.Info(message);
+        DebugLog.Info("[PaymentManager] Restoring purchases");
+        OpenIAB.restoreTransactions();
     }
 
 	public delegate void CoinPurchasedCallback(bool success, ShopItemViewPresenter itemView, CoinsDataModel shopItem);
@@ -283,6 +283,7 @@ public class PaymentManager : MonoBehaviourSingleton<PaymentManager>, ManagerInt
 			case SKU_COIN_MEDIUM:
 			case SKU_COIN_LARGE:
 			case SKU_COIN_XLARGE:
+			case SKU_COIN_HUGE:
 
 			case SKU_HUNGER1:
 			case SKU_HUNGER2:

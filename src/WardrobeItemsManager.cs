@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 /// <summary>
 /// The wardrobe items from the catalog. The item the player wears is kept in user data
 /// ("CurrentWardrobe", its ItemId); an item no longer owned is not worn.
@@ -5,6 +7,11 @@
 public class WardrobeItemsManager : DataManagerSingleton<WardrobeItemsManager, WardrobeDataModel>
 {
 	private const string CurrentWardrobeKey = "CurrentWardrobe";
+
+	public List<WardrobeDataModel> Items
+	{
+		get { return itemList; }
+	}
 
 	public WardrobeDataModel CurrentWardrobe
 	{

@@ -53,6 +53,7 @@ namespace UI
 		private PopupRealLifeExerciseViewController _realLifeExercise;
 		private PopupRateUsViewController _rateUs;
 		private PopupInventoryViewController _inventory;
+		private PopupShopViewController _shop;
 
 		private float _fade;
 		private float _fadeTarget;
@@ -386,6 +387,11 @@ namespace UI
 		public void ActivateNextStepInventory()
 		{
 			Inventory.NextStep();
+		}
+
+		public void ActivateShop()
+		{
+			(_shop ?? (_shop = PopupShopViewController.Create())).ShowView();
 		}
 
 		#endregion

@@ -29,5 +29,7 @@ namespace UI
 		public const string KPopupChallengesView = "UI/Popups/PopupChallengesView";
 		public const string KPopupSettingsView = "UI/Popups/PopupSettingsView";
 		public const string KPopupInventoryView = "UI/Popups/PopupInventoryView";
+		public const string KPopupShopView = "UI/Popups/PopupShopView";
+		public const string KShopItemView = "UI/ShopItemView";
 	}
 }

@@ -1,4 +1,5 @@
 // Stand-in for OpenIAB: OpenIAB, an unpaid Google Play store: billing is supported, nothing is owned, purchases fail as not paid.
+// Only a test's own call (PayNextPurchase) pays for one purchase; nothing in the game, host or data calls it.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -9,9 +10,29 @@ namespace OnePF
 	{
 		private const int BillingResponseUserCanceled = 1;
 		private const int BillingResponseDeveloperError = 5;
+		private const int BillingResponseItemAlreadyOwned = 7;
 
 		private static Options options;
 		private static readonly Dictionary<string, Dictionary<string, string>> storeSkus = new Dictionary<string, Dictionary<string, string>>();
+		private static readonly List<string> paidSkus = new List<string>();
+		private static readonly Dictionary<string, List<Purchase>> ownedByDevice = new Dictionary<string, List<Purchase>>();
+
+		// The purchases the store holds for this device's user (one user per save folder).
+		private static List<Purchase> owned
+		{
+			get
+			{
+				if (!ownedByDevice.ContainsKey(UnityHost.DataFolder))
+					ownedByDevice[UnityHost.DataFolder] = new List<Purchase>();
+				return ownedByDevice[UnityHost.DataFolder];
+			}
+		}
+
+		// The user pays for the next purchase of sku (for tests only).
+		public static void PayNextPurchase(string sku)
+		{
+			paidSkus.Add(sku);
+		}
 
 		public static GameObject EventManager
 		{
@@ -44,13 +65,37 @@ namespace OnePF
 		{
 			if (options == null || StoreSku(sku) == null)
 				OpenIABEventManager.PurchaseFailed(BillingResponseDeveloperError, options == null ? "Billing is not initialized" : "Unknown sku " + sku);
-			else
+			else if (owned.Exists(p => p.Sku == sku))
+				OpenIABEventManager.PurchaseFailed(BillingResponseItemAlreadyOwned, "Item already owned: " + sku);
+			else if (!paidSkus.Remove(sku))
 				OpenIABEventManager.PurchaseFailed(BillingResponseUserCanceled, "Purchase not paid: " + sku);
+			else
+			{
+				Purchase purchase = GooglePlayReceipts.Issue(sku);
+				owned.Add(purchase);
+				OpenIABEventManager.PurchaseSucceeded(purchase);
+			}
 		}
 
 		public static void consumeProduct(Purchase purchase)
 		{
-			OpenIABEventManager.ConsumeFailed("Item not owned: " + purchase.Sku);
+			if (owned.RemoveAll(p => p.OriginalJson == purchase.OriginalJson) > 0)
+				OpenIABEventManager.ConsumeSucceeded(purchase);
+			else
+				OpenIABEventManager.ConsumeFailed("Item not owned: " + purchase.Sku);
+		}
+
+		// Reports each owned (unconsumed) purchase, then success.
+		public static void restoreTransactions()
+		{
+			if (options == null)
+			{
+				OpenIABEventManager.RestoreFailed("Billing is not initialized");
+				return;
+			}
+			foreach (Purchase purchase in owned)
+				OpenIABEventManager.TransactionRestored(purchase.Sku);
+			OpenIABEventManager.RestoreSucceeded();
 		}
 
 		private static string StoreSku(string sku)

@@ -60,5 +60,10 @@ namespace OnePF
 		internal static void QueryInventoryFailed(string error) => Deliver(() => queryInventoryFailedEvent?.Invoke(error));
 		internal static void PurchaseFailed(int code, string error) => Deliver(() => purchaseFailedEvent?.Invoke(code, error));
 		internal static void ConsumeFailed(string error) => Deliver(() => consumePurchaseFailedEvent?.Invoke(error));
+		internal static void PurchaseSucceeded(Purchase purchase) => Deliver(() => purchaseSucceededEvent?.Invoke(purchase));
+		internal static void ConsumeSucceeded(Purchase purchase) => Deliver(() => consumePurchaseSucceededEvent?.Invoke(purchase));
+		internal static void TransactionRestored(string sku) => Deliver(() => transactionRestoredEvent?.Invoke(sku));
+		internal static void RestoreSucceeded() => Deliver(() => restoreSucceededEvent?.Invoke());
+		internal static void RestoreFailed(string error) => Deliver(() => restoreFailedEvent?.Invoke(error));
 	}
 }

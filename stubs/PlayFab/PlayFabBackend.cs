@@ -2,7 +2,7 @@
 // Title files, read from UnityHost.GameDataFolder (the repo's data/):
 //   TitleData/<Key>.json  one title-data entry per file; the value is the file's text as written
 //   Catalog.json          array of { ItemId, ItemClass, DisplayName, Description, CustomData (JSON text or object),
-//                         VirtualCurrencyPrices {"CO": n}, Consumable {UsageCount}, Bundle {BundledItems [ids]} }
+//                         VirtualCurrencyPrices {"CO": n}, Consumable {UsageCount}, Bundle {BundledItems [ids], BundledVirtualCurrencies {"CO": n}} }
 //   NewAccount.json       { VirtualCurrency {"CO": n}, Items [ids], Statistics {name: n}, UserData {k: v}, ReadOnlyData {k: v} }
 //   TitleNews.json        optional array, one entry per news item
 // Accounts: UnityHost.DataFolder/playfab/<PlayFabId>.json, one file each, found by their custom id or linked ids.
@@ -47,6 +47,7 @@ namespace PlayFab
 		public Dictionary<string, int> Statistics = new Dictionary<string, int>();
 		public Dictionary<string, int> VirtualCurrency = new Dictionary<string, int>();
 		public List<StoredItem> Inventory = new List<StoredItem>();
+		public List<string> UsedReceipts = new List<string>();
 		public long NextInstanceId = 1;
 
 		[JsonIgnore]
@@ -85,6 +86,7 @@ namespace PlayFab
 		public CatalogItem Item;
 		public int? UsageCount;
 		public JsonObject Custom;
+		public Dictionary<string, int> BundledCurrencies;
 
 		public uint? Price(string currency)
 		{
@@ -189,10 +191,12 @@ namespace PlayFab
 				{
 					item.Bundle = new CatalogItemBundleInfo { BundledItems = ((JsonArray)Field(bundle, "BundledItems") ?? new JsonArray()).Select(o => o.ToString()).ToList() };
 				}
+				var currencies = bundle == null ? null : Field(bundle, "BundledVirtualCurrencies") as JsonObject;
 				var consumable = Field(json, "Consumable") as JsonObject;
 				catalog[item.ItemId] = new CatalogEntry
 				{
 					Item = item,
+					BundledCurrencies = currencies == null ? null : currencies.ToDictionary(p => p.Key, p => Convert.ToInt32(p.Value)),
 					UsageCount = consumable == null ? (int?)null : Convert.ToInt32(Field(consumable, "UsageCount") ?? 1L),
 					Custom = item.CustomData == null ? null : PlayFabSimpleJson.DeserializeObject(item.CustomData) as JsonObject
 				};
@@ -246,6 +250,12 @@ namespace PlayFab
 				owned.RemainingUses = (owned.RemainingUses ?? 0) + entry.UsageCount.Value;
 			}
 			granted.Add(ToInstance(owned));
+			foreach (KeyValuePair<string, int> currency in entry.BundledCurrencies ?? new Dictionary<string, int>())
+			{
+				int balance;
+				account.VirtualCurrency.TryGetValue(currency.Key, out balance);
+				account.VirtualCurrency[currency.Key] = balance + currency.Value;
+			}
 			if (entry.Item.Bundle != null)
 			{
 				foreach (string bundled in entry.Item.Bundle.BundledItems)
@@ -407,6 +417,27 @@ namespace PlayFab
 			Grant(account, catalog, request.ItemId, granted);
 			Save(account);
 			return new PurchaseItemResult { Items = granted };
+		}
+
+		// A receipt counts only with the store's signature for a paid order, once; the product is granted.
+		public static ValidateGooglePlayPurchaseResult ValidateGooglePlayPurchase(ValidateGooglePlayPurchaseRequest request)
+		{
+			Account account = Current();
+			if (!OnePF.GooglePlayReceipts.Verify(request.ReceiptJson, request.Signature))
+			{
+				throw new PlayFabException(PlayFabErrorCode.InvalidReceipt, "The receipt is not paid: its signature does not check");
+			}
+			var receipt = (JsonObject)PlayFabSimpleJson.DeserializeObject(request.ReceiptJson);
+			string order = (string)receipt["orderId"];
+			if (account.UsedReceipts.Contains(order))
+			{
+				throw new PlayFabException(PlayFabErrorCode.ReceiptAlreadyUsed, "Order " + order + " was validated already");
+			}
+			Dictionary<string, CatalogEntry> catalog = Catalog();
+			Grant(account, catalog, (string)receipt["productId"], new List<ItemInstance>());
+			account.UsedReceipts.Add(order);
+			Save(account);
+			return new ValidateGooglePlayPurchaseResult();
 		}
 
 		public static ConsumeItemResult ConsumeItem(ConsumeItemRequest request)

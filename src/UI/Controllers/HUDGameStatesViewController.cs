@@ -5,7 +5,7 @@ namespace UI.Controllers
 {
 	/// <summary>
 	/// Moves the pet between the bedroom, the gym and the kitchen: each button starts that room's
-	/// game state. The bedroom also offers the inventory.
+	/// game state. The bedroom also offers the inventory; every room offers the shop.
 	/// </summary>
 	public class HUDGameStatesViewController : HUDBaseController
 	{
@@ -22,6 +22,7 @@ namespace UI.Controllers
 			_statesView.GymButton.ButtonClicked += (s, e) => GoTo(EGameState.Gym);
 			_statesView.KitchenButton.ButtonClicked += (s, e) => GoTo(EGameState.Kitchen);
 			_statesView.InventoryButton.ButtonClicked += (s, e) => GUIManager.Instance.ActivateInventory(true, EInventoryState.Powerups);
+			_statesView.ShopButton.ButtonClicked += (s, e) => GUIManager.Instance.ActivateShop();
 		}
 
 		public static HUDGameStatesViewController Create()

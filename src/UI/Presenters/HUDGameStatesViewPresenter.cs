@@ -1,7 +1,7 @@
 namespace UI.Presenters
 {
 	/// <summary>
-	/// The room buttons (the current room's button is hidden) and the bedroom's inventory button.
+	/// The room buttons (the current room's button is hidden) the bedroom's inventory button and the shop button.
 	/// </summary>
 	public class HUDGameStatesViewPresenter : BaseViewPresenter
 	{
@@ -9,5 +9,6 @@ namespace UI.Presenters
 		public ButtonViewPresenter GymButton;
 		public ButtonViewPresenter KitchenButton;
 		public ButtonViewPresenter InventoryButton;
+		public ButtonViewPresenter ShopButton;
 	}
 }
