@@ -112,11 +112,10 @@ namespace UI.Popups.Controllers
 			uint level = PlayerManager.Instance.Level;
 			bool locked = food != null && food.PlayerLevel > level && !food.Unlocked();
 			uint price = locked ? food.GetFoodCoins() : item.Coins;
-			CoinsDataModel coins = item as CoinsDataModel;
 			string key = item.DisplayName.StartsWith("$") ? item.DisplayName.Substring(1) : item.DisplayName;
 
 			view.SetDataModel(item);
-			view.SetButtons(view.Name, key, view.Name == "Wardrobe" ? item.ItemId : item.PrefabName, coins != null ? coins.CoinAward : price, null);
+			view.SetButtons(view.Name, key, view.Name == "Wardrobe" ? item.ItemId : item.PrefabName, price > 0 ? price : Amount(item), null);
 			if (price > 0)
 			{
 				if (food != null)
@@ -130,18 +129,40 @@ namespace UI.Popups.Controllers
 				return;
 			}
 
-			string marketPrice, currency;
-			view.SetCoinsSprite(false);
-			view.SetCurrency(PaymentManager.Instance.GetMarketPrice(item.ItemId, out marketPrice, out currency) ? marketPrice : LocalizationManager.Instance.GetLocalizedEntry("$shop.price.unavailable.text"));
+			bool owned = false;
+			if (item is WardrobeDataModel)
+			{
+				WardrobeDataModel current = WardrobeItemsManager.Instance.CurrentWardrobe;
+				owned = ((WardrobeDataModel)item).Purchased();
+				view.SetWardrobeLocked(!owned, false, current != null && current.ItemId == item.ItemId);
+			}
+			if (!owned)
+			{
+				string marketPrice, currency;
+				view.SetCoinsSprite(false);
+				view.SetCurrency(PaymentManager.Instance.GetMarketPrice(item.ItemId, out marketPrice, out currency) ? marketPrice : LocalizationManager.Instance.GetLocalizedEntry("$shop.price.unavailable.text"));
+			}
 			if (item is SpecialPackDataModel)
 			{
 				view.SetSpecialPackPurchased(((SpecialPackDataModel)item).Purchased());
 			}
-			else if (item is WardrobeDataModel)
+		}
+
+		/// <summary>
+		/// What a store item gives: a coin pack's coins, a power-up's count, else one; wardrobe
+		/// items show their equip state instead.
+		/// </summary>
+		private static uint Amount(ShopItemDataModel item)
+		{
+			if (item is CoinsDataModel)
 			{
-				WardrobeDataModel current = WardrobeItemsManager.Instance.CurrentWardrobe;
-				view.SetWardrobeLocked(!((WardrobeDataModel)item).Purchased(), false, current != null && current.ItemId == item.ItemId);
+				return ((CoinsDataModel)item).CoinAward;
 			}
+			if (item is PowerupDataModel)
+			{
+				return (uint)Math.Max(1, ((PowerupDataModel)item).PowerupAmount);
+			}
+			return item is WardrobeDataModel ? 0u : 1u;
 		}
 
 		private void OnItemClicked(ShopItemViewPresenter view, ShopItemDataModel item)
