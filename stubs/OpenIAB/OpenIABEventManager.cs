@@ -45,25 +45,35 @@ namespace OnePF
 			});
 		}
 
+		// Handlers of objects destroyed by a reset of the world (a new boot in the same process) are skipped.
+		private static void Raise(Delegate evt, params object[] args)
+		{
+			if (evt == null)
+				return;
+			foreach (Delegate handler in evt.GetInvocationList())
+				if (!(handler.Target is UnityEngine.Object) || (UnityEngine.Object)handler.Target != null)
+					handler.DynamicInvoke(args);
+		}
+
 		internal static void BillingSupported(bool supported, string error)
 		{
 			Deliver(() =>
 			{
 				if (supported)
-					billingSupportedEvent?.Invoke();
+					Raise(billingSupportedEvent);
 				else
-					billingNotSupportedEvent?.Invoke(error);
+					Raise(billingNotSupportedEvent, error);
 			});
 		}
 
-		internal static void QueryInventorySucceeded(Inventory inventory) => Deliver(() => queryInventorySucceededEvent?.Invoke(inventory));
-		internal static void QueryInventoryFailed(string error) => Deliver(() => queryInventoryFailedEvent?.Invoke(error));
-		internal static void PurchaseFailed(int code, string error) => Deliver(() => purchaseFailedEvent?.Invoke(code, error));
-		internal static void ConsumeFailed(string error) => Deliver(() => consumePurchaseFailedEvent?.Invoke(error));
-		internal static void PurchaseSucceeded(Purchase purchase) => Deliver(() => purchaseSucceededEvent?.Invoke(purchase));
-		internal static void ConsumeSucceeded(Purchase purchase) => Deliver(() => consumePurchaseSucceededEvent?.Invoke(purchase));
-		internal static void TransactionRestored(string sku) => Deliver(() => transactionRestoredEvent?.Invoke(sku));
-		internal static void RestoreSucceeded() => Deliver(() => restoreSucceededEvent?.Invoke());
-		internal static void RestoreFailed(string error) => Deliver(() => restoreFailedEvent?.Invoke(error));
+		internal static void QueryInventorySucceeded(Inventory inventory) => Deliver(() => Raise(queryInventorySucceededEvent, inventory));
+		internal static void QueryInventoryFailed(string error) => Deliver(() => Raise(queryInventoryFailedEvent, error));
+		internal static void PurchaseFailed(int code, string error) => Deliver(() => Raise(purchaseFailedEvent, code, error));
+		internal static void ConsumeFailed(string error) => Deliver(() => Raise(consumePurchaseFailedEvent, error));
+		internal static void PurchaseSucceeded(Purchase purchase) => Deliver(() => Raise(purchaseSucceededEvent, purchase));
+		internal static void ConsumeSucceeded(Purchase purchase) => Deliver(() => Raise(consumePurchaseSucceededEvent, purchase));
+		internal static void TransactionRestored(string sku) => Deliver(() => Raise(transactionRestoredEvent, sku));
+		internal static void RestoreSucceeded() => Deliver(() => Raise(restoreSucceededEvent));
+		internal static void RestoreFailed(string error) => Deliver(() => Raise(restoreFailedEvent, error));
 	}
 }
