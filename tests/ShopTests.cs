@@ -109,12 +109,17 @@ public class ShopTests
 	public void TheStoreAnswersUnpaidAndRestoresNothing()
 	{
 		OpenShop();
+		int interstitials = 0;
+		System.Action<FyberPlugin.Ad> count = ad => interstitials++;
+		FyberPlugin.FyberCallback.AdStarted += count;
 		Click("com.fitthefat2.smallcoin");
 		Assert.Contains("Message: The purchase could not be completed.", GameHost.Screen());
 		Assert.Equal(350u, InventoryManager.Instance.Coins);
 		Click("OkButton");
 		Click("com.fitthefat2.beginnerpackage");
 		Click("OkButton");
+		FyberPlugin.FyberCallback.AdStarted -= count;
+		Assert.Equal(1, interstitials);
 		Click("RestoreButton");
 		Assert.Contains("Message: Your purchases have been restored.", GameHost.Screen());
 		Assert.Empty(InventoryManager.Instance.SpecialPackItems);
@@ -137,6 +142,7 @@ public class ShopTests
 		OpenIAB.PayNextPurchase(PaymentManager.SKU_BEGINNERPACKAGE);
 		Click("com.fitthefat2.beginnerpackage");
 		Assert.Contains(PaymentManager.SKU_BEGINNERPACKAGE, InventoryManager.Instance.SpecialPackItems);
+		Assert.True(InventoryManager.Instance.WardrobeItemsDictionary.ContainsKey(PaymentManager.SKU_WEARABLE2));
 		Assert.Contains("com.fitthefat2.beginnerpackage: Purchased", GameHost.Screen());
 		GameSession.Quit();
 	}
