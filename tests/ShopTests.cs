@@ -170,6 +170,12 @@ public class ShopTests
 		GameSession.Quit();
 	}
 
+	static JsonObject ReadOnly(long version, string unlocked)
+	{
+		var record = new JsonObject { { "Value", unlocked }, { "LastUpdated", "2026-01-01T00:00:00Z" } };
+		return new JsonObject { { "ReadOnlyData", new JsonObject { { "DataVersion", version }, { "ReadOnlyData", new JsonObject { { "UnlockedItems", record } } } } } };
+	}
+
 	[Fact]
 	public void CloudScriptResultsApplyEachSectionTheyHold()
 	{
@@ -198,6 +204,11 @@ public class ShopTests
 		Assert.Single(results[1].granted);
 		Assert.Equal(0u, results[2].coins);
 		Assert.Empty(results[2].unlocked);
+
+		PlayFabManager.Instance.ProcessCloudScriptResult(ReadOnly(1000, "[\"food_salad\"]"));
+		Assert.True(FoodItemsManager.Instance.GetFoodDetails("food_salad").Unlocked());
+		PlayFabManager.Instance.ProcessCloudScriptResult(ReadOnly(999, "[]"));
+		Assert.True(FoodItemsManager.Instance.GetFoodDetails("food_salad").Unlocked());
 		GameSession.Quit();
 	}
 }
