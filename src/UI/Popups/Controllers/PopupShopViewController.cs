@@ -34,6 +34,10 @@ namespace UI.Popups.Controllers
 
 		public override void ShowView()
 		{
+			if (IsShown)
+			{
+				return;
+			}
 			if (_containers.Count == 0)
 			{
 				List<ShopItemDataModel> foods = new List<ShopItemDataModel>();
