@@ -54,6 +54,7 @@ namespace UI
 		private PopupRealLifeExerciseViewController _realLifeExercise;
 		private PopupRateUsViewController _rateUs;
 		private PopupInventoryViewController _inventory;
+		private PopupShopViewController _shop;
 
 		private float _fade;
 		private float _fadeTarget;
@@ -393,6 +394,11 @@ namespace UI
 		public void ActivateNextStepInventory()
 		{
 			Inventory.NextStep();
+		}
+
+		public void ActivateShop()
+		{
+			(_shop ?? (_shop = PopupShopViewController.Create())).ShowView();
 		}
 
 		#endregion
