@@ -30,7 +30,6 @@ public class GameStateDrinkPowerup : GameStateManager.GameState
 		Player player = Player.Instance;
 		
 		_animationEventDispatcher = player.GetComponentInChildren<AnimationEventDispatcher>();
-		_animationEventDispatcher.AnimationEvent += OnAnimationEvent;
 		
 		if(!player.TryGetBone(HumanBodyBones.LeftHand, out _handBone))
 		{

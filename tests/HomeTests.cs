@@ -144,6 +144,8 @@ public class HomeTests
 		Transform hand;
 		Player.Instance.TryGetBone(HumanBodyBones.RightHand, out hand);
 		RunUntil(() => hand.childCount == 1, "the hamburger in hand");
+		RunUntil(() => Stat(StatDataModel.EnumStatsType.FOOD) > 10.5f, "the first bite");
+		Assert.InRange(Stat(StatDataModel.EnumStatsType.FOOD), 14.9f, 15.1f);
 		RunUntil(() => InBaseState("Cheat Meal End"), "the end of the meal");
 		GameHost.Frames(30);
 		Assert.Equal(0, hand.childCount);
