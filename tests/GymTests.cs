@@ -169,4 +169,137 @@ public class GymTests
 		Assert.True(GameHost.RunUntil(() => Shows("Message: " + UI.LocalizationManager.Instance.GetLocalizedEntry("$shop.purchase.error.text")), 5f));
 		Assert.Equal(0u, ActivityManager.Instance.GetActivityLevel(Treadmill));
 	}
+
+	[Fact]
+	public void TreadmillRunScoresStumblesFallsAndPaysItsCoinsBackInTheGym()
+	{
+		NewPlayerInGym();
+		Unlock("TreadmillButton", "TreadmillButton: Treadmill");
+		var state = Start<ActivityPropTreadmill>("TreadmillButton");
+		Assert.Equal(Treadmill, UnityEngine.Object.FindObjectOfType<ActivityPropTreadmill>().DataModel.ActivityId);
+
+		// The band starts at 0..100, so the first seconds are inside it: the Perfect effect each frame.
+		float xp = Stat(StatDataModel.EnumStatsType.XP), fat = Stat(StatDataModel.EnumStatsType.FAT), stamina = Stat(StatDataModel.EnumStatsType.STAMINA);
+		GameHost.Frames(120);
+		Assert.InRange(Stat(StatDataModel.EnumStatsType.XP) - xp, 3.8f, 4.2f);
+		Assert.InRange(fat - Stat(StatDataModel.EnumStatsType.FAT), 0.09f, 0.11f);
+		Assert.InRange(stamina - Stat(StatDataModel.EnumStatsType.STAMINA), 3.8f, 4.2f);
+
+		// Running at full speed leaves the shrinking band: stumbles (each back to Playing) until the fall.
+		Assert.True(PlayUntil(() => state.currentState == GameStateTreadmill.State.Mistake, 15f, 0.3f));
+		Assert.True(PlayUntil(() => state.currentState == GameStateTreadmill.State.Failure, 15f, 0.3f));
+		Assert.True(GameHost.RunUntil(() => state.currentState == GameStateTreadmill.State.Ready, 5f));
+		Assert.True(PlayUntil(() => state.currentState == GameStateTreadmill.State.Playing, 6f));
+		PlayUntil(() => false, 12f);
+
+		int coins = (int)InventoryManager.Instance.Coins;
+		Click("StopButton");
+		int reward = RewardCoins();
+		Assert.InRange(reward, 10, 20);
+		Click("CollectButton");
+		Assert.True(GameHost.RunUntil(() => Coins() == coins + reward, 5f));
+		Assert.True(PlayerManager.Instance.CurrentMetersWalked > 0);
+		Assert.Equal(PlayerManager.Instance.CurrentMetersWalked, PlayerManager.Instance.TreadmillRecord);
+	}
+
+	[Fact]
+	public void JumpRopeCountsJumpsAtTheFeetAndAFallStartsANewRound()
+	{
+		NewPlayerInGym();
+		Unlock("JumpRopeButton", "JumpRopeButton: Jump rope");
+		var state = Start<ActivityPropJumpRope>("JumpRopeButton");
+		ActivityPropJumpRope rope = UnityEngine.Object.FindObjectOfType<ActivityPropJumpRope>();
+
+		float xp = Stat(StatDataModel.EnumStatsType.XP), fat = Stat(StatDataModel.EnumStatsType.FAT);
+		for (int i = 0; i < 12; i++)
+		{
+			Assert.True(GameHost.RunUntil(() => rope.SignedAngle > 140f && rope.SignedAngle < 170f, 3f));
+			Tap();
+		}
+		// A jump while the rope is overhead does not count.
+		Assert.True(GameHost.RunUntil(() => Math.Abs(rope.SignedAngle) < 60f, 3f));
+		Tap();
+		Assert.Contains("Jumps: 12 jumps", GameHost.Screen());
+		Assert.InRange(Stat(StatDataModel.EnumStatsType.XP) - xp, 23.9f, 24.1f);
+		Assert.InRange(fat - Stat(StatDataModel.EnumStatsType.FAT), 1.19f, 1.21f);
+
+		// The rope hits the feet (the physics engine's trigger): two mistakes, then the fall.
+		Collider feet = Player.Instance.GetComponentInChildren<Collider>();
+		float stamina = Stat(StatDataModel.EnumStatsType.STAMINA);
+		for (int i = 0; i < 3; i++)
+		{
+			rope.GetComponentInChildren<ForwardPhysicsEvent>().OnTriggerEnter(feet);
+			GameHost.Frames(1);
+		}
+		Assert.Equal(GameStateJumpRope.State.Failure, state.currentState);
+		Assert.InRange(stamina - Stat(StatDataModel.EnumStatsType.STAMINA), 3.9f, 4.1f);
+		Assert.True(GameHost.RunUntil(() => state.currentState == GameStateJumpRope.State.Ready, 5f));
+		Assert.True(PlayUntil(() => state.currentState == GameStateJumpRope.State.Playing, 6f));
+
+		int coins = (int)InventoryManager.Instance.Coins;
+		Click("StopButton");
+		Assert.Equal(12, RewardCoins());
+		Click("CollectButton");
+		Assert.True(GameHost.RunUntil(() => Coins() == coins + 12, 5f));
+		Assert.Equal(12, PlayerManager.Instance.CurrentRopeSkipped);
+		Assert.Equal(12, PlayerManager.Instance.JumpRopeRecord);
+	}
+
+	[Fact]
+	public void NoInputForTenSecondsOrEmptyStaminaStopsTheActivity()
+	{
+		NewPlayerInGym();
+		Unlock("TreadmillButton", "TreadmillButton: Treadmill");
+		Start<ActivityPropTreadmill>("TreadmillButton");
+		Assert.False(GameHost.RunUntil(() => GameHost.InState<GameStateGym>(), 9.5f));
+		Assert.Equal(0, RewardCoins());
+		Assert.Contains("Message: Efficiency 0%. You earned 0 coins.", GameHost.Screen());
+		Click("CollectButton");
+
+		Start<ActivityPropTreadmill>("TreadmillButton");
+		StatsManager.Instance.SetResource(StatDataModel.EnumStatsType.STAMINA, 0f);
+		RewardCoins();
+		Assert.Contains(GameHost.Screen(), l => l.EndsWith(UI.LocalizationManager.Instance.GetLocalizedEntry("$reward.nostamina.text")));
+	}
+
+	[Fact]
+	public void ActivityLevelsComeFromTheOwnedPropsAndAnUpgradeCostsEveryLevelUpToIt()
+	{
+		GameSession.BootToBedroom(GameSession.NewFolder());
+		ActivityManager activities = ActivityManager.Instance;
+		ActivityDataModel treadmill = activities.GetActivity(Treadmill);
+		Assert.Equal(0u, activities.GetActivityLevel(Treadmill));
+		Assert.Equal(1u, activities.GetActivityLevel("com.fitthefat2.activity_yoga"));
+		Assert.Equal(typeof(GameStateTreadmill), treadmill.GameStateClassType);
+		Assert.Equal(3u, activities.MaxActivityLevel);
+		Assert.Equal("prop_treadmill_2", treadmill.GetPropData(2).ItemId);
+		Assert.Equal(100u, treadmill.Coins);
+		Assert.Equal(150u, activities.GetCoinsActivityCPL(Treadmill, treadmill.GetPropData(2)));
+		Assert.Equal(450u, activities.GetCoinsActivityCPL(Treadmill, treadmill.GetPropData(3)));
+	}
+
+	[Fact]
+	public void TreadmillBandShrinksAndMovesInsideItsBoundsAndKeepsItsMinimumSize()
+	{
+		TreadmillRangeController band = new TreadmillRangeController(0f, 100f);
+		Assert.True(band.IsWithinRange(0f) && band.IsWithinRange(100f) && !band.IsWithinRange(100.1f));
+		Assert.False(band.Move(5f, 15f));
+
+		band.Shrink(5f, 15f, 18f);
+		Assert.InRange(band.targetLowerRange, 5f, 15f);
+		Assert.Equal(100f - band.targetLowerRange, band.targetUpperRange, 3);
+		for (int i = 0; i < 600 && band.Updating(); i++) { }
+		Assert.Equal(band.targetLowerRange, band.currentLowerRange);
+
+		for (int i = 0; i < 10; i++)
+		{
+			band.Shrink(5f, 15f, 18f);
+			for (int f = 0; f < 600 && band.Updating(); f++) { }
+		}
+		Assert.Equal(18f, band.totalRange, 3);
+		Assert.True(band.Move(5f, 15f));
+		for (int i = 0; i < 600 && band.Updating(); i++) { }
+		Assert.Equal(18f, band.totalRange, 3);
+		Assert.True(band.currentLowerRange >= 0f && band.currentUpperRange <= 100f);
+	}
 }
