@@ -213,11 +213,13 @@ public class GymTests
 		float xp = Stat(StatDataModel.EnumStatsType.XP), fat = Stat(StatDataModel.EnumStatsType.FAT);
 		for (int i = 0; i < 12; i++)
 		{
-			Assert.True(GameHost.RunUntil(() => rope.SignedAngle > 140f && rope.SignedAngle < 170f, 3f));
+			// One jump a turn, as the rope comes down to the feet.
+			Assert.True(GameHost.RunUntil(() => rope.SignedAngle > 20f && rope.SignedAngle < 40f, 3f));
 			Tap();
+			Assert.True(GameHost.RunUntil(() => rope.SignedAngle < -90f, 3f));
 		}
 		// A jump while the rope is overhead does not count.
-		Assert.True(GameHost.RunUntil(() => Math.Abs(rope.SignedAngle) < 60f, 3f));
+		Assert.True(GameHost.RunUntil(() => Math.Abs(rope.SignedAngle) > 120f, 3f));
 		Tap();
 		Assert.Contains("Jumps: 12 jumps", GameHost.Screen());
 		Assert.InRange(Stat(StatDataModel.EnumStatsType.XP) - xp, 23.9f, 24.1f);
@@ -239,6 +241,8 @@ public class GymTests
 		int coins = (int)InventoryManager.Instance.Coins;
 		Click("StopButton");
 		Assert.Equal(12, RewardCoins());
+		int efficiency = (int)Math.Round((rope.Turns - 3) * 100.0 / rope.Turns);
+		Assert.Contains("Message: Efficiency " + efficiency + "%. You earned 12 coins.", GameHost.Screen());
 		Click("CollectButton");
 		Assert.True(GameHost.RunUntil(() => Coins() == coins + 12, 5f));
 		Assert.Equal(12, PlayerManager.Instance.CurrentRopeSkipped);
@@ -251,10 +255,12 @@ public class GymTests
 		NewPlayerInGym();
 		Unlock("TreadmillButton", "TreadmillButton: Treadmill");
 		Start<ActivityPropTreadmill>("TreadmillButton");
+		StatsManager.Instance.SetResource(StatDataModel.EnumStatsType.XP, 99f);
 		Assert.False(GameHost.RunUntil(() => GameHost.InState<GameStateGym>(), 9.5f));
 		Assert.Equal(0, RewardCoins());
-		Assert.Contains("Message: Efficiency 0%. You earned 0 coins.", GameHost.Screen());
+		Assert.Contains("Message: Efficiency 0%. You earned 0 coins.\nYou reached level 2! Reward: 50 coins.", GameHost.Screen());
 		Click("CollectButton");
+		Assert.True(GameHost.RunUntil(() => Coins() == 300, 5f));
 
 		Start<ActivityPropTreadmill>("TreadmillButton");
 		StatsManager.Instance.SetResource(StatDataModel.EnumStatsType.STAMINA, 0f);
@@ -301,5 +307,35 @@ public class GymTests
 		for (int i = 0; i < 600 && band.Updating(); i++) { }
 		Assert.Equal(18f, band.totalRange, 3);
 		Assert.True(band.currentLowerRange >= 0f && band.currentUpperRange <= 100f);
+	}
+
+	// A player who watches the HUD and taps whenever the speed falls below the middle of the band.
+	static void RunInTheBand(int frames)
+	{
+		for (int f = 0; f < frames; f++)
+		{
+			var screen = GameHost.Screen();
+			int speed = int.Parse(Regex.Match(screen.First(l => l.StartsWith("Speed: ")), @"\d+").Value);
+			var band = Regex.Matches(screen.First(l => l.StartsWith("Range: ")), @"\d+");
+			if (speed < (int.Parse(band[0].Value) + int.Parse(band[1].Value)) / 2)
+				GameHost.Command("tap Player", s => { });
+			GameHost.Frames(1);
+		}
+	}
+
+	[Fact]
+	public void TenSecondsInTheBandMultiplyThePerfectEffect()
+	{
+		NewPlayerInGym();
+		Unlock("TreadmillButton", "TreadmillButton: Treadmill");
+		var state = Start<ActivityPropTreadmill>("TreadmillButton");
+		float xp = Stat(StatDataModel.EnumStatsType.XP);
+		RunInTheBand(60);
+		Assert.InRange(Stat(StatDataModel.EnumStatsType.XP) - xp, 1.95f, 2.05f);
+		RunInTheBand(600);
+		xp = Stat(StatDataModel.EnumStatsType.XP);
+		RunInTheBand(60);
+		Assert.InRange(Stat(StatDataModel.EnumStatsType.XP) - xp, 2.15f, 2.25f);
+		Assert.Equal(GameStateTreadmill.State.Playing, state.currentState);
 	}
 }
