@@ -187,8 +187,7 @@ public class GymTests
 
 		// Running at full speed leaves the shrinking band: stumbles (each back to Playing) until the fall.
 		Assert.True(PlayUntil(() => state.currentState == GameStateTreadmill.State.Mistake, 15f, 0.3f));
-		Assert.True(PlayUntil(() => state.currentState == GameStateTreadmill.State.Failure, 15f, 0.3f));
-		Assert.True(GameHost.RunUntil(() => state.currentState == GameStateTreadmill.State.Ready, 5f));
+		Assert.True(PlayUntil(() => state.currentState == GameStateTreadmill.State.Ready, 15f, 0.3f));
 		Assert.True(PlayUntil(() => state.currentState == GameStateTreadmill.State.Playing, 6f));
 		PlayUntil(() => false, 12f);
 
@@ -233,9 +232,9 @@ public class GymTests
 			rope.GetComponentInChildren<ForwardPhysicsEvent>().OnTriggerEnter(feet);
 			GameHost.Frames(1);
 		}
-		Assert.Equal(GameStateJumpRope.State.Failure, state.currentState);
 		Assert.InRange(stamina - Stat(StatDataModel.EnumStatsType.STAMINA), 3.9f, 4.1f);
-		Assert.True(GameHost.RunUntil(() => state.currentState == GameStateJumpRope.State.Ready, 5f));
+		// The fall starts a new round with the countdown; the stop button waits for it.
+		Assert.True(GameHost.RunUntil(() => state.currentState == GameStateJumpRope.State.Ready && !Shows("StopButton"), 1f));
 		Assert.True(PlayUntil(() => state.currentState == GameStateJumpRope.State.Playing, 6f));
 
 		int coins = (int)InventoryManager.Instance.Coins;
