@@ -8,7 +8,6 @@ using Xunit;
 public class GymTests
 {
 	const string Treadmill = "com.fitthefat2.activity_treadmill";
-	const string JumpRope = "com.fitthefat2.activity_jump_rope";
 
 	static void Click(string name)
 	{
@@ -176,6 +175,7 @@ public class GymTests
 		NewPlayerInGym();
 		Unlock("TreadmillButton", "TreadmillButton: Treadmill");
 		var state = Start<ActivityPropTreadmill>("TreadmillButton");
+		Assert.True(TutorialManager.Instance.IsTutorialCompleted(TutorialManager.TutorialGymTreadmill));
 		Assert.Equal(Treadmill, UnityEngine.Object.FindObjectOfType<ActivityPropTreadmill>().DataModel.ActivityId);
 
 		// The band starts at 0..100, so the first seconds are inside it: the Perfect effect each frame.
