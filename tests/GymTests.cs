@@ -189,7 +189,7 @@ public class GymTests
 		Assert.True(PlayUntil(() => state.currentState == GameStateTreadmill.State.Mistake, 15f, 0.3f));
 		Assert.True(PlayUntil(() => state.currentState == GameStateTreadmill.State.Ready, 15f, 0.3f));
 		Assert.True(PlayUntil(() => state.currentState == GameStateTreadmill.State.Playing, 6f));
-		PlayUntil(() => false, 12f);
+		PlayUntil(() => false, 15f, 1f);
 
 		int coins = (int)InventoryManager.Instance.Coins;
 		Click("StopButton");
