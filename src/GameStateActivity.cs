@@ -58,9 +58,9 @@ public class GameStateActivity<PropType> : GameStateManager.GameState where Prop
 
 	public void SetState(int state)
 	{
-		// A late Playing request is ignored once Ending is reached, so the activity cannot restart
-		// after it has finished.
-		if (state != (int)State.Playing || currentState != State.Ending)
+		// A late Playing request (the end of a stumble) is ignored once the activity is stopping or
+		// ending, so it cannot restart after it has been stopped.
+		if (state != (int)State.Playing || (currentState != State.Ending && currentState != State.Stopping))
 		{
 			currentState = (State)state;
 		}

@@ -191,6 +191,8 @@ public class GymTests
 		Assert.True(PlayUntil(() => state.currentState == GameStateTreadmill.State.Playing, 6f));
 		PlayUntil(() => false, 15f, 1f);
 
+		// Stopped in a stumble: the stumble's end does not take the run back to Playing.
+		Assert.True(PlayUntil(() => state.currentState == GameStateTreadmill.State.Mistake, 10f, 0.2f));
 		int coins = (int)InventoryManager.Instance.Coins;
 		Click("StopButton");
 		int reward = RewardCoins();
