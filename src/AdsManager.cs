@@ -155,13 +155,12 @@ public class AdsManager : DataManagerSingleton<AdsManager, AdsDataModel>, Manage
     }
 
     public void ShowRewardedVideo (IncentivesDataModel.EnumIncentiveType incentive, int coins, bool showEnjoy, bool comeFromNextLevelUI, bool awardIfNoVideo = false, Action OnFinished = null) {
-        // Kept for OnAdFinished, which pays the reward once the video was watched.
-        incentiveType = incentive;
-        awardedCoins = coins;
-        showEnjoyPopup = showEnjoy;
-        _onFinished = OnFinished;
-
         if (rewardedVideoAd != null) {
+            // Kept for OnAdFinished, which pays the reward once the video was watched.
+            incentiveType = incentive;
+            awardedCoins = coins;
+            showEnjoyPopup = showEnjoy;
+            _onFinished = OnFinished;
             rewardedVideoAd.Start ();
             rewardedVideoAd = null;
         } else if (awardIfNoVideo) {
