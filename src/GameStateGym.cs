@@ -23,6 +23,8 @@ public class GameStateGym : GameStateDrinkPowerup
 		GUIManager.Instance.ActiveHUDSelfieTutorial(true);
 		GUIManager.Instance.ActiveHUDGameStates(true, EGameState.Gym);
 		GUIManager.Instance.ActiveHUDBubbles(true, true, true);
+		// A gym gift hidden during an activity shows again back in the gym.
+		IncentivesManager.Instance.ShowGift();
 
 		base.Begin();
 	}

@@ -72,6 +72,24 @@ public class IncentiveTests
 	}
 
 	[Fact]
+	public void AGymGiftHiddenDuringAnActivityShowsAgainBackInTheGym()
+	{
+		BootReturning();
+		Click("GymButton");
+		GameHost.Frames(60);
+		IncentivesManager.Instance.CreateNewIncentive(Kind.DOUBLE_WEIGHT_LOSS);
+		GameHost.Frames(120);
+		Assert.True(Gift().GiftModel.activeSelf);
+		GameEngine.Instance.EventManager.Raise(new GameEvents.ActivityBegins { ItemId = "com.fitthefat2.activity_treadmill" });
+		GameHost.Frames(60);
+		Assert.Equal(0f, Gift().transform.localScale.x);
+
+		GameStateManager.Instance.ChangeGameState(new GameStateGym());
+		GameHost.Frames(120);
+		Assert.True(Gift().GiftModel.activeSelf && Gift().transform.localScale.x > 0.5f);
+	}
+
+	[Fact]
 	public void EveryKindOfRewardIsPaid()
 	{
 		BootReturning();
