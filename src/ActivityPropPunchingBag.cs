@@ -125,6 +125,7 @@ public class ActivityPropPunchingBag : ActivityProp {
 			// Passescs at the end of the loop, since we want to check to see if the target is too close to any other current targets before we add it.
 			if(canAdd) {
 				currentInfo.currentTargets.Add(new PunchingBagTarget(possibleTarget, currentInfo.totalTime));
+				Utils.DebugLog.Info("[ActivityPropPunchingBag] Marker on "+possibleTarget.name);
 				fails = 0;
 			}
 		}
