@@ -12,6 +12,7 @@ using Utils;
 /// last one is closed the tutorial is completed, and the first completion applies its Stats as a
 /// reward. Completed ids are kept in user data ("CompletedTutorials"). An id with no tutorial
 /// counts as completed. The first-session tutorial starts the first time the bedroom is shown.
+/// A step with HasArrow points an arrow at the HUD element its ButtonType names while it shows.
 /// </summary>
 public class TutorialManager : DataManagerSingleton<TutorialManager, TutorialDataModel>, ManagerInterface
 {
@@ -28,6 +29,7 @@ public class TutorialManager : DataManagerSingleton<TutorialManager, TutorialDat
 	private HashSet<int> replaying = new HashSet<int>();
 	private int stepIndex;
 	private Action onFinished;
+	private GameObject arrow;
 
 	public TutorialDataModel CurrentTutorial { get; private set; }
 
@@ -160,6 +162,10 @@ public class TutorialManager : DataManagerSingleton<TutorialManager, TutorialDat
 
 	private void NextStep()
 	{
+		if (arrow != null)
+		{
+			arrow.SetActive(false);
+		}
 		stepIndex++;
 		if (stepIndex < CurrentTutorial.Steps.Count)
 		{
@@ -181,7 +187,27 @@ public class TutorialManager : DataManagerSingleton<TutorialManager, TutorialDat
 	private IEnumerator ShowStep(TutorialDataModel step)
 	{
 		yield return new WaitForSeconds(step.StartDelay);
+		GameObject element = step.HasArrow ? GUIManager.Instance.GetButtonElement(step.ButtonType.ToEnum<UIButtonType>()) : null;
+		if (element != null)
+		{
+			PointArrow(element, step);
+		}
 		GUIManager.Instance.ShowAlert(false, LocalizationManager.Instance.GetLocalizedEntry(step.Text), null, NextStep);
+	}
+
+	private void PointArrow(GameObject element, TutorialDataModel step)
+	{
+		if (arrow == null)
+		{
+			arrow = new GameObject("TutorialArrow");
+			arrow.AddComponent<UISprite>();
+			arrow.transform.parent = GUIManager.Instance.transform;
+		}
+		arrow.transform.position = element.transform.position;
+		arrow.transform.localPosition += new Vector3(step.ArrowOffsetPosition.x, step.ArrowOffsetPosition.y, 0f);
+		arrow.transform.localRotation = Quaternion.Euler(0f, 0f, step.ArrowRotation);
+		arrow.SetActive(true);
+		DebugLog.Info("[TutorialManager] arrow on {0}", element.name);
 	}
 
 	private void Complete(TutorialDataModel tutorial)

@@ -65,8 +65,14 @@ public class ActivityTests
 		StartGymActivity("BoxingButton", "com.fitthefat2.activity_boxing");
 		float xp = Stat(StatDataModel.EnumStatsType.XP);
 		Click("OkButton");
+		Assert.True(GameHost.RunUntil(() => GameHost.Screen().Contains("Message: Tap Stop when you want to finish.")));
+		GameObject arrow = GameObject.Find("TutorialArrow");
+		Assert.Equal(GameObject.Find("StopButton").transform.position, arrow.transform.position);
+		Assert.False(Playing<ActivityPropPunchingBag>());
 		Click("OkButton");
+		Assert.False(arrow.activeSelf);
 		Assert.Equal(xp + 10f, Stat(StatDataModel.EnumStatsType.XP), 2);
+		Assert.Contains(GameHost.Screen(), l => l.StartsWith("Count: "));
 		Assert.True(GameHost.RunUntil(Playing<ActivityPropPunchingBag>, 5f));
 
 		for (int punches = 0; punches < 10; punches++)
@@ -123,5 +129,27 @@ public class ActivityTests
 		Assert.True(StatsManager.Instance.IsFullResource(StatDataModel.EnumStatsType.STAMINA));
 		Assert.True(GameHost.RunUntil(() => PlayFabManager.Instance.HasReadOnlyData("LastYogaSessionDate")));
 		Assert.False(PlayerManager.Instance.CanPlayYoga);
+	}
+
+	[Fact]
+	public void TheActivityHUDReplaysTheTutorialWithoutItsRewardAndStopsTheActivity()
+	{
+		StartGymActivity("BoxingButton", "com.fitthefat2.activity_boxing");
+		Click("OkButton");
+		Click("OkButton");
+		Assert.True(GameHost.RunUntil(Playing<ActivityPropPunchingBag>, 5f));
+		float xp = Stat(StatDataModel.EnumStatsType.XP);
+
+		Click("TutorialButton");
+		Assert.True(GameHost.RunUntil(() => GameHost.Screen().Contains("Message: Tap the targets on the bag before they disappear.")));
+		Assert.Empty(Markers().currentTargets);
+		Click("OkButton");
+		Click("OkButton");
+		Assert.True(GameHost.RunUntil(Playing<ActivityPropPunchingBag>, 5f));
+		Assert.Equal(xp, Stat(StatDataModel.EnumStatsType.XP), 2);
+
+		Click("StopButton");
+		Assert.True(GameHost.RunUntil(() => GameHost.InState<GameStateGym>()));
+		Assert.DoesNotContain("StopButton: Stop", GameHost.Screen());
 	}
 }

@@ -195,6 +195,22 @@ namespace UI
 			_shownControllers.Remove(controller);
 		}
 
+		/// <summary>
+		/// The element of a shown HUD that a tutorial step points at, or null.
+		/// </summary>
+		public GameObject GetButtonElement(UIButtonType type)
+		{
+			foreach (HUDBaseController controller in _shownControllers)
+			{
+				GameObject element = controller.GetButtonElement(type);
+				if (element != null)
+				{
+					return element;
+				}
+			}
+			return null;
+		}
+
 		#endregion
 
 		#region HUDs

@@ -80,5 +80,10 @@ namespace UI.Controllers
 			_boxingView.HideStopButton();
 			_boxingView.HideTutorialButton();
 		}
+
+		public override GameObject GetButtonElement(UIButtonType type)
+		{
+			return type == UIButtonType.ActivityStopButton ? _boxingView.StopActivityButton.gameObject : null;
+		}
 	}
 }
