@@ -351,6 +351,12 @@ public class IncentivesManager : DataManagerSingleton<IncentivesManager, Incenti
             // filter by time left
             list = list.Where(e => !e.Category.Equals("doubleweightloss")).ToList();
         }
+
+        // yoga, once a day
+        if (!MonoBehaviourSingleton<PlayerManager>.Instance.CanPlayYoga)
+        {
+            list = list.Where(e => !e.Category.Equals("yoga")).ToList();
+        }
         
         int ran = UnityEngine.Random.Range(0, list.Count);
         return list[ran];

@@ -19,6 +19,12 @@ public class ActivityTests
 		GameHost.RunUntil(() => !GameHost.Screen().Exists(l => l.StartsWith(name + ":")), 2f);
 	}
 
+	static void Tap(string name)
+	{
+		GameHost.Command("tap " + name, s => Assert.Fail(s));
+		GameHost.Frames(2);
+	}
+
 	static GameStateActivity<T> Activity<T>() where T : ActivityProp
 	{
 		return GameStateManager.Instance.currentGameState as GameStateActivity<T>;
@@ -151,5 +157,107 @@ public class ActivityTests
 		Click("StopButton");
 		Assert.True(GameHost.RunUntil(() => GameHost.InState<GameStateGym>()));
 		Assert.DoesNotContain("StopButton: Stop", GameHost.Screen());
+	}
+
+	[Fact]
+	public void PunchesApplyTheirRatingsEffectStreaksMultiplyAndExpiredOrMissedMarkersFail()
+	{
+		StartGymActivity("BoxingButton", "com.fitthefat2.activity_boxing");
+		Click("OkButton");
+		Click("OkButton");
+		Assert.True(GameHost.RunUntil(Playing<ActivityPropPunchingBag>, 5f));
+		int streaks = 0;
+		GameEngine.Instance.EventManager.AddListener<GameEvents.BoxingStreakUpdate>(e => streaks += e.Quantity);
+		float xp = Stat(StatDataModel.EnumStatsType.XP), stamina = Stat(StatDataModel.EnumStatsType.STAMINA);
+		for (int punches = 0; punches < 4; punches++)
+			PunchMarkers();
+		Assert.Equal(xp + 4 * 3f, Stat(StatDataModel.EnumStatsType.XP), 3);
+		Assert.Equal(stamina - 4f, Stat(StatDataModel.EnumStatsType.STAMINA), 3);
+		Assert.Equal(0, streaks);
+
+		// The fifth punch is a streak; a late one (under half the marker's time left) is only Good.
+		float fat = Stat(StatDataModel.EnumStatsType.FAT);
+		Assert.True(GameHost.RunUntil(() => Markers().currentTargets.Count > 0 && Markers().currentTime < Markers().totalTime * 0.4f, 5f));
+		PunchMarkers();
+		Assert.Equal(1, streaks);
+		Assert.Equal(fat - 0.1f * 1.1f, Stat(StatDataModel.EnumStatsType.FAT), 3);
+
+		// A marker left to expire applies the Fail effect; play resumes after the fail animation.
+		stamina = Stat(StatDataModel.EnumStatsType.STAMINA);
+		Assert.True(GameHost.RunUntil(() => Activity<ActivityPropPunchingBag>().currentState == GameStateActivity<ActivityPropPunchingBag>.State.Failure, 5f));
+		Assert.Equal(stamina - 2f, Stat(StatDataModel.EnumStatsType.STAMINA), 3);
+		Assert.True(GameHost.RunUntil(Playing<ActivityPropPunchingBag>, 5f));
+
+		// Tapping the bag beside the markers is a miss and fails too; the streak starts again.
+		Assert.True(GameHost.RunUntil(() => Markers().currentTargets.Count > 0, 5f));
+		string marker = Markers().currentTargets[0].transform.name;
+		GameHost.Command("tap " + (marker == "Target1" ? "Target6" : "Target1"), s => Assert.Fail(s));
+		Assert.True(GameHost.RunUntil(() => Activity<ActivityPropPunchingBag>().currentState == GameStateActivity<ActivityPropPunchingBag>.State.Failure, 1f));
+		Assert.True(GameHost.RunUntil(Playing<ActivityPropPunchingBag>, 5f));
+		xp = Stat(StatDataModel.EnumStatsType.XP);
+		PunchMarkers();
+		Assert.Equal(xp + 3f, Stat(StatDataModel.EnumStatsType.XP), 3);
+		Assert.Equal(1, streaks);
+	}
+
+	[Fact]
+	public void RushedCurlsAreMistakesUntilTheSetFailsStreaksMultiplyRepsAndNoStaminaEndsIt()
+	{
+		StartGymActivity("DumbbellsButton", "com.fitthefat2.activity_dumbbells");
+		Assert.True(GameHost.RunUntil(Playing<ActivityPropDumbbell>, 5f));
+		float stamina = Stat(StatDataModel.EnumStatsType.STAMINA);
+		for (int tap = 0; tap < 3; tap++)
+			Tap("Dumbbells(Clone)");
+		Assert.Equal(stamina - 1.5f - 1f - 1f, Stat(StatDataModel.EnumStatsType.STAMINA), 3);
+		Assert.True(Playing<ActivityPropDumbbell>());
+		Tap("Dumbbells(Clone)");
+		Assert.Equal(stamina - 1.5f - 2f - 2f, Stat(StatDataModel.EnumStatsType.STAMINA), 3);
+		Assert.Equal(GameStateActivity<ActivityPropDumbbell>.State.Failure, Activity<ActivityPropDumbbell>().currentState);
+
+		// The drop restarts the set through a new countdown; the tenth rep in a row is a streak.
+		Assert.True(GameHost.RunUntil(() => GameHost.Screen().Exists(l => l.StartsWith("Count: ")), 5f));
+		Assert.True(GameHost.RunUntil(Playing<ActivityPropDumbbell>, 10f));
+		float muscle = 0f;
+		for (int rep = 0; rep < 10; rep++)
+		{
+			muscle = Stat(StatDataModel.EnumStatsType.MUSCLE);
+			GameHost.Command("tap Dumbbells(Clone)", s => Assert.Fail(s));
+			GameHost.Command("wait 0.9", s => { });
+		}
+		Assert.Equal(muscle + 0.2f * 1.1f, Stat(StatDataModel.EnumStatsType.MUSCLE), 3);
+
+		StatsManager.Instance.SetResource(StatDataModel.EnumStatsType.STAMINA, 1f);
+		Tap("Dumbbells(Clone)");
+		Assert.True(GameHost.RunUntil(() => GameHost.InState<GameStateGym>()));
+		Assert.Contains(GameHost.Screen(), l => l.Contains("Your pet ran out of energy."));
+	}
+
+	[Fact]
+	public void YogaIsOfferedAndPlayedOnceADay()
+	{
+		GameSession.BootToBedroom(GameSession.NewFolder());
+		Assert.True(PlayerManager.Instance.CanPlayYoga);
+		PlayFabManager.Instance.FinishYogaSession();
+		Assert.True(GameHost.RunUntil(() => !PlayerManager.Instance.CanPlayYoga));
+		StatsManager.Instance.SetResource(StatDataModel.EnumStatsType.STAMINA, 5f);
+		for (int i = 0; i < 30; i++)
+			Assert.NotEqual("yoga", IncentivesManager.Instance.GetRandomByUserState(GameStateManager.Instance.currentGameState).Category);
+
+		var readOnly = (Dictionary<string, PlayFab.ClientModels.UserDataRecord>)typeof(PlayFabManager).GetField("userReadOnlyData", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(PlayFabManager.Instance);
+		readOnly["LastYogaSessionDate"].Value = DateTime.UtcNow.AddHours(-23).ToString("o");
+		Assert.False(PlayerManager.Instance.CanPlayYoga);
+		readOnly["LastYogaSessionDate"].Value = DateTime.UtcNow.AddHours(-25).ToString("o");
+		Assert.True(PlayerManager.Instance.CanPlayYoga);
+	}
+
+	[Fact]
+	public void TutorialStatsRaiseStatsAndPayCoins()
+	{
+		GameSession.BootToBedroom(GameSession.NewFolder());
+		float stamina = Stat(StatDataModel.EnumStatsType.STAMINA);
+		uint coins = InventoryManager.Instance.Coins;
+		new TutorialDataModel("{\"Stats\": [\"stamina\", \"5 * 2\", \"coins\", \"7\"]}").ApplyStats(1.5f);
+		Assert.Equal(stamina + 15f, Stat(StatDataModel.EnumStatsType.STAMINA), 2);
+		Assert.True(GameHost.RunUntil(() => InventoryManager.Instance.Coins == coins + 7));
 	}
 }
