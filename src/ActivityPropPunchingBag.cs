@@ -229,7 +229,7 @@ public class ActivityPropPunchingBag : ActivityProp {
 					// HUD targets are made here on demand, off screen at -1000 until they are
 					// placed below.
 					currentInfo.currentTargets[i].boxingTarget = ObjectPool.Spawn<HUDBoxingTarget>(BoxingTarget, Vector3.one * -1000, Quaternion.identity).GetComponent<HUDBoxingTarget>();
-					currentInfo.currentTargets[i].transform.parent = GUIManager.Instance.Camera2D.transform;
+					currentInfo.currentTargets[i].boxingTarget.transform.parent = GUIManager.Instance.Camera2D.transform;
 					currentInfo.currentTargets[i].transform.localScale = Vector3.one;
                     currentInfo.currentTargets[i].boxingTarget.transform.localScale = Vector3.one;
 					currentInfo.currentTargets[i].boxingTarget.SetTarget(currentInfo.currentTargets[i].time, BoxingTargetColor);

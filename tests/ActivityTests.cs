@@ -92,6 +92,8 @@ public class ActivityTests
 		Click("CollectButton");
 		Assert.True(GameHost.RunUntil(() => InventoryManager.Instance.Coins == coins + 10));
 		Assert.Null(UnityEngine.Object.FindObjectOfType<ActivityPropPunchingBag>());
+		for (int i = 1; i <= 6; i++)
+			Assert.Null(GameObject.Find("Target" + i));
 	}
 
 	[Fact]
