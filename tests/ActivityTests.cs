@@ -125,7 +125,7 @@ public class ActivityTests
 		for (int i = 0; i < 3; i++)
 			Click("OkButton");
 		Assert.True(PlayerManager.Instance.CanPlayYoga);
-		StatsManager.Instance.SetResource(StatDataModel.EnumStatsType.STAMINA, 99.5f);
+		StatsManager.Instance.SetResource(StatDataModel.EnumStatsType.STAMINA, 50f);
 		PlayerManager.Instance.AddReward(IncentivesDataModel.EnumIncentiveType.YOGA, 1, false);
 		Assert.True(GameHost.RunUntil(() => GameHost.InState<GameStateYoga>()));
 		Click("OkButton");
@@ -133,6 +133,14 @@ public class ActivityTests
 		Assert.True(GameHost.RunUntil(Playing<ActivityPropYogaMat>, 5f));
 		Assert.Contains("StopButton: Stop", GameHost.Screen());
 
+		// A tap on the left of the screen leans the pet right, one on the right leans it left.
+		float lean = Player.Instance.animator.GetFloat(AnimationConstants.Parameters.ActivitySpeed);
+		Tap("LeftHand");
+		Assert.InRange(Player.Instance.animator.GetFloat(AnimationConstants.Parameters.ActivitySpeed) - lean, 0.1f, 0.3f);
+		lean = Player.Instance.animator.GetFloat(AnimationConstants.Parameters.ActivitySpeed);
+		Tap("RightHand");
+		Assert.InRange(lean - Player.Instance.animator.GetFloat(AnimationConstants.Parameters.ActivitySpeed), 0.1f, 0.3f);
+		StatsManager.Instance.SetResource(StatDataModel.EnumStatsType.STAMINA, 100f);
 		Assert.True(GameHost.RunUntil(() => GameHost.InState<GameStateBedroom>(), 10f));
 		Assert.True(StatsManager.Instance.IsFullResource(StatDataModel.EnumStatsType.STAMINA));
 		Assert.True(GameHost.RunUntil(() => PlayFabManager.Instance.HasReadOnlyData("LastYogaSessionDate")));
