@@ -125,6 +125,7 @@ public class ActivityPropPunchingBag : ActivityProp {
 			// Passescs at the end of the loop, since we want to check to see if the target is too close to any other current targets before we add it.
 			if(canAdd) {
 				currentInfo.currentTargets.Add(new PunchingBagTarget(possibleTarget, currentInfo.totalTime));
+				Utils.DebugLog.Info("[ActivityPropPunchingBag] Marker on "+possibleTarget.name);
 				fails = 0;
 			}
 		}
@@ -228,7 +229,7 @@ public class ActivityPropPunchingBag : ActivityProp {
 					// HUD targets are made here on demand, off screen at -1000 until they are
 					// placed below.
 					currentInfo.currentTargets[i].boxingTarget = ObjectPool.Spawn<HUDBoxingTarget>(BoxingTarget, Vector3.one * -1000, Quaternion.identity).GetComponent<HUDBoxingTarget>();
-					currentInfo.currentTargets[i].transform.parent = GUIManager.Instance.Camera2D.transform;
+					currentInfo.currentTargets[i].boxingTarget.transform.parent = GUIManager.Instance.Camera2D.transform;
 					currentInfo.currentTargets[i].transform.localScale = Vector3.one;
                     currentInfo.currentTargets[i].boxingTarget.transform.localScale = Vector3.one;
 					currentInfo.currentTargets[i].boxingTarget.SetTarget(currentInfo.currentTargets[i].time, BoxingTargetColor);
