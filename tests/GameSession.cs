@@ -19,6 +19,23 @@ public static class GameSession
 		Assert.True(GameHost.RunUntil(() => GameHost.InState<GameStateBedroom>() && GameHost.Screen().Count > 0), "the bedroom was not reached");
 	}
 
+	// What the game logs while the action runs.
+	public static string Logged(Action action)
+	{
+		TextWriter console = Console.Out;
+		StringWriter log = new StringWriter();
+		Console.SetOut(log);
+		try
+		{
+			action();
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+		return log.ToString();
+	}
+
 	public static void Quit()
 	{
 		UnityHost.Quit();

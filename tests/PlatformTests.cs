@@ -46,22 +46,6 @@ public class PlatformTests
 		return score;
 	}
 
-	static List<string> Log(Action run)
-	{
-		TextWriter console = Console.Out;
-		StringWriter log = new StringWriter();
-		Console.SetOut(log);
-		try
-		{
-			run();
-		}
-		finally
-		{
-			Console.SetOut(console);
-		}
-		return log.ToString().Split('\n').Select(l => l.Trim()).ToList();
-	}
-
 	[Fact]
 	public void SettingsScreenTogglesMusicSoundUnitsAndLanguageAndKeepsThem()
 	{
@@ -191,7 +175,7 @@ public class PlatformTests
 		GameSession.BootToBedroom(GameSession.NewFolder());
 		List<GameEvents.ShareMedia> shares = new List<GameEvents.ShareMedia>();
 		GameEngine.Instance.EventManager.AddListener<GameEvents.ShareMedia>(shares.Add);
-		List<string> log = Log(() => Click("ShareButton"));
+		string log = GameSession.Logged(() => Click("ShareButton"));
 		Assert.Single(shares);
 		Assert.True(shares[0].Success);
 		Assert.Equal("ACTION_SEND", shares[0].Method);
@@ -205,7 +189,7 @@ public class PlatformTests
 	[Fact]
 	public void EachAnalyticsHookWritesItsAnswersLine()
 	{
-		List<string> log = Log(() =>
+		string log = GameSession.Logged(() =>
 		{
 			GameSession.BootToBedroom(GameSession.NewFolder());
 			EventManager events = GameEngine.Instance.EventManager;
@@ -227,7 +211,7 @@ public class PlatformTests
 			"LogCustom(\"SessionProgress\"", "LogCustom(\"LinkHealthData\", {Provider=\"GoogleFit\"})"
 		};
 		foreach (string call in expected)
-			Assert.Contains(log, l => l.StartsWith("[Fabric Answers] " + call));
+			Assert.Contains("[Fabric Answers] " + call, log);
 	}
 
 	[Fact]

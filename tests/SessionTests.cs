@@ -13,22 +13,6 @@ public class SessionTests
 	const StatDataModel.EnumStatsType Food = StatDataModel.EnumStatsType.FOOD;
 	const StatDataModel.EnumStatsType Stamina = StatDataModel.EnumStatsType.STAMINA;
 
-	static string Logged(Action action)
-	{
-		TextWriter console = Console.Out;
-		StringWriter log = new StringWriter();
-		Console.SetOut(log);
-		try
-		{
-			action();
-		}
-		finally
-		{
-			Console.SetOut(console);
-		}
-		return log.ToString();
-	}
-
 	static void MoveSuspendTimeBack(double seconds)
 	{
 		PlayerPrefs.SetString("SuspendTime", DateTime.Parse(PlayerPrefs.GetString("SuspendTime")).AddSeconds(-seconds).ToString());
@@ -75,7 +59,7 @@ public class SessionTests
 		GameHost.Frames(2);
 		Assert.Contains("Message: The server is not available right now. Please try again later.", GameHost.Screen());
 		Assert.Contains("OkButton: Retry", GameHost.Screen());
-		string log = Logged(() => Command("click OkButton"));
+		string log = GameSession.Logged(() => Command("click OkButton"));
 		Assert.Contains("LogLogin(\"DeviceId\", True", log);
 	}
 
@@ -231,10 +215,10 @@ public class SessionTests
 		FinishTutorial();
 		Command("click SettingsButton");
 		Assert.Contains("Title: Settings", GameHost.Screen());
-		string log = Logged(() => Command("key Escape"));
+		string log = GameSession.Logged(() => Command("key Escape"));
 		Assert.DoesNotContain("Title: Settings", GameHost.Screen());
 		Assert.DoesNotContain("moveTaskToBack", log);
-		Assert.Contains("moveTaskToBack(True)", Logged(() => Command("key Escape")));
+		Assert.Contains("moveTaskToBack(True)", GameSession.Logged(() => Command("key Escape")));
 	}
 
 	[Fact]
