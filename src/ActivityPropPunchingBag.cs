@@ -56,7 +56,6 @@ public class ActivityPropPunchingBag : ActivityProp {
 
 	public	override void Run() {
 		currentStreak = 0;
-		GenerateBagMarkers();
 		StartCoroutine("FadeBag", 0.8f);
 	}
 

@@ -88,7 +88,7 @@ public class ActivityTests
 		Click("StopButton");
 		Assert.True(GameHost.RunUntil(() => GameHost.InState<GameStateGym>()));
 		Assert.Equal(10, PlayerManager.Instance.BoxingRecord);
-		Assert.Contains(GameHost.Screen(), l => l.Contains("You earned 10 coins"));
+		Assert.Contains(GameHost.Screen(), l => l.Contains("Efficiency 100%. You earned 10 coins"));
 		Click("CollectButton");
 		Assert.True(GameHost.RunUntil(() => InventoryManager.Instance.Coins == coins + 10));
 		Assert.Null(UnityEngine.Object.FindObjectOfType<ActivityPropPunchingBag>());
