@@ -182,6 +182,11 @@ public class PaymentManager : MonoBehaviourSingleton<PaymentManager>, ManagerInt
 	public delegate void SpecialPackPurchasedCallback(bool success, ShopItemViewPresenter itemView, SpecialPackDataModel shopItem);
 	public delegate void WardrobePurchasedCallback(bool success, ShopItemViewPresenter itemView, WardrobeDataModel shopItem);
 
+	public bool IsStoreItem(string itemId)
+	{
+		return System.Array.IndexOf(_skuList, itemId) >= 0;
+	}
+
 	public bool GetMarketPrice(string itemId, out string marketPrice, out string currencyCode)
 	{
 		marketPrice = string.Empty;

@@ -72,6 +72,16 @@ public class ShopTests
 	}
 
 	[Fact]
+	public void TheFreeCoinsArePaidAfterARewardedVideo()
+	{
+		OpenShop();
+		Assert.Contains("coins_free: Free", GameHost.Screen());
+		Click("coins_free", 3f);
+		Assert.Equal(375u, InventoryManager.Instance.Coins);
+		GameSession.Quit();
+	}
+
+	[Fact]
 	public void FoodAboveThePlayersLevelIsUnlockedEarlyForCoins()
 	{
 		OpenShop();

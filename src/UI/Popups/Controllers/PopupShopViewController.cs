@@ -11,7 +11,7 @@ namespace UI.Popups.Controllers
 	/// The shop. Each kind of item has its carousel of item views; the arrows page through it. An
 	/// item with a coin price is bought with coins on the backend; food above the player's level is
 	/// first unlocked early for coins. Items without a coin price are sold by the store
-	/// (PaymentManager). Too few coins opens the no-coins popup, whose retry repeats the purchase.
+	/// (PaymentManager), but for the free coins, which a rewarded video gives. Too few coins opens the no-coins popup, whose retry repeats the purchase.
 	/// </summary>
 	public class PopupShopViewController : PopupBaseController
 	{
@@ -119,8 +119,9 @@ namespace UI.Popups.Controllers
 			string key = item.DisplayName.StartsWith("$") ? item.DisplayName.Substring(1) : item.DisplayName;
 
 			view.SetDataModel(item);
-			view.SetButtons(view.Name, key, view.Name == "Wardrobe" ? item.ItemId : item.PrefabName, price > 0 ? price : Amount(item), null);
-			if (price > 0)
+			bool free = item is CoinsDataModel && !PaymentManager.Instance.IsStoreItem(item.ItemId);
+			view.SetButtons(view.Name, key, view.Name == "Wardrobe" ? item.ItemId : item.PrefabName, price > 0 || free ? price : Amount(item), null, key);
+			if (price > 0 || free)
 			{
 				if (food != null)
 				{
@@ -179,6 +180,10 @@ namespace UI.Popups.Controllers
 			else if (item.Coins > 0)
 			{
 				BuyWithCoins(view, item);
+			}
+			else if (item is CoinsDataModel && !PaymentManager.Instance.IsStoreItem(item.ItemId))
+			{
+				AdsManager.Instance.ShowRewardedVideo(IncentivesDataModel.EnumIncentiveType.COINS, (int)((CoinsDataModel)item).CoinAward, true, false);
 			}
 			else if (item is CoinsDataModel)
 			{
