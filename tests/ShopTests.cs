@@ -138,7 +138,7 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void APaidCoinPackIsConsumedAndCreditedAndAPaidPackIsGranted()
+	public void APaidCoinPackIsConsumedAndCreditedAndAPaidPackIsGrantedAndItsWardrobeWorn()
 	{
 		OpenShop();
 		OpenIAB.PayNextPurchase(PaymentManager.SKU_COIN_SMALL);
@@ -154,6 +154,9 @@ public class ShopTests
 		Assert.Contains(PaymentManager.SKU_BEGINNERPACKAGE, InventoryManager.Instance.SpecialPackItems);
 		Assert.True(InventoryManager.Instance.WardrobeItemsDictionary.ContainsKey(PaymentManager.SKU_WEARABLE2));
 		Assert.Contains("com.fitthefat2.beginnerpackage: Purchased", GameHost.Screen());
+		Click(PaymentManager.SKU_WEARABLE2);
+		Assert.Equal(PaymentManager.SKU_WEARABLE2, WardrobeItemsManager.Instance.CurrentWardrobe.ItemId);
+		Assert.Contains(PaymentManager.SKU_WEARABLE2 + ": Equipped", GameHost.Screen());
 		GameSession.Quit();
 	}
 

@@ -11,7 +11,8 @@ namespace UI.Popups.Controllers
 	/// The shop. Each kind of item has its carousel of item views; the arrows page through it. An
 	/// item with a coin price is bought with coins on the backend; food above the player's level is
 	/// first unlocked early for coins. Items without a coin price are sold by the store
-	/// (PaymentManager), but for the free coins, which a rewarded video gives. Too few coins opens the no-coins popup, whose retry repeats the purchase.
+	/// (PaymentManager), but for the free coins, which a rewarded video gives; an owned wardrobe
+	/// item is worn. Too few coins opens the no-coins popup, whose retry repeats the purchase.
 	/// </summary>
 	public class PopupShopViewController : PopupBaseController
 	{
@@ -200,6 +201,11 @@ namespace UI.Popups.Controllers
 			else if (item is WardrobeDataModel && !((WardrobeDataModel)item).Purchased())
 			{
 				PaymentManager.Instance.BuyWardrobe((success, v, model) => OnStorePurchase(success, v, model), view, (WardrobeDataModel)item);
+			}
+			else if (item is WardrobeDataModel)
+			{
+				Player.Instance.SetWardrobe((WardrobeDataModel)item);
+				GameEngine.Instance.EventManager.Raise(new GameEvents.ShopTabWardrobeChanged());
 			}
 		}
 
