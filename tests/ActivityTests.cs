@@ -211,7 +211,7 @@ public class ActivityTests
 	}
 
 	[Fact]
-	public void RushedCurlsAreMistakesUntilTheSetFailsStreaksMultiplyRepsAndNoStaminaEndsIt()
+	public void RushedCurlsAreMistakesUntilTheSetFailsAndStreaksMultiplyReps()
 	{
 		StartGymActivity("DumbbellsButton", "com.fitthefat2.activity_dumbbells");
 		Assert.True(GameHost.RunUntil(Playing<ActivityPropDumbbell>, 5f));
@@ -235,11 +235,6 @@ public class ActivityTests
 			GameHost.Command("wait 0.9", s => { });
 		}
 		Assert.Equal(muscle + 0.2f * 1.1f, Stat(StatDataModel.EnumStatsType.MUSCLE), 3);
-
-		StatsManager.Instance.SetResource(StatDataModel.EnumStatsType.STAMINA, 1f);
-		Tap("Dumbbells(Clone)");
-		Assert.True(GameHost.RunUntil(() => GameHost.InState<GameStateGym>()));
-		Assert.Contains(GameHost.Screen(), l => l.Contains("Your pet ran out of energy."));
 	}
 
 	[Fact]

@@ -19,6 +19,12 @@ public static class GameSession
 		Assert.True(GameHost.RunUntil(() => GameHost.InState<GameStateBedroom>() && GameHost.Screen().Count > 0), "the bedroom was not reached");
 	}
 
+	public static void Quit()
+	{
+		UnityHost.Quit();
+		GameHost.Frames(2);
+	}
+
 	// What the game logs while the action runs.
 	public static string Logged(Action action)
 	{
@@ -34,11 +40,5 @@ public static class GameSession
 			Console.SetOut(console);
 		}
 		return log.ToString();
-	}
-
-	public static void Quit()
-	{
-		UnityHost.Quit();
-		GameHost.Frames(2);
 	}
 }

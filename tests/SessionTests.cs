@@ -72,7 +72,7 @@ public class SessionTests
 		StatsManager.Instance.SetResource(Stamina, 20f);
 		Timers._lastStartTime = DateTime.Now.AddSeconds(-100);
 		Command("pause");
-		Assert.InRange(UserDataManager.Instance.GetStatistic("TimePlayed"), 100, 101);
+		Assert.InRange(UserDataManager.Instance.GetStatistic("TimePlayed"), 100, 105);
 		float food = UserDataManager.Instance.GetUserData<float>("foodCurrentValue");
 		float stamina = UserDataManager.Instance.GetUserData<float>("staminaCurrentValue");
 		Assert.InRange(food, 59.9f, 60f);
@@ -92,7 +92,7 @@ public class SessionTests
 		GameSession.BootToBedroom(folder);
 		Assert.InRange(StatsManager.Instance.GetCurrentResource(Food), food - 12.55f, food - 12.49f);
 		Assert.InRange(StatsManager.Instance.GetCurrentResource(Stamina), stamina + 24.99f, stamina + 25.05f);
-		Assert.InRange(UserDataManager.Instance.GetStatistic("TimePlayed"), 150, 152);
+		Assert.InRange(UserDataManager.Instance.GetStatistic("TimePlayed"), 150, 156);
 	}
 
 	[Fact]

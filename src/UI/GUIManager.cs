@@ -518,7 +518,7 @@ namespace UI
 		private IEnumerator CollectParticles(Resource.ResourceType type, int amount, Action onFinished)
 		{
 			yield return new WaitForSeconds(CollectTime);
-			// The collected amount reaches the wallet (challenges count earned coins from it).
+			// Tells the challenges about the earned amount (they count earned coins from it).
 			GameEngine.Instance.EventManager.Raise(new GameEvents.ResourcesEvent { ResourceType = type, CurrentValue = InventoryManager.Instance.Coins, Amount = amount, HasAnimation = true, Source = "GUIManager.CollectParticlesFromPlayer" });
 			HUDStatsBarsViewController.CollectEffect(type, amount);
 			if (onFinished != null)

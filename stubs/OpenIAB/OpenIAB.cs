@@ -15,6 +15,7 @@ namespace OnePF
 		private static Options options;
 		private static readonly Dictionary<string, Dictionary<string, string>> storeSkus = new Dictionary<string, Dictionary<string, string>>();
 		private static readonly List<string> paidSkus = new List<string>();
+		private static string paidFolder;
 		private static readonly Dictionary<string, List<Purchase>> ownedByDevice = new Dictionary<string, List<Purchase>>();
 
 		// The purchases the store holds for this device's user (one user per save folder).
@@ -31,6 +32,9 @@ namespace OnePF
 		// The user pays for the next purchase of sku (for tests only).
 		public static void PayNextPurchase(string sku)
 		{
+			if (paidFolder != UnityHost.DataFolder)
+				paidSkus.Clear();
+			paidFolder = UnityHost.DataFolder;
 			paidSkus.Add(sku);
 		}
 
@@ -67,7 +71,7 @@ namespace OnePF
 				OpenIABEventManager.PurchaseFailed(BillingResponseDeveloperError, options == null ? "Billing is not initialized" : "Unknown sku " + sku);
 			else if (owned.Exists(p => p.Sku == sku))
 				OpenIABEventManager.PurchaseFailed(BillingResponseItemAlreadyOwned, "Item already owned: " + sku);
-			else if (!paidSkus.Remove(sku))
+			else if (paidFolder != UnityHost.DataFolder || !paidSkus.Remove(sku))
 				OpenIABEventManager.PurchaseFailed(BillingResponseUserCanceled, "Purchase not paid: " + sku);
 			else
 			{

@@ -17,13 +17,14 @@ namespace UnityEngine
 		// Every asset of that type in the folder, one per file name.
 		public static T[] LoadAll<T>(string path) where T : Object
 		{
-			string folder = Path.Combine(UnityHost.ResourcesFolder, (path ?? "").Replace('\\', '/').Trim('/'));
+			path = (path ?? "").Replace('\\', '/').Trim('/');
+			string folder = Path.Combine(UnityHost.ResourcesFolder, path);
 			if (!Directory.Exists(folder))
 				return new T[0];
 			List<T> assets = new List<T>();
 			foreach (string name in new SortedSet<string>(Array.ConvertAll(Directory.GetFiles(folder), Path.GetFileNameWithoutExtension)))
 			{
-				T asset = Load<T>(path.TrimEnd('/') + "/" + name);
+				T asset = Load<T>(path + "/" + name);
 				if (asset != null)
 					assets.Add(asset);
 			}
