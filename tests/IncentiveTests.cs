@@ -277,6 +277,7 @@ public class IncentiveTests
 		string first = ((Challenge.InProgress)ChallengeManager.Instance.InProgress[0]).Id;
 		Click("DismissButton1");
 		Assert.NotEqual(first, ((Challenge.InProgress)ChallengeManager.Instance.InProgress[0]).Id);
+		Assert.DoesNotContain(GameHost.Screen(), l => l.StartsWith("DismissButton"));
 		Assert.True(GameHost.RunUntil(() => !ChallengeManager.Instance.CanDismissChallenge, 5));
 		Assert.Null(ChallengeManager.Instance.DismissChallenge(1));
 		GameSession.Quit();

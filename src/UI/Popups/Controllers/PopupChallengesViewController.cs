@@ -54,8 +54,13 @@ namespace UI.Popups.Controllers
 
 		private void Dismiss(int index)
 		{
-			ChallengeManager.Instance.DismissChallenge(index);
+			bool dismissed = ChallengeManager.Instance.DismissChallenge(index) != null;
 			Refresh();
+			// The backend records the day's dismissal a moment later; no other challenge is replaced meanwhile.
+			for (int i = 0; dismissed && i < _challengesView.DismissButtons.Length; i++)
+			{
+				_challengesView.DismissButtons[i].gameObject.SetActive(false);
+			}
 		}
 
 		private void Refresh()
