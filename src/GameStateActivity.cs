@@ -58,9 +58,9 @@ public class GameStateActivity<PropType> : GameStateManager.GameState where Prop
 
 	public void SetState(int state)
 	{
-		// A late Playing request (the end of a stumble) is ignored once the activity is stopping or
-		// ending, so it cannot restart after it has been stopped.
-		if (state != (int)State.Playing || (currentState != State.Ending && currentState != State.Stopping))
+		// A late Playing or Invalid request (the end of a stumble or a drop) is ignored once the
+		// activity is stopping or ending, so it cannot restart after it has been stopped.
+		if ((state != (int)State.Playing && state != (int)State.Invalid) || (currentState != State.Ending && currentState != State.Stopping))
 		{
 			currentState = (State)state;
 		}

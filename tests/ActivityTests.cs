@@ -265,4 +265,18 @@ public class ActivityTests
 		Assert.Equal(stamina + 15f, Stat(StatDataModel.EnumStatsType.STAMINA), 2);
 		Assert.True(GameHost.RunUntil(() => InventoryManager.Instance.Coins == coins + 7));
 	}
+
+	[Fact]
+	public void StoppingWhileTheDumbbellsDropEndsTheActivity()
+	{
+		StartGymActivity("DumbbellsButton", "com.fitthefat2.activity_dumbbells");
+		Assert.True(GameHost.RunUntil(Playing<ActivityPropDumbbell>, 5f));
+		for (int tap = 0; tap < 4; tap++)
+			Tap("Dumbbells(Clone)");
+		GameHost.Frames(20);
+		Click("StopButton");
+		Assert.True(GameHost.RunUntil(() => GameHost.InState<GameStateGym>(), 10f));
+		GameHost.Frames(300);
+		Assert.True(GameHost.InState<GameStateGym>());
+	}
 }
