@@ -23,13 +23,9 @@ public class GameStateDrinkPowerup : GameStateManager.GameState
 	protected Transform _mouthBone;
 	protected GameObject _powerupObject = null;
 
-	private AnimationEventDispatcher _animationEventDispatcher;
-
 	public override void Begin()
 	{
 		Player player = Player.Instance;
-		
-		_animationEventDispatcher = player.GetComponentInChildren<AnimationEventDispatcher>();
 		
 		if(!player.TryGetBone(HumanBodyBones.LeftHand, out _handBone))
 		{
@@ -82,8 +78,6 @@ public class GameStateDrinkPowerup : GameStateManager.GameState
 	
 	public override void End()
 	{
-		if(_animationEventDispatcher != null)
-			_animationEventDispatcher.AnimationEvent -= OnAnimationEvent;
 	}
 
 	public void SetPowerup(GameObject powerup)

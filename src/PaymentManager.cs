@@ -187,6 +187,13 @@ public class PaymentManager : MonoBehaviourSingleton<PaymentManager>, ManagerInt
 		return System.Array.IndexOf(_skuList, itemId) >= 0;
 	}
 
+	public float GetPrice(string itemId)
+	{
+		float price;
+		_skuPrices.TryGetValue(itemId, out price);
+		return price;
+	}
+
 	public bool GetMarketPrice(string itemId, out string marketPrice, out string currencyCode)
 	{
 		marketPrice = string.Empty;

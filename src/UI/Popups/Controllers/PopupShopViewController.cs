@@ -269,9 +269,8 @@ namespace UI.Popups.Controllers
 			}
 
 			string marketPrice, currency;
-			double price;
 			PaymentManager.Instance.GetMarketPrice(item.ItemId, out marketPrice, out currency);
-			double.TryParse(new string((marketPrice ?? string.Empty).Where(c => char.IsDigit(c) || c == '.').ToArray()), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out price);
+			float price = PaymentManager.Instance.GetPrice(item.ItemId);
 			PlayFabManager.Instance.FetchUserInventory((ok, errorMessage, coinsReward, unlockedItems, grantedItems) => Bought(view, item, currency, price));
 		}
 
