@@ -8,11 +8,12 @@ public static class GameHost
 {
 	// What the boot scene holds besides GameEngine: every manager singleton and the scene singletons
 	// the game reaches before it could create them. They sit under GameEngine's object, which it
-	// keeps across scene loads.
+	// keeps across scene loads. StatsManager updates before GameStateManager, so the stats are first ready
+	// (and a gift kept from the last session is re-created) once the bedroom has begun.
 	static readonly Type[] BootTypes =
 	{
-		typeof(GameStateManager), typeof(PlayFabManager), typeof(UserDataManager),
-		typeof(VersionManager), typeof(StatsManager), typeof(PlayerManager), typeof(InventoryManager),
+		typeof(StatsManager), typeof(GameStateManager), typeof(PlayFabManager), typeof(UserDataManager),
+		typeof(VersionManager), typeof(PlayerManager), typeof(InventoryManager),
 		typeof(ActivityManager), typeof(FoodItemsManager), typeof(PowerupItemsManager), typeof(CoinsItemsManager),
 		typeof(SpecialPackItemsManager), typeof(WardrobeItemsManager), typeof(AdsManager), typeof(IncentivesManager),
 		typeof(ChallengeManager), typeof(SettingsGlobalsManager), typeof(SpecialAnimationManager), typeof(TipManager),

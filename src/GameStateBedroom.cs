@@ -102,6 +102,7 @@ public class GameStateBedroom : GameStateDrinkPowerup
 		if(PlayerManager.Instance.IsSleeping && StatsManager.Instance.IsFullResource(StatDataModel.EnumStatsType.STAMINA))
 		{
 			PlayerManager.Instance.SetPlayerSleeping(false);
+			StatsManager.Instance.RemoveModifiers(sleepActivityModel.CurrentProp.Modifiers);
 		}
 		
 		GameEngine.Instance.EventManager.AddListener<GameEvents.BedBought>(OnBedBought);

@@ -102,15 +102,28 @@ public class HomeTests
 		GameHost.Frames(60);
 		Assert.InRange(Stat(StatDataModel.EnumStatsType.STAMINA) - stamina, 0.7f, 1f);
 
+		// Half a minute away asleep restores at the bed's rate too.
 		GameSession.Quit();
-		PlayerPrefs.SetString("SuspendTime", DateTime.UtcNow.AddHours(-1).ToString());
+		PlayerPrefs.SetString("SuspendTime", DateTime.UtcNow.AddSeconds(-30).ToString());
 		GameSession.BootToBedroom(folder);
 		RunUntil(() => GameHost.InState<GameStateSleep>() && InBaseState("Sleeping"), "asleep after the relaunch");
-		Assert.InRange(Stat(StatDataModel.EnumStatsType.STAMINA), 65f, 75f);
+		Assert.InRange(Stat(StatDataModel.EnumStatsType.STAMINA), 40f, 52f);
 		RunUntil(() => !UI.GUIManager.Instance.TouchHUD(Vector3.zero), "the loading screen gone");
 		Input("tap PlayerBelly");
 		RunUntil(() => GameHost.InState<GameStateBedroom>() && InBaseState("Idle"), "awake in the bedroom");
 		Assert.False(PlayerManager.Instance.IsSleeping);
+
+		// Time away that fills stamina wakes the pet at the relaunch, and the bed's rate ends with the sleep.
+		Input("tap Bed");
+		RunUntil(() => InBaseState("Sleeping"), "asleep again");
+		GameSession.Quit();
+		PlayerPrefs.SetString("SuspendTime", DateTime.UtcNow.AddHours(-3).ToString());
+		GameSession.BootToBedroom(folder);
+		RunUntil(() => GameHost.InState<GameStateBedroom>() && InBaseState("Idle"), "awake after the relaunch");
+		Assert.False(PlayerManager.Instance.IsSleeping);
+		StatsManager.Instance.SetResource(StatDataModel.EnumStatsType.STAMINA, 50f);
+		GameHost.Frames(60);
+		Assert.InRange(Stat(StatDataModel.EnumStatsType.STAMINA), 50f, 50.1f);
 	}
 
 	[Fact]

@@ -45,7 +45,7 @@ public class IncentiveTests
 	public void TheGiftComesOnItsTimerOpensOnATapAndItsVideoPaysTheReward()
 	{
 		// The selfie share is used up for today, so the popup offers the video.
-		BootReturning(data => { data.SetUserData("ShareSelfieCounter", 3); data.SetUserData("ElapsedShareSelfieTime", TimeUtils.Timestamp); });
+		string folder = BootReturning(data => { data.SetUserData("ShareSelfieCounter", 3); data.SetUserData("ElapsedShareSelfieTime", TimeUtils.Timestamp); });
 		GameHost.Frames(60);
 		Assert.Null(Gift());
 
@@ -69,6 +69,14 @@ public class IncentiveTests
 		GameHost.Frames(120);
 		Assert.Null(Gift());
 		Assert.InRange(IncentivesManager.Instance.SecondsUntilNextFreeGift, 290, 300);
+
+		// A gift left on screen at quit is in the bedroom again at the next start.
+		IncentivesManager.Instance.HasFreeGiftOnScreen = true;
+		GameEngine.Instance.SaveSettings();
+		GameHost.Frames(10);
+		GameSession.Quit();
+		GameSession.BootToBedroom(folder);
+		Assert.True(GameHost.RunUntil(() => Gift() != null && Gift().GiftModel.activeSelf, 5));
 	}
 
 	[Fact]
@@ -267,6 +275,11 @@ public class IncentiveTests
 		Challenge.InProgress drawn = (Challenge.InProgress)ChallengeManager.Instance.InProgress[0];
 		Assert.NotEqual("open_gifts", drawn.Template.Type);
 		Assert.Equal(drawn.Id, PlayerPrefs.GetString("challenge.0Id"));
+
+		// Progress made since the last save is saved at quit.
+		GameSession.Quit();
+		Assert.Equal(earnCoins.Id, PlayerPrefs.GetString("challenge.1Id"));
+		Assert.Equal(challenge.Reward, PlayerPrefs.GetFloat("challenge.1Attribute:Value:0"));
 	}
 
 	[Fact]

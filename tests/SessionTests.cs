@@ -84,9 +84,9 @@ public class SessionTests
 		Assert.False(PlayerPrefs.HasKey("SuspendTime"));
 
 		Timers._lastStartTime = DateTime.Now.AddSeconds(-50);
+		food = StatsManager.Instance.GetCurrentResource(Food);
+		stamina = StatsManager.Instance.GetCurrentResource(Stamina);
 		GameSession.Quit();
-		food = UserDataManager.Instance.GetUserData<float>("foodCurrentValue");
-		stamina = UserDataManager.Instance.GetUserData<float>("staminaCurrentValue");
 		MoveSuspendTimeBack(1800);
 
 		GameSession.BootToBedroom(folder);

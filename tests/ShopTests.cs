@@ -43,8 +43,9 @@ public class ShopTests
 		Assert.Contains("food_apple: 5", screen);
 		Assert.Contains("food_soup: 30", screen);
 		Assert.Contains("LockLevel: 2", screen);
-		Assert.Contains("com.fitthefat2.hunger1: Not in store", screen);
-		Assert.Contains("com.fitthefat2.smallcoin: Not in store", screen);
+		Assert.Contains("com.fitthefat2.hunger1: $0.99", screen);
+		Assert.Contains("com.fitthefat2.smallcoin: $0.99", screen);
+		Assert.Equal(0.99f, PaymentManager.Instance.GetPrice(PaymentManager.SKU_COIN_SMALL));
 		Assert.Contains("SpecialPacksItem: Beginner pack", screen);
 		Assert.Contains(screen, l => l.StartsWith("com.fitthefat2.wearable1: "));
 		Click("FoodRight", 0.2f);

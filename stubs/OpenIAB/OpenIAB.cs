@@ -1,7 +1,9 @@
-// Stand-in for OpenIAB: OpenIAB, an unpaid Google Play store: billing is supported, nothing is owned, purchases fail as not paid.
+// Stand-in for OpenIAB: OpenIAB, an unpaid Google Play store: billing is supported, its products are listed in Products.json, nothing is owned, purchases fail as not paid.
 // Only a test's own call (PayNextPurchase) pays for one purchase; nothing in the game, host or data calls it.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
 using UnityEngine;
 
 namespace OnePF
@@ -62,7 +64,15 @@ namespace OnePF
 			if (options == null)
 				OpenIABEventManager.QueryInventoryFailed("Billing is not initialized");
 			else
-				OpenIABEventManager.QueryInventorySucceeded(new Inventory());
+				OpenIABEventManager.QueryInventorySucceeded(new Inventory(Listing().FindAll(p => Array.IndexOf(skus, p.Sku) >= 0)));
+		}
+
+		// The store's products, from the listing beside the program (OpenIAB/Products.json).
+		private static List<SkuDetails> Listing()
+		{
+			string file = Path.Combine(AppContext.BaseDirectory, "OpenIAB", "Products.json");
+			JsonSerializerOptions json = new JsonSerializerOptions { IncludeFields = true, ReadCommentHandling = JsonCommentHandling.Skip };
+			return JsonSerializer.Deserialize<List<SkuDetails>>(File.ReadAllText(file), json);
 		}
 
 		public static void purchaseProduct(string sku, string developerPayload = "")

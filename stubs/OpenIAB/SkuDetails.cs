@@ -7,5 +7,11 @@ namespace OnePF
 		public string Price;
 		public string PriceValue;
 		public string CurrencyCode;
+
+		// What PaymentManager's log line prints of a listing.
+		public override string ToString()
+		{
+			return Sku + " " + Price + " (" + PriceValue + " " + CurrencyCode + ")";
+		}
 	}
 }

@@ -81,9 +81,11 @@ namespace UnityEngine
 			World.SendToAll("OnApplicationPause", paused, true);
 		}
 
+		// OnApplicationQuit, then every object is destroyed (OnDisable, OnDestroy), as Unity does.
 		public static void Quit()
 		{
 			World.SendToAll("OnApplicationQuit", null, false);
+			World.Reset();
 		}
 
 		private static GameObject Newest(string name)
