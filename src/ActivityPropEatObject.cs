@@ -51,8 +51,9 @@ public class ActivityPropEatObject : ActivityProp {
 	public	override void OnDestroy() {
 		base.OnDestroy();
 
-		// Only the right hilt is reparented back here; the left stays on the hand bone.
-		RightHilt.transform.parent = transform;
+		// The hilts sit on the player's hand bones, outside this object, so they go with it here.
+		Destroy(RightHilt);
+		Destroy(LeftHilt);
 	}
 
 	public	void OnTriggerEnter(Collider collider) {

@@ -54,6 +54,8 @@ public class BlendShapeTest : MonoBehaviour {
 				animator.SetLayerWeight(animator.GetLayerIndex(AnimationConstants.Layers.FatPose),fat / 100);
 			else if(muscle > 0)
 				animator.SetLayerWeight(animator.GetLayerIndex(AnimationConstants.Layers.FatPose), (muscle / 100) * 0.5f);
+			else
+				animator.SetLayerWeight(animator.GetLayerIndex(AnimationConstants.Layers.FatPose), 0);
 		}
 	}
 }

@@ -97,8 +97,8 @@ public class GameStateBedroom : GameStateDrinkPowerup
 		Vector3 bedroomSpawn = new Vector3( 4.5f, 0f, -3f ); // bedroom spawn point;
 		Player.Instance.transform.position = bedroomSpawn; //Player.Instance.transform position in the bedroom
 
-		// A full-stamina player is woken here; PropLoaded resumes sleep only while the sleeping
-		// flag is still set.
+		// A full-stamina player is woken here; PropLoaded, which may run before this, resumes sleep
+		// only for a sleeping player short of full stamina.
 		if(PlayerManager.Instance.IsSleeping && StatsManager.Instance.IsFullResource(StatDataModel.EnumStatsType.STAMINA))
 		{
 			PlayerManager.Instance.SetPlayerSleeping(false);
@@ -175,6 +175,11 @@ public class GameStateBedroom : GameStateDrinkPowerup
 		Lean.LeanTouch.OnFingerDown -= OnFingerDown;
 
 		GameEngine.Instance.EventManager.RemoveListener<GameEvents.BedBought>(OnBedBought);
+		GameEngine.Instance.EventManager.RemoveListener<GameEvents.ReadyToNextItem>(OnReadyToNextItem);
+
+		// A hamburger still in hand from a cheat meal leaves with the bedroom.
+		if(attachedFoodObject != null)
+			GameObject.Destroy(attachedFoodObject);
 
 		GUIManager.Instance.ActiveHUDBedroom(false);
     }
@@ -351,6 +356,8 @@ public class GameStateBedroom : GameStateDrinkPowerup
 					Utils.Data.LoadPropertyData(this, bedProp.DataModel.DataDictionary);
 					
 					PropLoaded();
+					
+					currentState = State.Ready;
 				}
 			}
 			else
@@ -376,12 +383,15 @@ public class GameStateBedroom : GameStateDrinkPowerup
 		bedProp = null;
 		DebugLog.Info("[GameStateBedroom] Destroying {0}", go.name);
 		
+		// Destroy takes effect later in the frame, so the bed is hidden first: a tag search in the
+		// meantime no longer finds it.
+		go.SetActive(false);
 		GameObject.Destroy(go);
 	}
 
 	private void PropLoaded()
 	{
-		if(PlayerManager.Instance.IsSleeping)
+		if(PlayerManager.Instance.IsSleeping && !StatsManager.Instance.IsFullResource(StatDataModel.EnumStatsType.STAMINA))
 		{
 			StartSleepActivity();
 		}
@@ -396,11 +406,12 @@ public class GameStateBedroom : GameStateDrinkPowerup
 	
 	private void OnBedBought(GameEvents.BedBought e)
 	{
-		// A newly bought bed may be a different prop, so the old one is destroyed and the prop for
-		// the new level is set up.
-		DestroyProp();
-		SetupBedProp();
+		// A newly bought bed may be a different prop, so the old one (if any) is destroyed, a load
+		// still running for it is dropped and the prop for the new level is set up.
+		if(bedProp != null)
+			DestroyProp();
 		loadRequest = null;
+		SetupBedProp();
 	}
 
 	public void StartSleepActivity()

@@ -54,8 +54,9 @@ public class GameStateKitchen : GameStateManager.GameState
                 {
 
                     var activityToStart = eatAndDrinkActivities[i];
-                    // Each pass overwrites the pending state, so only the last activity in the
-                    // list actually becomes the next state.
+                    // The first unlocked activity in the list becomes the next state.
+                    if (MonoBehaviourSingleton<ActivityManager>.Instance.GetActivityLevel(activityToStart.ItemId) == 0)
+                        continue;
                     MonoBehaviourSingleton<ActivityManager>.Instance.CurrentActivity = activityToStart;
                 
 
@@ -63,6 +64,7 @@ public class GameStateKitchen : GameStateManager.GameState
                     GameStateManager.GameState stateObject = System.Activator.CreateInstance(classType, new object[] { activityToStart }) as GameStateManager.GameState;
 
                     MonoBehaviourSingleton<GameStateManager>.Instance.ChangeGameState(stateObject);
+                    break;
                 }
 
                 MonoBehaviourSingleton<Player>.Instance.animator.SetInteger(AnimationConstants.Parameters.Activity, AnimationConstants.Activity.EatandDrink);

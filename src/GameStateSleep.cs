@@ -429,6 +429,9 @@ public class GameStateSleep : GameStateActivity<ActivityProp>
         lightsOn = true;
         SleepActivityPropManager.Instance.LightsOn.gameObject.SetActive(lightsOn);
         SleepActivityPropManager.Instance.LightsOff.gameObject.SetActive(!lightsOn);
+        // The lights were turned off through SetLights, which took the switcher.
+        _lightmapSwitcher.SetLight(lightsOn);
+        Player.Instance.SetWardrobeColor(!lightsOn);
     }
 
     void SetLights(GameObject obj)

@@ -621,9 +621,8 @@ public class Player : MonoBehaviourSingleton<Player>, PlayerSkeletonInterface
             effectColor += Time.deltaTime * fadeInSpeed;
             if (effectColor >= 2)
             {
-                // effectTime is set to 2, already at or past the STAY threshold of 1, so STAY
-                // moves on to HIDE on its next update.
-                effectTime = 2;
+                // effectTime starts from 0, so STAY holds full brightness for a second before HIDE.
+                effectTime = 0;
                 powerupEffectState = PowerupEffectState.STAY;
             }
         }

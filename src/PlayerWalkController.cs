@@ -87,7 +87,7 @@ public class PlayerWalkController : MonoBehaviour
 
 			case State.RotatingTowardsCamera:
 				var rotate = Rotate(angleToBeRotated);
-				if(rotate <= angleToBeRotated) {
+				if(AngleDifference(angleToBeRotated, rotate) < 1f) {
 					StartCoroutine(DelayBeforeWalk(0.5f));
 					state = State.Sleeping;
 				}
@@ -121,12 +121,13 @@ public class PlayerWalkController : MonoBehaviour
 					playerAnimatorController.SetInteger("SleepController", 5);
 					angleToBeRotated = 0;
 					state = State.RotateTowardsInitialPos;
+					walkDistanceLerpValue = 0;
 				}
 				break;
 
 			case State.RotateTowardsInitialPos:
 				var angle = Rotate(angleToBeRotated);
-				if(angle <= angleToBeRotated + 1f) {
+				if(AngleDifference(angleToBeRotated, angle) < 1f) {
 					state = State.Idle;
 				}
 				break;

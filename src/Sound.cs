@@ -107,6 +107,7 @@ public class Sound : MonoBehaviour
                 timer -= Time.deltaTime;
                 if( timer <= 0 )
                 {
+                    Source.Stop();
                     End();
                 }
                 else

@@ -166,9 +166,12 @@ public class SpecialAnimationDataModel : BaseDataModel
             // below Count.
             int index = UnityEngine.Random.Range(0, Animations.Count);
 
-            // Random pushups animations pick up is not acceptable when player is fat
+            // Random pushups animations pick up is not acceptable when player is fat; with nothing
+            // else listed, no animation (an empty name) is picked.
             while (Animations[index].Equals(EnumAnimationString.PUSHUPS.AliasAttribute()) && Player.Instance.Fat > 0)
             {
+                if (Animations.TrueForAll(anim => anim.Equals(EnumAnimationString.PUSHUPS.AliasAttribute())))
+                    return string.Empty;
                 index = UnityEngine.Random.Range(0, Animations.Count);
             }
 

@@ -127,6 +127,50 @@ public class HomeTests
 	}
 
 	[Fact]
+	public void WakingTurnsTheLightsBackOnAndTheBedroomAfterSleepEndsItsCheatMeal()
+	{
+		Home();
+		Input("tap Bed");
+		GameHost.Frames(5);
+		CloseMessages();
+		StatsManager.Instance.SetResource(StatDataModel.EnumStatsType.STAMINA, 50f);
+		Input("tap Bed");
+		RunUntil(() => InBaseState("Sleeping"), "asleep");
+		Renderer bed = GameObject.Find("Bed").GetComponent<Renderer>();
+		Input("tap LightSwitch");
+		GameHost.Frames(2);
+		Assert.Equal("BedroomNight", bed.sharedMaterial.name);
+		Input("tap Bed");
+		GameHost.Frames(2);
+		StatsManager.Instance.SetResource(StatDataModel.EnumStatsType.FOOD, 10f);
+		Timers._lastAloneDate = DateTime.Now.AddHours(-13);
+		RunUntil(() => GameHost.InState<GameStateBedroom>(), "awake");
+		Assert.Equal("BedroomDay", bed.sharedMaterial.name);
+		RunUntil(() => InBaseState("Cheat Meal"), "the cheat meal");
+		RunUntil(() => InBaseState("Cheat Meal End"), "the end of the meal");
+	}
+
+	[Fact]
+	public void ABedBoughtTwiceInARowReplacesTheBedInTheRoom()
+	{
+		Home();
+		GameObject old = GameObject.Find("BedProp(Clone)");
+		GameEngine.Instance.EventManager.Raise(new GameEvents.BedBought());
+		GameEngine.Instance.EventManager.Raise(new GameEvents.BedBought());
+		RunUntil(() => GameObject.Find("BedProp(Clone)") != null, "the new bed", 5f);
+		Assert.True(old == null);
+	}
+
+	[Fact]
+	public void TheMusicFadedOutForAnotherStopsPlaying()
+	{
+		Home();
+		SoundManager.Instance.PlayMusic(SoundManager.Music.Box);
+		GameHost.Frames(90);
+		Assert.DoesNotContain(SoundManager.Instance.GetComponentsInChildren<AudioSource>(), source => source.isPlaying && source.clip.name == "Main");
+	}
+
+	[Fact]
 	public void SleepIsRefusedWithFullStaminaAndEndsByItselfWhenStaminaFills()
 	{
 		Home();
@@ -260,6 +304,8 @@ public class HomeTests
 		Assert.Null(GenerateFood.currentfoodObj);
 		Input("click BedroomButton");
 		RunUntil(() => GameHost.InState<GameStateBedroom>() && GameObject.Find("Bed") != null, "back in the bedroom");
+		Assert.Null(GameObject.Find("LeftHilt"));
+		Assert.Null(GameObject.Find("RightHilt"));
 	}
 
 	[Fact]
