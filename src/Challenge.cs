@@ -48,14 +48,14 @@ public class Challenge
       this.Reward = savedInfo.Reward;
       this.Completed = savedInfo.Completed;
       this.Template = template;
-      // Saved values are applied in flattened rule order. If the template's rules changed since
-      // saving, the count may not match, and a shorter list will throw.
+      // Saved values are applied in flattened rule order. Rules the template gained since saving
+      // have no saved value and keep the template's.
       int index1 = 0;
       for (int idx = 0; idx < this.NumRulesBlocks; ++idx)
       {
         List<Rule> rulesByIdx = this.GetRulesByIdx(idx);
         foreach (Rule rule in rulesByIdx)
-          rule.Value = savedInfo.RulesValues[index1++];
+          rule.Value = index1 < savedInfo.RulesValues.Count ? savedInfo.RulesValues[index1++] : rule.Value;
       }
       using (Dictionary<Rule.EAttribute, float>.KeyCollection.Enumerator enumerator = savedInfo.AttributesValues.Keys.GetEnumerator())
       {

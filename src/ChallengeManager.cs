@@ -149,9 +149,8 @@ public class ChallengeManager : DataManagerSingleton<ChallengeManager, Challenge
       int num = 0;
       for (int index = 0; index < this.inProgress.Length; ++index)
       {
-        // This assumes every slot holds an InProgress. A null slot, which is possible if no
-        // template was eligible, throws here.
-        if ((this.inProgress[index] as Challenge.InProgress).Completed)
+        // A slot is null when no template was eligible.
+        if (this.inProgress[index] != null && (this.inProgress[index] as Challenge.InProgress).Completed)
           ++num;
       }
       return num;
@@ -227,6 +226,13 @@ public class ChallengeManager : DataManagerSingleton<ChallengeManager, Challenge
   {
     string str1 = this.BuildKey(idx);
     Challenge.InProgress inProgress = this.inProgress[idx] as Challenge.InProgress;
+    // An empty slot (no template was eligible) drops the base key, so the slot is not saved.
+    if (inProgress == null)
+    {
+      PlayerPrefs.DeleteKey(str1);
+      PlayerPrefs.Save();
+      return;
+    }
     PlayerPrefs.SetString(str1, inProgress.Id);
     PlayerPrefs.SetString(str1 + "Id", inProgress.Id);
     PlayerPrefs.SetInt(str1 + "Reward", inProgress.Reward);

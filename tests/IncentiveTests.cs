@@ -304,4 +304,29 @@ public class IncentiveTests
 		Assert.True(ChallengeManager.Instance.CanDismissChallenge);
 		Assert.NotNull(ChallengeManager.Instance.DismissChallenge(1));
 	}
+
+	[Fact]
+	public void ChallengeSlotsSurviveASaveShorterThanItsTemplateAndNoTemplateLeftToDraw()
+	{
+		string folder = GameSession.NewFolder();
+		GameSession.BootToBedroom(folder);
+		GameSession.Quit();
+		PlayerPrefs.SetInt("challenge.0NumRulesValues", 0); // saved before its template gained its rule
+		GameSession.BootToBedroom(folder);
+		Challenge.InProgress claimed = (Challenge.InProgress)ChallengeManager.Instance.InProgress[0];
+		Assert.Equal(new Rule(claimed.Template.Rules.Trim('[', ']')).Value, claimed.TargetValue);
+
+		// Only the three running templates are left, so a claimed one has no replacement.
+		var templates = (System.Collections.Generic.List<ChallengeDataModel>)typeof(DataManagerSingleton<ChallengeManager, ChallengeDataModel>)
+			.GetField("itemList", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(ChallengeManager.Instance);
+		templates.RemoveAll(t => !ChallengeManager.Instance.InProgress.Any(p => ((Challenge.InProgress)p).Id == t.Id));
+		claimed.Completed = true;
+		uint coins = InventoryManager.Instance.Coins;
+		Click("ChallengesButton");
+		Click("ClaimButton1");
+		Assert.True(GameHost.RunUntil(() => InventoryManager.Instance.Coins == coins + claimed.Reward, 10));
+		Assert.Null(ChallengeManager.Instance.InProgress[0]);
+		Assert.Equal(0, ChallengeManager.Instance.TotalPendingClaims);
+		Assert.False(PlayerPrefs.HasKey("challenge.0")); // not restored, to be claimed again, at the next start
+	}
 }
