@@ -199,7 +199,7 @@ public class FoodItemDataModel : UnlockableShopItemDataModel
 	{
 		if(type == UnlockType.Coins)
 		{
-			uint cost = FoodItemsManager.Instance.GetCoinsFoodCPL(ItemId);
+			uint cost = GetFoodCoins();
 			// If there are too few coins the callback is never called.
 			if(InventoryManager.Instance.Coins >= cost)
 			{

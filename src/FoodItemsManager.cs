@@ -47,8 +47,8 @@ public class FoodItemsManager : DataManagerSingleton<FoodItemsManager, FoodItemD
 		var foodModel = GetFoodDetails(foodName);
 		var settingsModel = MonoBehaviourSingleton<SettingsGlobalsManager>.Instance.GetSettings("CostPerLevel");
 		var level = MonoBehaviourSingleton<PlayerManager>.Instance.Level;
-		// Unsigned subtraction: with the player's level above the food's level, it wraps to a huge
-		// cost instead of going negative. Example: rate 10, food level 5, player 3 gives 20.
-		return settingsModel.GetProperty<uint>(foodModel.EFoodType.ToString()) * (foodModel.PlayerLevel - level);
+		// The rate for each level still to go. Example: rate 10, food level 5, player 3 gives 20; a
+		// player at or above the food's level pays nothing.
+		return settingsModel.GetProperty<uint>(foodModel.EFoodType.ToString()) * (foodModel.PlayerLevel > level ? foodModel.PlayerLevel - level : 0);
 	}
 }

@@ -1060,8 +1060,8 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>, ManagerInt
                 JsonObject obj = jsonResult["UserData"] as JsonObject;
                 uint newVersion = System.Convert.ToUInt32(obj["DataVersion"]);
 
-                // only process if its a newer version
-                if (newVersion > this.userDataVersion)
+                // only process if its a newer version that holds the data
+                if (newVersion > this.userDataVersion && obj.ContainsKey("UserData"))
                 {
                     // The incoming set replaces the whole cache; keys it leaves out are dropped
                     // locally.
@@ -1087,8 +1087,8 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>, ManagerInt
                 JsonObject obj = jsonResult["ReadOnlyData"] as JsonObject;
                 uint newVersion = System.Convert.ToUInt32(obj["DataVersion"]);
 
-                // only process if its a newer version
-                if (newVersion > this.userReadOnlyDataVersion)
+                // only process if its a newer version that holds the data
+                if (newVersion > this.userReadOnlyDataVersion && obj.ContainsKey("ReadOnlyData"))
                 {
                     JsonObject dic = obj["ReadOnlyData"] as JsonObject;
                     Dictionary<string, UserDataRecord> result2 = new Dictionary<string, UserDataRecord>();
@@ -1202,11 +1202,11 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>, ManagerInt
                     {
                         DebugLog.Info("[PlayFabManager] linked account is current account, skipping {0}", pair.PlayFabId);
                     }
-                    else
+                    else if (!this.linkedAccounts.Exists(p => p.PlayFabId.Equals(pair.PlayFabId)))
                     {
                         DebugLog.Info("[PlayFabManager] linked account {0}", pair.PlayFabId);
-                        // Pairs are appended and never cleared, so asking twice adds the same
-                        // account twice.
+                        // Pairs are appended and never cleared; an account already listed is
+                        // not added again.
                         this.linkedAccounts.Add(pair);
                     }
                 }
@@ -1233,7 +1233,7 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>, ManagerInt
                     {
                         DebugLog.Info("[PlayFabManager] linked account is current account, skipping {0}", pair.PlayFabId);
                     }
-                    else
+                    else if (!this.googleLinkedAccounts.Exists(p => p.PlayFabId.Equals(pair.PlayFabId)))
                     {
                         DebugLog.Info("[PlayFabManager] linked account {0}", pair.PlayFabId);
                         // Same append-only rule as the Game Center list.

@@ -223,6 +223,10 @@ public class ShopTests
 		Assert.True(FoodItemsManager.Instance.GetFoodDetails("food_salad").Unlocked());
 		PlayFabManager.Instance.ProcessCloudScriptResult(ReadOnly(999, "[]"));
 		Assert.True(FoodItemsManager.Instance.GetFoodDetails("food_salad").Unlocked());
+
+		// A user data section that holds only a newer version, as the backend's example shows.
+		PlayFabManager.Instance.ProcessCloudScriptResult(new JsonObject { { "UserData", new JsonObject { { "DataVersion", 1000L } } }, { "CurrencyReward", 7L } }, record);
+		Assert.Equal(7u, results[3].coins);
 		GameSession.Quit();
 	}
 }

@@ -211,7 +211,7 @@ namespace UI.Popups.Controllers
 
 		private void Unlock(ShopItemViewPresenter view, FoodItemDataModel food)
 		{
-			uint cost = FoodItemsManager.Instance.GetCoinsFoodCPL(food.ItemId);
+			uint cost = food.GetFoodCoins();
 			if (cost > InventoryManager.Instance.Coins)
 			{
 				ShowNoCoins(cost, () => Unlock(view, food));
