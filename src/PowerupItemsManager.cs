@@ -203,9 +203,8 @@ public class PowerupItemsManager : DataManagerSingleton<PowerupItemsManager, Pow
 	{
 		get
 		{
-            // This checks only the stored budget, not the remaining time, so it stays true after
-            // the effect runs out until the budget is reset.
-            return (TimeNoWeightGain > 0);
+            // True while the effect still has time left.
+            return (RemainingTimeNoWeightGain > 0);
 		}
 	}
 

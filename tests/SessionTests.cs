@@ -96,6 +96,19 @@ public class SessionTests
 	}
 
 	[Fact]
+	public void TimeAwayAddsFatAgainOnceANoWeightGainPowerupRanOut()
+	{
+		GameSession.BootToBedroom(GameSession.NewFolder());
+		PlayerManager.Instance.AddReward(IncentivesDataModel.EnumIncentiveType.NO_WEIGHT_GAIN, 600, false);
+		UserDataManager.Instance.SetUserData<long>("ElapsedNoWeightGainTime", Utils.TimeUtils.Timestamp - 700);
+		float fat = StatsManager.Instance.GetCurrentResource(StatDataModel.EnumStatsType.FAT);
+		Command("pause");
+		MoveSuspendTimeBack(10000);
+		Command("resume");
+		Assert.InRange(StatsManager.Instance.GetCurrentResource(StatDataModel.EnumStatsType.FAT), fat + 0.99f, fat + 1.01f);
+	}
+
+	[Fact]
 	public void SaveSettingsSendsTheStatsAndAdFrequenciesToTheBackend()
 	{
 		GameSession.BootToBedroom(GameSession.NewFolder());
