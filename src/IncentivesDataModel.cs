@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using PlayFab.Json;
 using Utils;
 
@@ -105,18 +106,18 @@ public class IncentivesDataModel : BaseDataModel {
 	/// </summary>
 	public UnityEngine.Vector3 GiftRegularPosition()
 	{
-		float x = Convert.ToSingle(ScreenPosition[1]);
-		float y = Convert.ToSingle(ScreenPosition[3]);
-		float z = Convert.ToSingle(ScreenPosition[5]);
+		float x = Convert.ToSingle(ScreenPosition[1], CultureInfo.InvariantCulture);
+		float y = Convert.ToSingle(ScreenPosition[3], CultureInfo.InvariantCulture);
+		float z = Convert.ToSingle(ScreenPosition[5], CultureInfo.InvariantCulture);
 
 		return new UnityEngine.Vector3(x, y, z);
 	}
 
 	public UnityEngine.Vector3 GifSecondaryPosition()
 	{
-		float x = Convert.ToSingle(SecondaryScreenPosition[1]);
-		float y = Convert.ToSingle(SecondaryScreenPosition[3]);
-		float z = Convert.ToSingle(SecondaryScreenPosition[5]);
+		float x = Convert.ToSingle(SecondaryScreenPosition[1], CultureInfo.InvariantCulture);
+		float y = Convert.ToSingle(SecondaryScreenPosition[3], CultureInfo.InvariantCulture);
+		float z = Convert.ToSingle(SecondaryScreenPosition[5], CultureInfo.InvariantCulture);
 		
 		return new UnityEngine.Vector3(x, y, z);
 	}

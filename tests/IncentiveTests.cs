@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -328,5 +329,24 @@ public class IncentiveTests
 		Assert.Null(ChallengeManager.Instance.InProgress[0]);
 		Assert.Equal(0, ChallengeManager.Instance.TotalPendingClaims);
 		Assert.False(PlayerPrefs.HasKey("challenge.0")); // not restored, to be claimed again, at the next start
+	}
+
+	[Fact]
+	public void AGiftStandsAtItsSpotWhateverTheDeviceLocale()
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			BootReturning();
+			IncentivesManager.Instance.SetData("[{\"Category\": \"coins\", \"PlaceType\": \"bedroom\", \"MinAmount\": 10, \"MaxAmount\": 30, " +
+				"\"ScreenPosition\": [\"x\", \"2.5\", \"y\", \"0\", \"z\", \"-1.5\"], \"SecondaryScreenPosition\": [\"x\", \"6\", \"y\", \"0.5\", \"z\", \"-1\"]}]");
+			IncentivesManager.Instance.CreateNewIncentive(Kind.COINS);
+			Assert.Equal(new[] { 2.5f, -1.5f }, new[] { Gift().transform.position.x, Gift().transform.position.z });
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
 	}
 }
