@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 using UnityEngine;
 using Utils;
 using UI;
@@ -24,6 +25,7 @@ public class HealthDataManager : MonoBehaviourSingleton<HealthDataManager>, Mana
 	#region Private Fields
 	private AndroidJavaObject _googleFitActivity;
 	private Action<bool> _authenticateAction;
+	private Coroutine _bonusWindow;
 	#endregion
 
 	#region Unity lifecycle
@@ -163,7 +165,7 @@ public class HealthDataManager : MonoBehaviourSingleton<HealthDataManager>, Mana
 			// The query starts one day before the window start, so the steps cover the 24 hours
 			// before the last reset.
 			DateTime lastDay = lastDate.AddDays(-1);
-			string lastDateString = lastDay.ToString("dd/MM/yyyy HH:mm:ss.fff") + "Z";
+			string lastDateString = lastDay.ToString("dd/MM/yyyy HH:mm:ss.fff", CultureInfo.InvariantCulture) + "Z";
 
 			GetNumberOfStepsSince(lastDateString);
 			GetWorkoutMinutesSince(lastDateString);
@@ -182,7 +184,10 @@ public class HealthDataManager : MonoBehaviourSingleton<HealthDataManager>, Mana
 			// Either limit is enough: steps OR workout minutes.
 			if (MonoBehaviourSingleton<HealthDataManager>.Instance.NumberOfSteps >= limits.GetProperty<int>("Steps") ||
 			    MonoBehaviourSingleton<HealthDataManager>.Instance.WorkoutMinutes >= limits.GetProperty<int>("WorkoutMinutes")) {
-				StartCoroutine("ShowHealthBonusAvailableWindow");
+				// A popup still waiting from an earlier poll is replaced, not joined by another.
+				if (_bonusWindow != null)
+					StopCoroutine(_bonusWindow);
+				_bonusWindow = StartCoroutine("ShowHealthBonusAvailableWindow");
 				SetNotificationValues();
 			}
 		}
@@ -263,14 +268,14 @@ public class HealthDataManager : MonoBehaviourSingleton<HealthDataManager>, Mana
 		DateTime nowDate = DateTime.UtcNow;
 
 		TimeSpan span = nowDate - lastDate;
-		// Only the hours part of the span is used. At 2 h 30 m elapsed it shows "22 hours". Once
-		// 23 or more hours have passed it shows the elapsed minutes part instead.
-		int hours = 24 - span.Hours;
+		// The hours left of the day window, rounded up: at 2 h 30 m elapsed it shows "22 hours". In
+		// the last hour it shows the minutes left.
+		int hours = 24 - (int)span.TotalHours;
 
 		if (hours > 1) {
 			return string.Format("{0} {1}", hours, MonoBehaviourSingleton<LocalizationManager>.Instance.GetLocalizedEntry("$time.hours.text"));
 		} else {
-			return string.Format("{0} {1}", span.Minutes, MonoBehaviourSingleton<LocalizationManager>.Instance.GetLocalizedEntry("$time.minutes.text"));
+			return string.Format("{0} {1}", 60 - span.Minutes, MonoBehaviourSingleton<LocalizationManager>.Instance.GetLocalizedEntry("$time.minutes.text"));
 		}
 
 

@@ -39,11 +39,13 @@ public class SocialManager : MonoBehaviourSingleton<SocialManager>, ManagerInter
     }
     //------------------------------------------------------------------------------
     public void ReportAchievementProgress(string id, float progress = 100.0f) {
-        socialPlatform.ReportAchievementProgress(id, progress);
+        if (socialPlatform != null)
+            socialPlatform.ReportAchievementProgress(id, progress);
     }
     //------------------------------------------------------------------------------
     public void ReportLeaderboardProgress(string id, long score) {
-        socialPlatform.ReportLeaderboardProgress(id, score);
+        if (socialPlatform != null)
+            socialPlatform.ReportLeaderboardProgress(id, score);
     }
 }
 //------------------------------------------------------------------------------

@@ -61,8 +61,7 @@ public class iOSPlatform : ISocialPlatform {
 			UnityEngine.SocialPlatforms.IAchievement achievement = null;
 			if (achievementList.TryGetValue(id, out achievement))
 			{
-				// The progress argument is not used here; this reports whatever the loaded
-				// achievement already holds.
+				achievement.percentCompleted = progress;
 				achievement.ReportProgress((success) => {});
 			}
 		}

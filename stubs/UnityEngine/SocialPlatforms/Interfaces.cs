@@ -30,6 +30,7 @@ namespace UnityEngine.SocialPlatforms
 	public interface IAchievement
 	{
 		string id { get; }
+		double percentCompleted { get; set; }
 		void ReportProgress(Action<bool> callback);
 	}
 }
