@@ -296,13 +296,12 @@ public class BaseStat
     public override bool Equals(object obj)
     {
         BaseStat baseStat = obj as BaseStat;
-        // Equality compares Name, but GetHashCode stays reference based, so hashed collections
-        // will not treat two equal stats as the same key.
+        // Equality compares Name, and so does the hash code.
         return baseStat != null && Name.Equals(baseStat.Name);
     }
 
     public override int GetHashCode()
     {
-        return base.GetHashCode();
+        return Name.GetHashCode();
     }
 }

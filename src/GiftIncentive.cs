@@ -204,9 +204,8 @@ public class GiftIncentive : MonoBehaviour
 	private void StopParticle()
 	{
 		if (_glowParticleSystem != null) {
-			// The reference is kept after recycling, so a later stop recycles the same pooled
-			// instance again.
 			ObjectPool.Recycle(_glowParticleSystem);
+			_glowParticleSystem = null;
 		}
 	}
 

@@ -254,9 +254,12 @@ public class IncentivesManager : DataManagerSingleton<IncentivesManager, Incenti
                     return;
 
                 // A gift still flagged as on screen from the last session is recreated, since the
-                // object itself was not saved.
-                if (HasFreeGiftOnScreen)
+                // object itself was not saved. The flag is cleared first, so a gift that cannot
+                // show now comes on a later frame.
+                if (HasFreeGiftOnScreen) {
+                    HasFreeGiftOnScreen = false;
                     ShowNewIncentive();
+                }
 
                 if (!RateUsShown) {
                     CurrentRateUsCounter++;

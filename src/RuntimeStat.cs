@@ -89,7 +89,7 @@ public class RuntimeStat : BaseStat
     {
         // percent is on a 0 to 100 scale. For example, 25 percent of a Max of 200 is 50.
         float valueInPercent = (percent * Max) / 100;
-        float amount = (float)StringToFormula.Eval(RestoreFormula) * modifiedRateFormula;        
+        float amount = (float)StringToFormula.Eval(RestoreFormula) * modifiedRestoreFormula;        
         float deltaTime = Mathf.Abs((Value - valueInPercent)/(amount / System.Convert.ToSingle(Timers.ElapsedSuspendTime)));        
         return deltaTime;
     }
@@ -103,7 +103,7 @@ public class RuntimeStat : BaseStat
 
     public override float GetTimeToMaxValueRestored()
     {
-        float amount = (float)StringToFormula.Eval(RestoreFormula) * modifiedRateFormula;
+        float amount = (float)StringToFormula.Eval(RestoreFormula) * modifiedRestoreFormula;
         float deltaTime = Mathf.Abs((Max - Value) / (amount / System.Convert.ToSingle(Timers.ElapsedSuspendTime)));
         return deltaTime;
     }

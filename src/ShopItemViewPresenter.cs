@@ -420,9 +420,6 @@ public class ShopItemViewPresenter : BaseViewPresenter
             if (_type != "Wardrobe")
             {
                 SetLocked(IsLocked, _coins <= MonoBehaviourSingleton<InventoryManager>.Instance.Coins, _playerLevel);
-            }
-            else
-            {
                 if (_type == "Food")
                 {
                     SetFoodProgressLevel(_progressLevel, (int)MonoBehaviourSingleton<StatsManager>.Instance.GetMaxResourceStorage(StatDataModel.EnumStatsType.FOOD));

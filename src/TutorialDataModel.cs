@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using PlayFab.Json;
 using Utils;
@@ -175,8 +176,8 @@ public class TutorialDataModel :  BaseDataModel {
                 // Only odd indices are read, so the list is expected to alternate labels and
                 // numbers, like ["x","12","y","-4"] giving (12, -4). A list with fewer than four
                 // entries throws.
-                float x = Convert.ToSingle(ArrowOffset[1].ToString());
-                float y = Convert.ToSingle(ArrowOffset[3].ToString());
+                float x = Convert.ToSingle(ArrowOffset[1].ToString(), CultureInfo.InvariantCulture);
+                float y = Convert.ToSingle(ArrowOffset[3].ToString(), CultureInfo.InvariantCulture);
                 return new Vector2(x, y);
             }
 
@@ -189,8 +190,8 @@ public class TutorialDataModel :  BaseDataModel {
 		get {
 			if (TextOffset != null && TextOffset.Count > 0)
 			{
-                float x = Convert.ToSingle(TextOffset[1].ToString());
-                float y = Convert.ToSingle(TextOffset[3].ToString());
+                float x = Convert.ToSingle(TextOffset[1].ToString(), CultureInfo.InvariantCulture);
+                float y = Convert.ToSingle(TextOffset[3].ToString(), CultureInfo.InvariantCulture);
                 return new Vector2(x, y);
             }
             
