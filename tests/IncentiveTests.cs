@@ -315,7 +315,7 @@ public class IncentiveTests
 		PlayerPrefs.SetInt("challenge.0NumRulesValues", 0); // saved before its template gained its rule
 		GameSession.BootToBedroom(folder);
 		Challenge.InProgress claimed = (Challenge.InProgress)ChallengeManager.Instance.InProgress[0];
-		Assert.Equal(new Rule(claimed.Template.Rules.Trim('[', ']')).Value, claimed.TargetValue);
+		Assert.Equal(new Challenge.InProgress(claimed.Template).TargetValue, claimed.TargetValue);
 
 		// Only the three running templates are left, so a claimed one has no replacement.
 		var templates = (System.Collections.Generic.List<ChallengeDataModel>)typeof(DataManagerSingleton<ChallengeManager, ChallengeDataModel>)
