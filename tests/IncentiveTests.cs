@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -303,5 +304,49 @@ public class IncentiveTests
 		GameSession.BootToBedroom(folder);
 		Assert.True(ChallengeManager.Instance.CanDismissChallenge);
 		Assert.NotNull(ChallengeManager.Instance.DismissChallenge(1));
+	}
+
+	[Fact]
+	public void ChallengeSlotsSurviveASaveShorterThanItsTemplateAndNoTemplateLeftToDraw()
+	{
+		string folder = GameSession.NewFolder();
+		GameSession.BootToBedroom(folder);
+		GameSession.Quit();
+		PlayerPrefs.SetInt("challenge.0NumRulesValues", 0); // saved before its template gained its rule
+		GameSession.BootToBedroom(folder);
+		Challenge.InProgress claimed = (Challenge.InProgress)ChallengeManager.Instance.InProgress[0];
+		Assert.Equal(new Challenge.InProgress(claimed.Template).TargetValue, claimed.TargetValue);
+
+		// Only the three running templates are left, so a claimed one has no replacement.
+		var templates = (System.Collections.Generic.List<ChallengeDataModel>)typeof(DataManagerSingleton<ChallengeManager, ChallengeDataModel>)
+			.GetField("itemList", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(ChallengeManager.Instance);
+		templates.RemoveAll(t => !ChallengeManager.Instance.InProgress.Any(p => ((Challenge.InProgress)p).Id == t.Id));
+		claimed.Completed = true;
+		uint coins = InventoryManager.Instance.Coins;
+		Click("ChallengesButton");
+		Click("ClaimButton1");
+		Assert.True(GameHost.RunUntil(() => InventoryManager.Instance.Coins == coins + claimed.Reward, 10));
+		Assert.Null(ChallengeManager.Instance.InProgress[0]);
+		Assert.Equal(0, ChallengeManager.Instance.TotalPendingClaims);
+		Assert.False(PlayerPrefs.HasKey("challenge.0")); // not restored, to be claimed again, at the next start
+	}
+
+	[Fact]
+	public void AGiftStandsAtItsSpotWhateverTheDeviceLocale()
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			BootReturning();
+			IncentivesManager.Instance.SetData("[{\"Category\": \"coins\", \"PlaceType\": \"bedroom\", \"MinAmount\": 10, \"MaxAmount\": 30, " +
+				"\"ScreenPosition\": [\"x\", \"2.5\", \"y\", \"0\", \"z\", \"-1.5\"], \"SecondaryScreenPosition\": [\"x\", \"6\", \"y\", \"0.5\", \"z\", \"-1\"]}]");
+			IncentivesManager.Instance.CreateNewIncentive(Kind.COINS);
+			Assert.Equal(new[] { 2.5f, -1.5f }, new[] { Gift().transform.position.x, Gift().transform.position.z });
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
 	}
 }
