@@ -145,6 +145,7 @@ public class GameStateActivity<PropType> : GameStateManager.GameState where Prop
 								else
 								{
 									error = string.Format("[GameStateActivity] no prop component {0} in {1}", typeof(PropType), obj);
+									GameObject.Destroy(obj);
 								}
 							}
 							else
@@ -168,9 +169,9 @@ public class GameStateActivity<PropType> : GameStateManager.GameState where Prop
 						}
 						else
 						{
-							// On failure the state stays Loading, so this error is logged on every
-							// frame until the state changes.
+							// On failure the activity stops instead of loading the prop again.
 							DebugLog.Error(error);
+							StopActivity();
 						}
 					}
 					break;
@@ -201,6 +202,11 @@ public class GameStateActivity<PropType> : GameStateManager.GameState where Prop
 						{
 							ReadyState();
 						}
+					}
+					else if (loadRequest == null)
+					{
+						// An activity without a prop cannot be played, so it stops.
+						StopActivity();
 					}
 					break;
 
@@ -355,8 +361,10 @@ public class GameStateActivity<PropType> : GameStateManager.GameState where Prop
 		GUIManager.Instance.ActivateSettingsButton(true);
 		GUIManager.Instance.ActivateWalletCoinsButton(true);
 		currentState = State.Stopping;
-		// This assumes a prop exists. Stopping before the prop is created fails here.
-		propObject.Stop();
+		if (propObject != null)
+		{
+			propObject.Stop();
+		}
 
 		if (ambianceSound != null)
 		{

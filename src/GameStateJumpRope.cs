@@ -220,7 +220,7 @@ public class GameStateJumpRope : GameStateActivity<ActivityPropJumpRope>
             playerAnimator.speed = targetSpeed;
 
             //Este efeito só é chamado se efetivamente o jump acontece -- 
-            if (jumpEffect.CheckAndApplyEffects(propObject.SignedAngle))
+            if (jumpEffect.CheckEffectsApply(propObject.SignedAngle))
             {
                 // A jump only counts when the jump effect accepts the rope's current signed angle.
                 jumpsForRound++;
@@ -236,6 +236,7 @@ public class GameStateJumpRope : GameStateActivity<ActivityPropJumpRope>
                     jumpSpeedMultiplier = streakMultiplier * streakMultiplied;
                     Utils.DebugLog.Info("[GameStateJumpRope] streak {0} multiplier {1}", streakMultiplied, jumpSpeedMultiplier);
                 }
+                jumpEffect.ApplyEffects(jumpSpeedMultiplier);
 
                 GUIManager.Instance.HUDJumpRopeViewController.SetJumpsNumber(jumpsForRound);
             }

@@ -206,10 +206,11 @@ public class GameStateTreadmill : GameStateActivity<ActivityPropTreadmill>
                     totalPerfectRunTime += Time.deltaTime;
                     continuousPerfectTime += Time.deltaTime;
                 }
-                else if (currentState != State.Failure || currentState != State.Mistake)
+                else if (canStumble)
                 {
-                    // This branch runs on every out-of-range frame while Playing, so the fail
-                    // count rises per frame, not per miss.
+                    // A miss; out of range, the next one waits timeBetweenStumbles unless the speed
+                    // was back in range in between.
+                    canStumble = false;
                     currentNumberOfFails++;
                     if (shouldFall)
                     {
@@ -230,6 +231,7 @@ public class GameStateTreadmill : GameStateActivity<ActivityPropTreadmill>
                     {
                         mistakeEffect.ApplyEffects(multiplier);
 
+                        continuousPerfectTime = 0;
                         currentState = State.Mistake;
                         playerAnimator.SetTrigger(AnimationConstants.Triggers.ActivityMistake);
 
@@ -357,7 +359,7 @@ public class GameStateTreadmill : GameStateActivity<ActivityPropTreadmill>
         // Distance is estimated from the decay rate times total run time, not from actual speed.
         float walkingDistance = speedPerSecond * totalRunTime;
         GameEngine.Instance.EventManager.Raise(new GameEvents.DistanceWalked { Quantity = walkingDistance });
-        // Raised only when the run had no out-of-range frame and stamina ended at exactly zero.
+        // Raised only when the run had no miss and stamina ended at exactly zero.
         if (currentNumberOfFails == 0 && stamina.Value == 0)
         {
             GameEngine.Instance.EventManager.Raise(new GameEvents.RunDepleteStaminaWithoutFailing { stamina = initialStaminaValue });

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -68,11 +69,14 @@ public class GymTests
 		return state;
 	}
 
-	// Lets game time pass with a tap every `every` seconds until the condition holds.
-	static bool PlayUntil(Func<bool> condition, float seconds, float every = 2f)
+	// Lets game time pass with a tap every `every` seconds until the condition holds. A treadmill's
+	// stumbles are spaced on the clock: given one, its last stumble is moved back before each wait.
+	static bool PlayUntil(Func<bool> condition, float seconds, float every = 2f, object treadmill = null)
 	{
 		for (float t = 0; t < seconds; t += every)
 		{
+			if (treadmill != null)
+				typeof(GameStateTreadmill).GetField("lastStumble", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(treadmill, DateTime.Now.AddSeconds(-10));
 			if (GameHost.RunUntil(condition, every))
 				return true;
 			Tap();
@@ -185,14 +189,17 @@ public class GymTests
 		Assert.InRange(fat - Stat(StatDataModel.EnumStatsType.FAT), 0.09f, 0.11f);
 		Assert.InRange(stamina - Stat(StatDataModel.EnumStatsType.STAMINA), 3.8f, 4.2f);
 
-		// Running at full speed leaves the shrinking band: stumbles (each back to Playing) until the fall.
+		// Running at full speed leaves the shrinking band: a stumble, back to Playing; still out of the
+		// band, the next stumble waits timeBetweenStumbles (on the clock). Stumbles until the fall.
 		Assert.True(PlayUntil(() => state.currentState == GameStateTreadmill.State.Mistake, 15f, 0.3f));
-		Assert.True(PlayUntil(() => state.currentState == GameStateTreadmill.State.Ready, 15f, 0.3f));
+		Assert.True(PlayUntil(() => state.currentState == GameStateTreadmill.State.Playing, 3f, 0.1f));
+		Assert.False(PlayUntil(() => state.currentState != GameStateTreadmill.State.Playing, 0.5f, 0.1f));
+		Assert.True(PlayUntil(() => state.currentState == GameStateTreadmill.State.Ready, 15f, 0.3f, state));
 		Assert.True(PlayUntil(() => state.currentState == GameStateTreadmill.State.Playing, 6f));
 		PlayUntil(() => false, 15f, 1f);
 
 		// Stopped in a stumble: the stumble's end does not take the run back to Playing.
-		Assert.True(PlayUntil(() => state.currentState == GameStateTreadmill.State.Mistake, 10f, 0.2f));
+		Assert.True(PlayUntil(() => state.currentState == GameStateTreadmill.State.Mistake, 10f, 0.2f, state));
 		int coins = (int)InventoryManager.Instance.Coins;
 		Click("StopButton");
 		int reward = RewardCoins();
@@ -222,9 +229,10 @@ public class GymTests
 		// A jump while the rope is overhead does not count.
 		Assert.True(GameHost.RunUntil(() => Math.Abs(rope.SignedAngle) > 120f, 3f));
 		Tap();
+		// From the tenth jump of the round on, the jump effect takes the streak multiplier (1.1).
 		Assert.Contains("Jumps: 12 jumps", GameHost.Screen());
-		Assert.InRange(Stat(StatDataModel.EnumStatsType.XP) - xp, 23.9f, 24.1f);
-		Assert.InRange(fat - Stat(StatDataModel.EnumStatsType.FAT), 1.19f, 1.21f);
+		Assert.InRange(Stat(StatDataModel.EnumStatsType.XP) - xp, 24.59f, 24.61f);
+		Assert.InRange(fat - Stat(StatDataModel.EnumStatsType.FAT), 1.22f, 1.24f);
 
 		// The rope hits the feet (the physics engine's trigger): two mistakes, then the fall.
 		Collider feet = Player.Instance.GetComponentInChildren<Collider>();
@@ -267,6 +275,24 @@ public class GymTests
 		StatsManager.Instance.SetResource(StatDataModel.EnumStatsType.STAMINA, 0f);
 		RewardCoins();
 		Assert.Contains(GameHost.Screen(), l => l.EndsWith(UI.LocalizationManager.Instance.GetLocalizedEntry("$reward.nostamina.text")));
+	}
+
+	[Fact]
+	public void AnActivityWhosePropDoesNotLoadStopsBackInTheGym()
+	{
+		NewPlayerInGym();
+		Unlock("TreadmillButton", "TreadmillButton: Treadmill");
+		PropDataModel prop = ActivityManager.Instance.GetActivity(Treadmill).GetPropData(1);
+
+		// A prefab without the treadmill's prop component, then no prefab name at all.
+		foreach (string prefab in new[] { "Props/Unknown", "" })
+		{
+			prop.SetProperty(prefab, "PrefabName");
+			Click("TreadmillButton");
+			Assert.True(GameHost.RunUntil(() => GameHost.InState<GameStateGym>() && Shows("CollectButton"), 5f));
+			Assert.Null(GameObject.Find("Unknown(Clone)"));
+			Click("CollectButton");
+		}
 	}
 
 	[Fact]
