@@ -56,11 +56,13 @@ public class ActivityPropPunchingBag : ActivityProp {
 
 	public	override void Run() {
 		currentStreak = 0;
+		StopCoroutine("FadeBag");
 		StartCoroutine("FadeBag", 0.8f);
 	}
 
 	public	override void Stop() {
 		ClearTargetInfo();
+		StopCoroutine("FadeBag");
 		StartCoroutine("FadeBag", 1.0f);
 		if(chainSound != null)
 		{
@@ -92,8 +94,8 @@ public class ActivityPropPunchingBag : ActivityProp {
 		int randomPunchType		= Random.Range(1, ((int)unlockedPunches) + 2);					// This adds 1 since ranges are exlusive for ints, then another 1 for the 0-indexed enum.
 		float screenTargetSize	= Screen.width / targetSizeScreenPercentage;
 		// Example with defaults, two targets and a streak of 2: 0.5 + 2*0.5*0.5 - 0.05*2 = 0.9
-		// seconds.
-		float newTime			= timePerTarget + (randomPunchType * timePerTarget * percentTimePerTarget) - (streakTimeReduction * currentStreak);		// Time per current targets....
+		// seconds. The streak takes off at most timePerTarget.
+		float newTime			= timePerTarget + (randomPunchType * timePerTarget * percentTimePerTarget) - Mathf.Min(streakTimeReduction * currentStreak, timePerTarget);		// Time per current targets....
 
 		currentInfo.punchType = (AnimationConstants.PunchType) (randomPunchType - 1);
 		currentInfo.SetTime(newTime);

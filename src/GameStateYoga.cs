@@ -160,13 +160,14 @@ public class GameStateYoga : GameStateActivity<ActivityPropYogaMat>
                 playerAnimator.SetFloat(AnimationConstants.Parameters.ActivitySpeed, currentLean);
 
                 // The player must sit at an edge for fallTimeout seconds before a fall is counted;
-                // a tap restores the timer.
+                // a tap or a fall restores the timer.
                 if (currentLean <= 0f || currentLean >= 10f)
                 {
                     currentFallTime -= Time.deltaTime;
                     if(currentFallTime <= 0f)
                     {
                         timesFallen++;
+                        currentFallTime = fallTimeout;
 
                         SoundManager.Instance.PlayFX("FX/StumbleTreadmill 01", 1f);
                         playerAnimator.SetTrigger(AnimationConstants.Triggers.ActivityFail);

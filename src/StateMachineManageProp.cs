@@ -56,21 +56,22 @@ public class StateMachineManageProp : StateMachineBehaviour {
 					{
 						string message = string.Format("[StateMachineManageProp] prefab {0} was not loaded",propName);
 						Utils.DebugLog.Error (message);
+						ready = true;
+						return;
 					}
 
 					GameObject goInstance = (GameObject)Instantiate(prefab);
 					var comp = goInstance.GetComponent<ActivityProp>();
 					var gameStateType = MonoBehaviourSingleton<GameStateManager>.Instance.currentGameState.GetType();
 						
-					// SetProp is looked up by name on the runtime type, so any game state without
-					// a public SetProp leaves ready false and keeps instantiating a new prop every
-					// frame.
+					// SetProp is looked up by name on the runtime type; a game state without a
+					// public SetProp gets no prop, and the instance is created once all the same.
 					var method = gameStateType.GetMethod("SetProp");
 					if(method != null)
 					{
 						method.Invoke(MonoBehaviourSingleton<GameStateManager>.Instance.currentGameState, new object[] {comp});
-						ready = true;
 					}
+					ready = true;
 					Utils.DebugLog.Info("[AnimationManageActivity] Created {0}", goInstance.name);
 				}
 			}

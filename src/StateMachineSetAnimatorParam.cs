@@ -37,7 +37,8 @@ public class StateMachineSetAnimatorParam : StateMachineBehaviour {
 		float animTime = (stateInfo.normalizedTime % 1.0f);
 
 		// Disallow duplciate triggers
-		if (!animParam.Equals(ParamValue) && animTime >= time){
+		float value;
+		if (!(float.TryParse(ParamValue, out value) && animParam.Equals(value)) && animTime >= time){
 			SetParamValue(animator);
 		}
 	}

@@ -114,8 +114,8 @@ public class TreadmillRangeController {
 			Utils.DebugLog.Info("[TreadmillRangeController] new size {0} lower than min {1}, clamping by adding {2}", newSize, minSize, extraSize);
 		}
 		
-		// This is the sum of the ends, not the width. E.g. [3,7] gives speed 0.1.
-		var totalSize = newLower + newUpper;
+		// This is the sum of the ends' distances from zero, not the width. E.g. [3,7] gives speed 0.1.
+		var totalSize = Mathf.Abs(newLower) + Mathf.Abs(newUpper);
 		// Something small so that it looks like it is pinching, dividing by 100 so that it doesnt look to fast
 		var speed = totalSize / 100f;
 		
@@ -158,7 +158,7 @@ public class TreadmillRangeController {
 		} while (tries < 10);
 
 		if (tries < 10) {
-			var totalSize = currentUpperRange + delta + (currentLowerRange + delta);
+			var totalSize = Mathf.Abs(currentUpperRange + delta) + Mathf.Abs(currentLowerRange + delta);
 			// Dividing by 100 so that it doesnt look to fast
 			var speed = totalSize / 100f;
 			

@@ -20,7 +20,16 @@ namespace UnityEngine
 				return null;
 			}
 			object[] args = m.GetParameters().Length == 1 ? new[] { value } : null;
-			return StartCoroutine((IEnumerator)m.Invoke(this, args));
+			Coroutine co = StartCoroutine((IEnumerator)m.Invoke(this, args));
+			if (co != null)
+				co.methodName = methodName;
+			return co;
+		}
+
+		// Stops the coroutines of this behaviour started by that method name.
+		public void StopCoroutine(string methodName)
+		{
+			World.StopCoroutines(this, methodName);
 		}
 
 		public void StopCoroutine(Coroutine routine)

@@ -174,6 +174,13 @@ namespace UnityEngine
 			return co;
 		}
 
+		internal static void StopCoroutines(Behaviour owner, string methodName)
+		{
+			foreach (Coroutine co in coroutines)
+				if (ReferenceEquals(co.owner, owner) && co.methodName == methodName)
+					co.done = true;
+		}
+
 		private static void StopCoroutines(Behaviour owner)
 		{
 			foreach (Coroutine co in coroutines)

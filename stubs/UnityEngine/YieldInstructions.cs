@@ -10,6 +10,7 @@ namespace UnityEngine
 		internal readonly MonoBehaviour owner;
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal bool done;
+		internal string methodName;
 		internal int readyFrame;
 		internal Func<bool> wait;
 
