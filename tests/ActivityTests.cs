@@ -140,9 +140,15 @@ public class ActivityTests
 		lean = Player.Instance.animator.GetFloat(AnimationConstants.Parameters.ActivitySpeed);
 		Tap("RightHand");
 		Assert.InRange(lean - Player.Instance.animator.GetFloat(AnimationConstants.Parameters.ActivitySpeed), 0.1f, 0.3f);
+
+		// Left alone, the lean drifts to an edge: one fall each fall timeout (1.5 s) there.
+		int falls = -1;
+		GameEngine.Instance.EventManager.AddListener<GameEvents.YogaFinished>(e => falls = e.TimesFallen);
+		GameHost.Command("wait 15", s => { });
 		StatsManager.Instance.SetResource(StatDataModel.EnumStatsType.STAMINA, 100f);
 		Assert.True(GameHost.RunUntil(() => GameHost.InState<GameStateBedroom>(), 10f));
 		Assert.True(StatsManager.Instance.IsFullResource(StatDataModel.EnumStatsType.STAMINA));
+		Assert.InRange(falls, 2, 8);
 		Assert.True(GameHost.RunUntil(() => PlayFabManager.Instance.HasReadOnlyData("LastYogaSessionDate")));
 		Assert.False(PlayerManager.Instance.CanPlayYoga);
 	}
@@ -208,6 +214,23 @@ public class ActivityTests
 		PunchMarkers();
 		Assert.Equal(xp + 3f, Stat(StatDataModel.EnumStatsType.XP), 3);
 		Assert.Equal(1, streaks);
+	}
+
+	[Fact]
+	public void MarkersKeepATimeLimitThroughALongPunchStreak()
+	{
+		StartGymActivity("BoxingButton", "com.fitthefat2.activity_boxing");
+		Click("OkButton");
+		Click("OkButton");
+		Assert.True(GameHost.RunUntil(Playing<ActivityPropPunchingBag>, 5f));
+		for (int punches = 0; punches < 64; punches++)
+		{
+			StatsManager.Instance.SetResource(StatDataModel.EnumStatsType.STAMINA, 100f);
+			PunchMarkers();
+		}
+		Assert.Contains("Punches: 64 punches", GameHost.Screen());
+		// At streak 16 a marker left alone still expires: a fail.
+		Assert.True(GameHost.RunUntil(() => Activity<ActivityPropPunchingBag>().currentState == GameStateActivity<ActivityPropPunchingBag>.State.Failure, 2f));
 	}
 
 	[Fact]
