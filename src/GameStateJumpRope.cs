@@ -99,9 +99,9 @@ public class GameStateJumpRope : GameStateActivity<ActivityPropJumpRope>
     {
         get
         {
-            // Needs more than minNumberOfTurns turns or the rating is 0. Example: 20 turns with 5
-            // fails gives (20 - 5) / 20 = 0.75.
-            float divisor = (float)propObject.Turns;
+            // Needs more than minNumberOfTurns turns (none without a prop) or the rating is 0.
+            // Example: 20 turns with 5 fails gives (20 - 5) / 20 = 0.75.
+            float divisor = propObject != null ? (float)propObject.Turns : 0f;
 
             if (divisor <= (float)minNumberOfTurns)
                 return 0f;

@@ -281,14 +281,14 @@ public class GymTests
 	public void AnActivityWhosePropDoesNotLoadStopsBackInTheGym()
 	{
 		NewPlayerInGym();
-		Unlock("TreadmillButton", "TreadmillButton: Treadmill");
-		PropDataModel prop = ActivityManager.Instance.GetActivity(Treadmill).GetPropData(1);
+		Unlock("JumpRopeButton", "JumpRopeButton: Jump rope");
+		PropDataModel prop = ActivityManager.Instance.GetActivity("com.fitthefat2.activity_jump_rope").GetPropData(1);
 
-		// A prefab without the treadmill's prop component, then no prefab name at all.
+		// A prefab without the rope's prop component, then no prefab name at all.
 		foreach (string prefab in new[] { "Props/Unknown", "" })
 		{
 			prop.SetProperty(prefab, "PrefabName");
-			Click("TreadmillButton");
+			Click("JumpRopeButton");
 			Assert.True(GameHost.RunUntil(() => GameHost.InState<GameStateGym>() && Shows("CollectButton"), 5f));
 			Assert.Null(GameObject.Find("Unknown(Clone)"));
 			Click("CollectButton");
