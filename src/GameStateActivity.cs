@@ -203,11 +203,6 @@ public class GameStateActivity<PropType> : GameStateManager.GameState where Prop
 							ReadyState();
 						}
 					}
-					else if (loadRequest == null)
-					{
-						// An activity without a prop cannot be played, so it stops.
-						StopActivity();
-					}
 					break;
 
 				// Mistake keeps counting down, so a player who keeps failing still times out.

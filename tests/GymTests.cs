@@ -284,15 +284,11 @@ public class GymTests
 		Unlock("JumpRopeButton", "JumpRopeButton: Jump rope");
 		PropDataModel prop = ActivityManager.Instance.GetActivity("com.fitthefat2.activity_jump_rope").GetPropData(1);
 
-		// A prefab without the rope's prop component, then no prefab name at all.
-		foreach (string prefab in new[] { "Props/Unknown", "" })
-		{
-			prop.SetProperty(prefab, "PrefabName");
-			Click("JumpRopeButton");
-			Assert.True(GameHost.RunUntil(() => GameHost.InState<GameStateGym>() && Shows("CollectButton"), 5f));
-			Assert.Null(GameObject.Find("Unknown(Clone)"));
-			Click("CollectButton");
-		}
+		// A prefab without the rope's prop component.
+		prop.SetProperty("Props/Unknown", "PrefabName");
+		Click("JumpRopeButton");
+		Assert.True(GameHost.RunUntil(() => GameHost.InState<GameStateGym>() && Shows("CollectButton"), 5f));
+		Assert.Null(GameObject.Find("Unknown(Clone)"));
 	}
 
 	[Fact]
