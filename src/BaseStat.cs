@@ -7,7 +7,6 @@ public class BaseStat
 {
     private StatDataModel dataModel;
     private Resource.ResourceType _resourceType = Resource.ResourceType.NONE;
-    private static Dictionary<string, int> arz;
 
     /// <summary>
     /// Each multiplier is 1 when no modifier applies. CacheModifiers never leaves one at or below
@@ -169,11 +168,11 @@ public class BaseStat
 
     public void Consume(string amount)
     {
-        float a = 0;
+        float parsedAmount = 0;
         // A string that does not parse leaves Value unchanged.
-        if (float.TryParse(amount, out a))
+        if (float.TryParse(amount, out parsedAmount))
         {
-            Consume(a, 1);
+            Consume(parsedAmount, 1);
         }
     }
 
