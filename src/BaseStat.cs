@@ -283,8 +283,7 @@ public class BaseStat
 
     public virtual BaseStat DeepCopy()
     {
-        BaseStat stat = new BaseStat(this);
-        return stat;
+        return new BaseStat(this);
     }
 
     public override string ToString()

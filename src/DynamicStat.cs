@@ -90,7 +90,6 @@ public class DynamicStat : BaseStat
 
     public override BaseStat DeepCopy()
     {
-        DynamicStat stat = new DynamicStat(this);
-        return stat;
+        return new DynamicStat(this);
     }
 }

@@ -188,7 +188,6 @@ public class FitnessStat : DynamicStat
 
     public override BaseStat DeepCopy()
     {
-        FitnessStat stat = new FitnessStat(this);
-        return stat;
+        return new FitnessStat(this);
     }
 }

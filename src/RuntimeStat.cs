@@ -81,8 +81,7 @@ public class RuntimeStat : BaseStat
         float amount = (float)StringToFormula.Eval(RateFormula) * modifiedRateFormula;
         // This assumes the rate is per second and the result is in minutes. For example, a Value
         // of 60 with a rate of -0.5 gives 2. A rate of zero divides by zero here.
-        float deltaTime = Mathf.Abs(Value / (amount * 60));
-        return deltaTime;
+        return Mathf.Abs(Value / (amount * 60));
     }
 
     public override float GetTimeToPercentValue(float percent)
@@ -90,22 +89,19 @@ public class RuntimeStat : BaseStat
         // percent is on a 0 to 100 scale. For example, 25 percent of a Max of 200 is 50.
         float valueInPercent = (percent * Max) / 100;
         float amount = (float)StringToFormula.Eval(RestoreFormula) * modifiedRestoreFormula;        
-        float deltaTime = Mathf.Abs((Value - valueInPercent)/(amount / System.Convert.ToSingle(Timers.ElapsedSuspendTime)));        
-        return deltaTime;
+        return Mathf.Abs((Value - valueInPercent)/(amount / System.Convert.ToSingle(Timers.ElapsedSuspendTime)));
     }
 
     public override float GetTimeToMaxValue()
     {
         float amount = (float)StringToFormula.Eval(RateFormula) * modifiedRateFormula;
-        float deltaTime = Mathf.Abs((Max - Value) / (amount / System.Convert.ToSingle(Timers.DeltaTime)));
-        return deltaTime;
+        return Mathf.Abs((Max - Value) / (amount / System.Convert.ToSingle(Timers.DeltaTime)));
     }
 
     public override float GetTimeToMaxValueRestored()
     {
         float amount = (float)StringToFormula.Eval(RestoreFormula) * modifiedRestoreFormula;
-        float deltaTime = Mathf.Abs((Max - Value) / (amount / System.Convert.ToSingle(Timers.ElapsedSuspendTime)));
-        return deltaTime;
+        return Mathf.Abs((Max - Value) / (amount / System.Convert.ToSingle(Timers.ElapsedSuspendTime)));
     }
 
     public override void Consume(float amount, float multiplier = 1.0f)
@@ -142,7 +138,6 @@ public class RuntimeStat : BaseStat
 
     public override BaseStat DeepCopy()
     {
-        RuntimeStat stat = new RuntimeStat(this);
-        return stat;
+        return new RuntimeStat(this);
     }
 }

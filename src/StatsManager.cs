@@ -107,14 +107,12 @@ public class StatsManager : DataManagerSingleton<StatsManager, StatDataModel>, M
 	public BaseStat GetStat(string name)
 	{
         // Compares names case-insensitively and returns null when no initialized stat matches.
-        var stat = initializedData.Find((t) => { return name.ToLowerInvariant().Equals(t.Name.ToLowerInvariant()); });               
-        return stat;
+        return initializedData.Find((t) => { return name.ToLowerInvariant().Equals(t.Name.ToLowerInvariant()); });
 	}
 
     public BaseStat GetStat(StatDataModel.EnumStatsType name)
     {
-        var stat = initializedData.Find((t) => { return t.StatType == name; });
-        return stat;
+        return initializedData.Find((t) => { return t.StatType == name; });
     }
 
 	/// <summary>
@@ -181,7 +179,7 @@ public class StatsManager : DataManagerSingleton<StatsManager, StatDataModel>, M
 		if (stat != null) {
 			// A stat whose Max is 0 makes this float division return infinity or NaN rather than
 			// throw.
-			return (float)stat.Value / (float)stat.Max;
+			return stat.Value / stat.Max;
 		}
 		
 		return 0f;
@@ -190,7 +188,7 @@ public class StatsManager : DataManagerSingleton<StatsManager, StatDataModel>, M
 	public float GetCurrentResource(StatDataModel.EnumStatsType statType) {
 		var stat = GetStat(statType);
 		if (stat != null) {
-			return (float)stat.Value;
+			return stat.Value;
 		}
 		
 		return 0f;
@@ -199,7 +197,7 @@ public class StatsManager : DataManagerSingleton<StatsManager, StatDataModel>, M
 	public float GetMaxResourceStorage(StatDataModel.EnumStatsType statType) {
 		var stat = GetStat(statType);
 		if (stat != null) {
-			return (float)stat.Max;
+			return stat.Max;
 		}
 		
 		return 0f;
