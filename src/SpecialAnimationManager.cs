@@ -204,8 +204,8 @@ public class SpecialAnimationManager : DataManagerSingleton<SpecialAnimationMana
     {
 
         string animName = string.Empty;
-        double totalActivityTime = Timers.ElapsedAloneTime;
-        if (totalActivityTime > 0)
+        double elapsedAloneTime = Timers.ElapsedAloneTime;
+        if (elapsedAloneTime > 0)
         {
             //if hungry define
             bool isHungry = StatsManager.Instance.GetCurrentResource(StatDataModel.EnumStatsType.FOOD) <= 0;
@@ -214,18 +214,18 @@ public class SpecialAnimationManager : DataManagerSingleton<SpecialAnimationMana
                 SpecialAnimationDataModel animHungry = GetAnimationByCategory(SpecialAnimationDataModel.EnumAnimationType.HUNGER);
                 // animHungry is not null-checked, so the data must contain a HUNGER entry whenever
                 // FOOD can reach zero.
-                if (totalActivityTime > animHungry.MinInactivityTime)
+                if (elapsedAloneTime > animHungry.MinInactivityTime)
                 {
                     animName = animHungry.RandomAnimation;
                 }
                 else
                 {
-                    animName = GetAnimationByTime(totalActivityTime);
+                    animName = GetAnimationByTime(elapsedAloneTime);
                 }
             }
             else
             {
-                animName = GetAnimationByTime(totalActivityTime);
+                animName = GetAnimationByTime(elapsedAloneTime);
             }
 
             // An empty name from GetAnimationByTime is passed through here and must map to an id
@@ -343,8 +343,7 @@ public class SpecialAnimationManager : DataManagerSingleton<SpecialAnimationMana
     /// <returns></returns>
     public SpecialAnimationDataModel GetAnimationByCategory(SpecialAnimationDataModel.EnumAnimationType animType)
     {
-        SpecialAnimationDataModel animMinorInactivity = itemList.Find(e => e.EAnimationType == animType);
-        return animMinorInactivity;
+        return itemList.Find(e => e.EAnimationType == animType);
     }
 
     /// <summary>
