@@ -35,7 +35,7 @@ public class SmoothFollowCamera : MonoBehaviour
 		CameraSettingsDataModel current = settings[settings.Count - 1];
 		float distance = current.GetProperty<float>(6f, "Distance");
 		float height = current.GetProperty<float>(2f, "Height");
-		float pitch = Mathf.Atan2(height - current.GetProperty<float>(1f, "LookAtHeight"), distance) * 57.29578f;
+		float pitch = Mathf.Atan2(height - current.GetProperty<float>(1f, "LookAtHeight"), distance) * Mathf.Rad2Deg;
 		float step = Mathf.Clamp01(current.GetProperty<float>(3f, "Damping") * Time.deltaTime);
 
 		transform.position = Vector3.Lerp(transform.position, Player.Instance.cameraTransform.position + new Vector3(0f, height, -distance), step);
