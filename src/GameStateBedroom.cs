@@ -137,8 +137,8 @@ public class GameStateBedroom : GameStateDrinkPowerup
 			if(loadRequest != null && loadRequest.isDone)
 			{
 				GameObject propObj = loadRequest.asset as GameObject;
-				GameObject gameObj = GameObject.Instantiate(propObj) as GameObject;
-				bedProp = gameObj.GetComponent<ActivityProp>();
+				GameObject propInstance = GameObject.Instantiate(propObj) as GameObject;
+				bedProp = propInstance.GetComponent<ActivityProp>();
 				bedProp.DataModel = sleepActivityModel.GetPropData( currentLevel );
 				
 				// Fills this state's DataBound fields (cheat meal limits, bite amounts) from the

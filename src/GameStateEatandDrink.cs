@@ -66,8 +66,8 @@ public class GameStateEatandDrink : GameStateDrinkPowerup
 				if (loadRequest.isDone)
 				{
 					GameObject prefab = loadRequest.asset as GameObject;
-					GameObject obj = GameObject.Instantiate(prefab) as GameObject;
-					propObject = obj.GetComponent<ActivityPropEatObject>();
+					GameObject propInstance = GameObject.Instantiate(prefab) as GameObject;
+					propObject = propInstance.GetComponent<ActivityPropEatObject>();
 					propObject.DataModel = activityModel.GetPropData(ActivityManager.Instance.GetActivityLevel(activityModel.ItemId));
 					loadRequest = null;
 					eatState = EatState.WaitingForFood;

@@ -434,7 +434,7 @@ public class GameStateSleep : GameStateActivity<ActivityProp>
         Player.Instance.SetWardrobeColor(!lightsOn);
     }
 
-    void SetLights(GameObject obj)
+    void SetLights(GameObject lights)
     {
         lightsOn = !lightsOn;
         SleepActivityPropManager.Instance.LightsOn.gameObject.SetActive(lightsOn);
@@ -443,7 +443,7 @@ public class GameStateSleep : GameStateActivity<ActivityProp>
         // toggle.
         if (_lightmapSwitcher == null)
         {
-            _lightmapSwitcher = obj.GetComponent<LightMapSwitcher>();
+            _lightmapSwitcher = lights.GetComponent<LightMapSwitcher>();
         }
         _lightmapSwitcher.SetLight(lightsOn);
 
