@@ -187,16 +187,16 @@ public class PlayerWalkController : MonoBehaviour
 		return cameraAngle.y;
 	}
 
-	void DetectionController(Transform detectionObj, bool stats)
+	void DetectionController(Transform detectionObj, bool active)
 	{
-		detectionObj.gameObject.SetActive(stats);
+		detectionObj.gameObject.SetActive(active);
 	}
 
-	void SmoothMovePlayer(Transform obj, Vector3 from, Vector3 to, float speed)
+	void SmoothMovePlayer(Transform player, Vector3 from, Vector3 to, float speed)
 	{
 
-		Vector3 transform = obj.transform.position;
-		transform = Vector3.MoveTowards(from, to, speed * Time.deltaTime);
-		obj.transform.position = transform;
+		Vector3 position = player.transform.position;
+		position = Vector3.MoveTowards(from, to, speed * Time.deltaTime);
+		player.transform.position = position;
 	}
 }
