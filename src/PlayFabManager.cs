@@ -1048,11 +1048,11 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>, ManagerInt
             if (jsonResult.ContainsKey("CurrencyBalance"))
             {
                 JsonObject obj = jsonResult["CurrencyBalance"] as JsonObject;
-                Dictionary<string, int> result2 = new Dictionary<string, int>();
+                Dictionary<string, int> balances = new Dictionary<string, int>();
 
-                foreach (string key in obj.Keys) { result2[key] = System.Convert.ToInt32(obj[key]); }
+                foreach (string key in obj.Keys) { balances[key] = System.Convert.ToInt32(obj[key]); }
 
-                MonoBehaviourSingleton<InventoryManager>.Instance.SetVirtualCurrencies(result2);
+                MonoBehaviourSingleton<InventoryManager>.Instance.SetVirtualCurrencies(balances);
             }
 
             if (jsonResult.ContainsKey("UserData"))
@@ -1066,7 +1066,7 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>, ManagerInt
                     // The incoming set replaces the whole cache; keys it leaves out are dropped
                     // locally.
                     JsonObject dic = obj["UserData"] as JsonObject;
-                    Dictionary<string, UserDataRecord> result2 = new Dictionary<string, UserDataRecord>();
+                    Dictionary<string, UserDataRecord> records = new Dictionary<string, UserDataRecord>();
 
                     foreach (string key in dic.Keys)
                     {
@@ -1074,10 +1074,10 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>, ManagerInt
                         UserDataRecord rec = new UserDataRecord();
                         rec.Value = (string)System.Convert.ChangeType(val["Value"], typeof(string));
                         rec.LastUpdated = (DateTime)System.Convert.ChangeType(val["LastUpdated"], typeof(DateTime));
-                        result2[key] = rec;
+                        records[key] = rec;
                     }
 
-                    this.userData = result2;
+                    this.userData = records;
                     this.userDataVersion = newVersion;
                 }
             }
@@ -1091,7 +1091,7 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>, ManagerInt
                 if (newVersion > this.userReadOnlyDataVersion && obj.ContainsKey("ReadOnlyData"))
                 {
                     JsonObject dic = obj["ReadOnlyData"] as JsonObject;
-                    Dictionary<string, UserDataRecord> result2 = new Dictionary<string, UserDataRecord>();
+                    Dictionary<string, UserDataRecord> records = new Dictionary<string, UserDataRecord>();
 
                     foreach (string key in dic.Keys)
                     {
@@ -1099,10 +1099,10 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>, ManagerInt
                         UserDataRecord rec = new UserDataRecord();
                         rec.Value = (string)System.Convert.ChangeType(val["Value"], typeof(string));
                         rec.LastUpdated = (DateTime)System.Convert.ChangeType(val["LastUpdated"], typeof(DateTime));
-                        result2[key] = rec;
+                        records[key] = rec;
                     }
 
-                    this.userReadOnlyData = result2;
+                    this.userReadOnlyData = records;
                     this.userReadOnlyDataVersion = newVersion;
                 }
             }
@@ -1117,8 +1117,7 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>, ManagerInt
 
             if (jsonResult.ContainsKey("CurrencyReward"))
             {
-                object cost = jsonResult["CurrencyReward"];
-                coinsReward = System.Convert.ToUInt32(cost);
+                coinsReward = System.Convert.ToUInt32(jsonResult["CurrencyReward"]);
             }
 
             if (jsonResult.ContainsKey("UnlockedItems"))
