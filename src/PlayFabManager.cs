@@ -136,7 +136,7 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>, ManagerInt
         {
             // Every cloud script call pins the revision given for the running bundle version, so
             // the client and server script stay matched.
-            int Script = MonoBehaviourSingleton<VersionManager>.Instance.GetData(CurrentBundleVersion.version).CloudScript;
+            int cloudScriptRevision = MonoBehaviourSingleton<VersionManager>.Instance.GetData(CurrentBundleVersion.version).CloudScript;
 
             // An empty read-only data set is taken to mean a fresh account: local prefs are wiped
             // and the account-creation script runs instead of migration.
@@ -163,7 +163,7 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>, ManagerInt
                     },
                     GeneratePlayStreamEvent = true,
                     RevisionSelection = CloudScriptRevisionOption.Specific,
-                    SpecificRevision = Script
+                    SpecificRevision = cloudScriptRevision
                 };
 
                 PlayFabClientAPI.ExecuteCloudScript(request, OnCreateNewAccountScript, OnCallbackError);
@@ -178,7 +178,7 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>, ManagerInt
                     FunctionName = "onMigrateData",
                     GeneratePlayStreamEvent = true,
                     RevisionSelection = CloudScriptRevisionOption.Specific,
-                    SpecificRevision = Script
+                    SpecificRevision = cloudScriptRevision
                 };
 
                 PlayFabClientAPI.ExecuteCloudScript(request,
