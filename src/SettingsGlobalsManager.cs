@@ -37,34 +37,29 @@ public class SettingsGlobalsManager : DataManagerSingleton<SettingsGlobalsManage
     public SettingsGlobalsDataModel GetSettings(string name) {
         // Find matches names exactly and case-sensitively, returns the first entry on duplicates,
         // and returns null when nothing matches, so callers must check for null.
-        var found = itemList.Find(e => e.Name == name);
-        return found;
+        return itemList.Find(e => e.Name == name);
     }
 
     //------------------------------------------------------------------------------
     public SettingsGlobalsDataModel GetCPLByName(string name) {
         // This is the same lookup as GetSettings.
-        var found = itemList.Find(e => e.Name == name);
-        return found;
+        return itemList.Find(e => e.Name == name);
     }
 
     //------------------------------------------------------------------------------
     public SettingsGlobalsDataModel GetSecondsForNextGift() {
         // The name must match the loaded data's entry exactly, or null comes back.
-        var found = itemList.Find(e => e.Name == "SecondsNextFreeGift");
-        return found;
+        return itemList.Find(e => e.Name == "SecondsNextFreeGift");
     }
 
     //------------------------------------------------------------------------------
     public SettingsGlobalsDataModel GetHealthDataDailyLimits() {
-        var found = itemList.Find(e => e.Name == "HealthDataDailyLimits");
-        return found;
+        return itemList.Find(e => e.Name == "HealthDataDailyLimits");
     }
 
     //------------------------------------------------------------------------------
     public SettingsGlobalsDataModel GetGameSettings() {
-        var found = itemList.Find(e => e.Name == "GameSettings");
-        return found;
+        return itemList.Find(e => e.Name == "GameSettings");
     }
     //------------------------------------------------------------------------------
     public bool IsCostFixed() {
