@@ -111,7 +111,7 @@ public class GameStateInit : GameStateManager.GameState
 		}
 
 		GameObject prefab = Resources.Load<GameObject>(PlayerPrefabPath);
-		GameObject player = UnityEngine.Object.Instantiate(prefab) as GameObject;
+		GameObject player = UnityEngine.Object.Instantiate(prefab);
 		DebugLog.Info("[GameStateInit] Created {0}", player.name);
 	}
 }
