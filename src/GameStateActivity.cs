@@ -134,18 +134,18 @@ public class GameStateActivity<PropType> : GameStateManager.GameState where Prop
 						}
 						else
 						{
-							GameObject obj = UnityObjectExtensions.Instantiate(prefab, prefab.transform.position, prefab.transform.rotation);
-							if (obj != null)
+							GameObject propInstance = UnityObjectExtensions.Instantiate(prefab, prefab.transform.position, prefab.transform.rotation);
+							if (propInstance != null)
 							{
-								PropType prop = obj.GetComponent<PropType>();
+								PropType prop = propInstance.GetComponent<PropType>();
 								if (prop != null)
 								{
 									SetProp(prop);
 								}
 								else
 								{
-									error = string.Format("[GameStateActivity] no prop component {0} in {1}", typeof(PropType), obj);
-									GameObject.Destroy(obj);
+									error = string.Format("[GameStateActivity] no prop component {0} in {1}", typeof(PropType), propInstance);
+									GameObject.Destroy(propInstance);
 								}
 							}
 							else
