@@ -20,7 +20,7 @@ public class GameStateTreadmill : GameStateActivity<ActivityPropTreadmill>
 
     private System.DateTime lastStumble = System.DateTime.Now;
 
-    private float stopDeleration = 50.0f;
+    private float stopDeceleration = 50.0f;
     private float continuousPerfectTime;
     private float totalPerfectRunTime;
     private float totalRunTime;
@@ -170,9 +170,9 @@ public class GameStateTreadmill : GameStateActivity<ActivityPropTreadmill>
         float currentSpeed = playerAnimator.GetFloat(AnimationConstants.Parameters.ActivitySpeed) * 100.0f;
         if (currentState == State.Stopping)
         {
-            // While stopping, speed falls at stopDeleration per second, so from 50 it reaches 0 in
+            // While stopping, speed falls at stopDeceleration per second, so from 50 it reaches 0 in
             // about one second and the state moves to Ending.
-            currentSpeed = Mathf.Clamp(currentSpeed - (stopDeleration * Time.deltaTime), 0, maxSpeed);
+            currentSpeed = Mathf.Clamp(currentSpeed - (stopDeceleration * Time.deltaTime), 0, maxSpeed);
             if (currentSpeed <= 0)
             {
                 currentSpeed = 0;
