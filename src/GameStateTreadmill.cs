@@ -166,7 +166,7 @@ public class GameStateTreadmill : GameStateActivity<ActivityPropTreadmill>
         base.Update();
 
         // The animator parameter holds speed as a fraction; multiplying by 100 gives the
-        // 0..maxSpeed scale used here, and line 276 divides back before storing.
+        // 0..maxSpeed scale used here, and the end of Update divides back before storing.
         float currentSpeed = playerAnimator.GetFloat(AnimationConstants.Parameters.ActivitySpeed) * 100.0f;
         if (currentState == State.Stopping)
         {
