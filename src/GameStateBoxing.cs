@@ -202,7 +202,7 @@ public class GameStateBoxing : GameStateActivity<ActivityPropPunchingBag>
 					{
 						int streak = currentPunchCount / punchesForStreak;
 						
-						result_multiplier = (float)streakMultiplier * (float)streak;
+						result_multiplier = streakMultiplier * streak;
 						propObject.SetStreak(streak);
 
 						GameEngine.Instance.EventManager.Raise(new GameEvents.BoxingStreakUpdate() {Quantity = 1});
@@ -218,7 +218,7 @@ public class GameStateBoxing : GameStateActivity<ActivityPropPunchingBag>
 					// Only the first effect whose check passes for this rating is applied.
 					foreach(PropEffectsDataModel effect in propObject.DataModel.EffectList)
 					{
-						if(effect.CheckAndApplyEffects( (float) result.punchRating, result_multiplier))
+						if(effect.CheckAndApplyEffects( result.punchRating, result_multiplier))
 						{
 							DebugLog.Info("[GameStateBoxing] Effect {0} amount {1} rating {2}", effect.Tag, effect.Stats.ToString(), result.punchRating);
 							break;
