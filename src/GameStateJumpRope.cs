@@ -101,9 +101,9 @@ public class GameStateJumpRope : GameStateActivity<ActivityPropJumpRope>
         {
             // Needs more than minNumberOfTurns turns (none without a prop) or the rating is 0.
             // Example: 20 turns with 5 fails gives (20 - 5) / 20 = 0.75.
-            float divisor = propObject != null ? (float)propObject.Turns : 0f;
+            float divisor = propObject != null ? propObject.Turns : 0f;
 
-            if (divisor <= (float)minNumberOfTurns)
+            if (divisor <= minNumberOfTurns)
                 return 0f;
 
             return ((float)propObject.Turns - (float)numberOfFails) / divisor;
