@@ -226,17 +226,17 @@ public class GameStateJumpRope : GameStateActivity<ActivityPropJumpRope>
                 jumpsForRound++;
                 numberOfJumps++;
 
-                var jumpSpeedMultiplier = 1f;
+                var multiplier = 1f;
 
                 if (jumpsForRound >= jumpsForStreak)
                 {
                     // Integer division, so the multiplier goes up in whole streaks: 250 jumps with
                     // jumpsForStreak 100 gives 2.
-                    var streakMultiplied = jumpsForRound / jumpsForStreak;
-                    jumpSpeedMultiplier = streakMultiplier * streakMultiplied;
-                    Utils.DebugLog.Info("[GameStateJumpRope] streak {0} multiplier {1}", streakMultiplied, jumpSpeedMultiplier);
+                    var streak = jumpsForRound / jumpsForStreak;
+                    multiplier = streakMultiplier * streak;
+                    Utils.DebugLog.Info("[GameStateJumpRope] streak {0} multiplier {1}", streak, multiplier);
                 }
-                jumpEffect.ApplyEffects(jumpSpeedMultiplier);
+                jumpEffect.ApplyEffects(multiplier);
 
                 GUIManager.Instance.HUDJumpRopeViewController.SetJumpsNumber(jumpsForRound);
             }
