@@ -97,15 +97,13 @@ public class PropDataModel : DurableShopItemDataModel {
 	/// Returns null when no effect has this level. EffectList must be non-null or Find throws.
 	/// </summary>
 	public PropEffectsDataModel GetEffect(int level) {
-		var effe = EffectList.Find(e => e.Level == level);
-		return effe;
+		return EffectList.Find(e => e.Level == level);
 	}
 	
 	/// <summary>
 	/// Tags are compared case-insensitively; a null Tag on any effect or a null argument throws.
 	/// </summary>
 	public PropEffectsDataModel GetEffect(string tag) {
-		var effe = EffectList.Find(e => e.Tag.ToLowerInvariant().Equals(tag.ToLowerInvariant()));
-		return effe;
+		return EffectList.Find(e => e.Tag.ToLowerInvariant().Equals(tag.ToLowerInvariant()));
 	}
 }
