@@ -44,12 +44,12 @@ public class PropDataModel : DurableShopItemDataModel {
 				// Stays null when "Effects" is absent or not an array, so it is retried on every
 				// read and callers must handle null.
 				if (parsedData.ContainsKey("Effects")) {
-					var a = parsedData["Effects"] as JsonArray;
-					if (a != null) {
+					var effects = parsedData["Effects"] as JsonArray;
+					if (effects != null) {
 						_effectList = new List<PropEffectsDataModel>();
-						foreach (JsonObject o in a) {
-							var e = new PropEffectsDataModel(o);
-							_effectList.Add(e);
+						foreach (JsonObject effectData in effects) {
+							var effect = new PropEffectsDataModel(effectData);
+							_effectList.Add(effect);
 						}
 					} else {
 						DebugLog.Error("[{0}] error decoding data", GetType().Name);
