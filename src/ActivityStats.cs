@@ -20,7 +20,7 @@ public class ActivityStats
         // Modifiers are not part of a copy.
         foreach (BaseStat stat in statList)
         {
-            BaseStat newStat = (BaseStat) stat.DeepCopy();
+            BaseStat newStat = stat.DeepCopy();
             stats.Add(newStat);
         }
     }
