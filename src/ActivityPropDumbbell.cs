@@ -65,11 +65,11 @@ public class ActivityPropDumbbell : ActivityProp {
 	public void ShowVFX() {
 		// One smoke effect per dumbbell at its current world position; each copy destroys itself
 		// after two seconds.
-		GameObject rightObj = Instantiate(SmokeEffect, RightDumbbell.transform.position, Quaternion.identity) as GameObject;
-		GameObject leftObj = Instantiate(SmokeEffect, LeftDumbbell.transform.position, Quaternion.identity) as GameObject;
+		GameObject rightSmoke = Instantiate(SmokeEffect, RightDumbbell.transform.position, Quaternion.identity) as GameObject;
+		GameObject leftSmoke = Instantiate(SmokeEffect, LeftDumbbell.transform.position, Quaternion.identity) as GameObject;
 
-		GameObject.Destroy(rightObj, 2.0f);
-		GameObject.Destroy(leftObj, 2.0f);
+		GameObject.Destroy(rightSmoke, 2.0f);
+		GameObject.Destroy(leftSmoke, 2.0f);
 	}
 
 	public	void ShowDumbbells(bool show) {
