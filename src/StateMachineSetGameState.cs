@@ -24,11 +24,11 @@ public class StateMachineSetGameState : StateMachineBehaviour
 			var gameState = MonoBehaviourSingleton<GameStateManager>.Instance.currentGameState as GameStateActivity<ActivityProp>;
 			if (gameState != null)
 			{
-				// GameStateName must be a type name Type.GetType can resolve; otherwise t is null
-				// and CreateInstance throws.
-				var t = System.Type.GetType(GameStateName);
+				// GameStateName must be a type name Type.GetType can resolve; otherwise gameStateType
+				// is null and CreateInstance throws.
+				var gameStateType = System.Type.GetType(GameStateName);
 				// A type that is not a GameState gives a null instance to ChangeGameState.
-				var instance = System.Activator.CreateInstance(t) as GameStateManager.GameState;
+				var instance = System.Activator.CreateInstance(gameStateType) as GameStateManager.GameState;
 				MonoBehaviourSingleton<GameStateManager>.Instance.ChangeGameState(instance);
 			}
 		}
@@ -48,8 +48,8 @@ public class StateMachineSetGameState : StateMachineBehaviour
 			var gameState = MonoBehaviourSingleton<GameStateManager>.Instance.currentGameState as GameStateActivity<ActivityProp>;
 			if (gameState != null)
 			{
-				var t = System.Type.GetType(GameStateName);
-				var instance = System.Activator.CreateInstance(t) as GameStateManager.GameState;
+				var gameStateType = System.Type.GetType(GameStateName);
+				var instance = System.Activator.CreateInstance(gameStateType) as GameStateManager.GameState;
 				MonoBehaviourSingleton<GameStateManager>.Instance.ChangeGameState(instance);
 			}
 		}
