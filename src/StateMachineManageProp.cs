@@ -60,8 +60,8 @@ public class StateMachineManageProp : StateMachineBehaviour {
 						return;
 					}
 
-					GameObject goInstance = (GameObject)Instantiate(prefab);
-					var comp = goInstance.GetComponent<ActivityProp>();
+					GameObject goInstance = Instantiate(prefab);
+					var prop = goInstance.GetComponent<ActivityProp>();
 					var gameStateType = MonoBehaviourSingleton<GameStateManager>.Instance.currentGameState.GetType();
 						
 					// SetProp is looked up by name on the runtime type; a game state without a
@@ -69,7 +69,7 @@ public class StateMachineManageProp : StateMachineBehaviour {
 					var method = gameStateType.GetMethod("SetProp");
 					if(method != null)
 					{
-						method.Invoke(MonoBehaviourSingleton<GameStateManager>.Instance.currentGameState, new object[] {comp});
+						method.Invoke(MonoBehaviourSingleton<GameStateManager>.Instance.currentGameState, new object[] {prop});
 					}
 					ready = true;
 					Utils.DebugLog.Info("[AnimationManageActivity] Created {0}", goInstance.name);
@@ -87,9 +87,9 @@ public class StateMachineManageProp : StateMachineBehaviour {
 					return;
 				}
 
-				var comp = go.GetComponentInChildren<ActivityProp>();
+				var prop = go.GetComponentInChildren<ActivityProp>();
 
-				if (comp != null)
+				if (prop != null)
 				{
 				}
 
