@@ -51,9 +51,7 @@ namespace UI.Controllers
 
         public static HUDActivitiesViewController Create()
         {
-            HUDActivitiesViewController controller = new HUDActivitiesViewController();
-
-            return controller;
+            return new HUDActivitiesViewController();
         }
 
         private void RegisterEvents()

@@ -24,8 +24,7 @@ namespace UI.Controllers
 
 		public static HUDJumpRopeViewController Create()
 		{
-			HUDJumpRopeViewController controller = new HUDJumpRopeViewController();
-			return controller;
+			return new HUDJumpRopeViewController();
 		}
 
 		private void RegisterEvents()

@@ -19,9 +19,7 @@ namespace UI.Controllers {
 		}
 
 		public static HUDTreadmillViewController Create() {
-			HUDTreadmillViewController controller = new HUDTreadmillViewController();
-
-			return controller;
+			return new HUDTreadmillViewController();
 		}
 
 		public override void Hide() {

@@ -19,9 +19,7 @@ namespace UI.Controllers
 		}
 
 		public static HUDYogaViewController Create() {
-			HUDYogaViewController controller = new HUDYogaViewController();
-
-			return controller;
+			return new HUDYogaViewController();
 		}
 
 		private void RegisterEvents()
