@@ -179,7 +179,7 @@ namespace UI.Controllers
                     if (success)
                     {
                         // A successful unlock always lands on level 1.
-                        GameEngine.Instance.EventManager.Raise(new GameEvents.ActivityLevel { ItemId = activityData.ItemId, Level = (uint)1});
+                        GameEngine.Instance.EventManager.Raise(new GameEvents.ActivityLevel { ItemId = activityData.ItemId, Level = 1});
                         // - Active / Lock State Button
                         // - Update to Upgrade Button
                         ActiveButtons();
@@ -194,7 +194,7 @@ namespace UI.Controllers
             else
             {
                 // The popup is given the price of the activity, not the shortfall.
-                PopupNoCoinsViewController.Init((float)coins);
+                PopupNoCoinsViewController.Init(coins);
                 PopupNoCoinsViewController.ShowView();
                 PopupNoCoinsViewController.PopupNoCoinsView.SkipVideoButton.ButtonClicked -= (sender, e) => {
                     OnUnlockActivityButtonClicked(activityData);
@@ -293,7 +293,7 @@ namespace UI.Controllers
             else
             {
                 // The popup is given the discounted price, not the shortfall.
-                PopupNoCoinsViewController.Init((float)coins);
+                PopupNoCoinsViewController.Init(coins);
                 PopupNoCoinsViewController.ShowView();
                 PopupNoCoinsViewController.PopupNoCoinsView.SkipVideoButton.ButtonClicked -= (sender, e) =>
                 {
