@@ -9,15 +9,15 @@ namespace UI.Controllers
 	/// </summary>
 	public class HUDJumpRopeViewController : HUDBaseController {
 
-		private HUDJumpRopeViewPresenter _jumpRopView;
+		private HUDJumpRopeViewPresenter _jumpRopeView;
 
 		public HUDJumpRopeViewController()
 		{
 			InstantiateHud(UIPaths.KHUDJumpRopeView);
 			// The prefab at KHUDJumpRopeView must carry a HUDJumpRopeViewPresenter, or this cast
 			// throws.
-			_jumpRopView = (HUDJumpRopeViewPresenter)HudView;
-			_jumpRopView.InitButtons();
+			_jumpRopeView = (HUDJumpRopeViewPresenter)HudView;
+			_jumpRopeView.InitButtons();
 
 			RegisterEvents();
 		}
@@ -29,14 +29,14 @@ namespace UI.Controllers
 
 		private void RegisterEvents()
 		{
-			_jumpRopView.OnStopActivityButtonClickedEvent += OnStopActivityClicked;
-			_jumpRopView.OnTutorialActivityButtonClickedEvent += OnTutorialActivityClicked;
+			_jumpRopeView.OnStopActivityButtonClickedEvent += OnStopActivityClicked;
+			_jumpRopeView.OnTutorialActivityButtonClickedEvent += OnTutorialActivityClicked;
 		}
 
 		private void UnregisterEvents()
 		{
-			_jumpRopView.OnStopActivityButtonClickedEvent -= OnStopActivityClicked;
-			_jumpRopView.OnTutorialActivityButtonClickedEvent -= OnTutorialActivityClicked;
+			_jumpRopeView.OnStopActivityButtonClickedEvent -= OnStopActivityClicked;
+			_jumpRopeView.OnTutorialActivityButtonClickedEvent -= OnTutorialActivityClicked;
 		}
 
 		/// <summary>
@@ -88,19 +88,19 @@ namespace UI.Controllers
 		/// </summary>
 		public void ActiveStopButton()
 		{
-			_jumpRopView.ActiveStopButton ();
-			_jumpRopView.ActiveTutorialButton ();
+			_jumpRopeView.ActiveStopButton ();
+			_jumpRopeView.ActiveTutorialButton ();
 		}
 
 		public void HideStopButton()
 		{
-			_jumpRopView.HideStopButton ();
-			_jumpRopView.HideTutorialButton ();
+			_jumpRopeView.HideStopButton ();
+			_jumpRopeView.HideTutorialButton ();
 		}
 
 		public void SetJumpsNumber(int jumps)
 		{
-			_jumpRopView.SetJumpsNumber ( jumps );
+			_jumpRopeView.SetJumpsNumber ( jumps );
 		}
 
 		/// <summary>
@@ -109,7 +109,7 @@ namespace UI.Controllers
 		public override UnityEngine.GameObject GetButtonElement(UIButtonType type) {
 			switch (type) {
 			case UIButtonType.ActivityStopButton:
-				return _jumpRopView.StopActivityButton.gameObject;
+				return _jumpRopeView.StopActivityButton.gameObject;
 			}
 			return null;
 		}
