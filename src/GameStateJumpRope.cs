@@ -101,9 +101,9 @@ public class GameStateJumpRope : GameStateActivity<ActivityPropJumpRope>
         {
             // Needs more than minNumberOfTurns turns (none without a prop) or the rating is 0.
             // Example: 20 turns with 5 fails gives (20 - 5) / 20 = 0.75.
-            float divisor = propObject != null ? (float)propObject.Turns : 0f;
+            float divisor = propObject != null ? propObject.Turns : 0f;
 
-            if (divisor <= (float)minNumberOfTurns)
+            if (divisor <= minNumberOfTurns)
                 return 0f;
 
             return ((float)propObject.Turns - (float)numberOfFails) / divisor;
@@ -226,17 +226,17 @@ public class GameStateJumpRope : GameStateActivity<ActivityPropJumpRope>
                 jumpsForRound++;
                 numberOfJumps++;
 
-                var jumpSpeedMultiplier = 1f;
+                var multiplier = 1f;
 
                 if (jumpsForRound >= jumpsForStreak)
                 {
                     // Integer division, so the multiplier goes up in whole streaks: 250 jumps with
                     // jumpsForStreak 100 gives 2.
-                    var streakMultiplied = jumpsForRound / jumpsForStreak;
-                    jumpSpeedMultiplier = streakMultiplier * streakMultiplied;
-                    Utils.DebugLog.Info("[GameStateJumpRope] streak {0} multiplier {1}", streakMultiplied, jumpSpeedMultiplier);
+                    var streak = jumpsForRound / jumpsForStreak;
+                    multiplier = streakMultiplier * streak;
+                    Utils.DebugLog.Info("[GameStateJumpRope] streak {0} multiplier {1}", streak, multiplier);
                 }
-                jumpEffect.ApplyEffects(jumpSpeedMultiplier);
+                jumpEffect.ApplyEffects(multiplier);
 
                 GUIManager.Instance.HUDJumpRopeViewController.SetJumpsNumber(jumpsForRound);
             }

@@ -20,7 +20,7 @@ public class GameStateTreadmill : GameStateActivity<ActivityPropTreadmill>
 
     private System.DateTime lastStumble = System.DateTime.Now;
 
-    private float stopDeleration = 50.0f;
+    private float stopDeceleration = 50.0f;
     private float continuousPerfectTime;
     private float totalPerfectRunTime;
     private float totalRunTime;
@@ -166,13 +166,13 @@ public class GameStateTreadmill : GameStateActivity<ActivityPropTreadmill>
         base.Update();
 
         // The animator parameter holds speed as a fraction; multiplying by 100 gives the
-        // 0..maxSpeed scale used here, and line 276 divides back before storing.
+        // 0..maxSpeed scale used here, and the end of Update divides back before storing.
         float currentSpeed = playerAnimator.GetFloat(AnimationConstants.Parameters.ActivitySpeed) * 100.0f;
         if (currentState == State.Stopping)
         {
-            // While stopping, speed falls at stopDeleration per second, so from 50 it reaches 0 in
+            // While stopping, speed falls at stopDeceleration per second, so from 50 it reaches 0 in
             // about one second and the state moves to Ending.
-            currentSpeed = Mathf.Clamp(currentSpeed - (stopDeleration * Time.deltaTime), 0, maxSpeed);
+            currentSpeed = Mathf.Clamp(currentSpeed - (stopDeceleration * Time.deltaTime), 0, maxSpeed);
             if (currentSpeed <= 0)
             {
                 currentSpeed = 0;

@@ -44,12 +44,12 @@ public class PropDataModel : DurableShopItemDataModel {
 				// Stays null when "Effects" is absent or not an array, so it is retried on every
 				// read and callers must handle null.
 				if (parsedData.ContainsKey("Effects")) {
-					var a = parsedData["Effects"] as JsonArray;
-					if (a != null) {
+					var effects = parsedData["Effects"] as JsonArray;
+					if (effects != null) {
 						_effectList = new List<PropEffectsDataModel>();
-						foreach (JsonObject o in a) {
-							var e = new PropEffectsDataModel(o);
-							_effectList.Add(e);
+						foreach (JsonObject effectData in effects) {
+							var effect = new PropEffectsDataModel(effectData);
+							_effectList.Add(effect);
 						}
 					} else {
 						DebugLog.Error("[{0}] error decoding data", GetType().Name);
@@ -97,15 +97,13 @@ public class PropDataModel : DurableShopItemDataModel {
 	/// Returns null when no effect has this level. EffectList must be non-null or Find throws.
 	/// </summary>
 	public PropEffectsDataModel GetEffect(int level) {
-		var effe = EffectList.Find(e => e.Level == level);
-		return effe;
+		return EffectList.Find(e => e.Level == level);
 	}
 	
 	/// <summary>
 	/// Tags are compared case-insensitively; a null Tag on any effect or a null argument throws.
 	/// </summary>
 	public PropEffectsDataModel GetEffect(string tag) {
-		var effe = EffectList.Find(e => e.Tag.ToLowerInvariant().Equals(tag.ToLowerInvariant()));
-		return effe;
+		return EffectList.Find(e => e.Tag.ToLowerInvariant().Equals(tag.ToLowerInvariant()));
 	}
 }
