@@ -146,14 +146,14 @@ public class ChallengeManager : DataManagerSingleton<ChallengeManager, Challenge
   {
     get
     {
-      int num = 0;
+      int pendingClaims = 0;
       for (int index = 0; index < this.inProgress.Length; ++index)
       {
         // A slot is null when no template was eligible.
         if (this.inProgress[index] != null && (this.inProgress[index] as Challenge.InProgress).Completed)
-          ++num;
+          ++pendingClaims;
       }
-      return num;
+      return pendingClaims;
     }
   }
 
@@ -192,31 +192,31 @@ public class ChallengeManager : DataManagerSingleton<ChallengeManager, Challenge
     Challenge.SavedInfo[] savedInfoArray = new Challenge.SavedInfo[3];
     for (int index = 0; index < 3; ++index)
     {
-      string str = this.BuildKey(index);
+      string key = this.BuildKey(index);
       // The base key, which holds the Id, marks the slot as saved. All the other fields use the
       // base key as a prefix.
-      if (PlayerPrefs.HasKey(str))
+      if (PlayerPrefs.HasKey(key))
       {
-        savedInfoArray[index] = new Challenge.SavedInfo(PlayerPrefs.GetString(str + "Id"), PlayerPrefs.GetInt(str + "Reward"), PlayerPrefs.GetInt(str + "Completed") == 1);
-        int num = PlayerPrefs.GetInt(str + "NumRulesValues");
-        List<float> floatList = new List<float>();
-        for (int index1 = 0; index1 < num; ++index1)
+        savedInfoArray[index] = new Challenge.SavedInfo(PlayerPrefs.GetString(key + "Id"), PlayerPrefs.GetInt(key + "Reward"), PlayerPrefs.GetInt(key + "Completed") == 1);
+        int numRulesValues = PlayerPrefs.GetInt(key + "NumRulesValues");
+        List<float> rulesValues = new List<float>();
+        for (int valueIdx = 0; valueIdx < numRulesValues; ++valueIdx)
         {
-          float float1 = PlayerPrefs.GetFloat(str + "Rule:Value:" + index1.ToString());
-          floatList.Add(float1);
+          float ruleValue = PlayerPrefs.GetFloat(key + "Rule:Value:" + valueIdx.ToString());
+          rulesValues.Add(ruleValue);
         }
-        savedInfoArray[index].RulesValues = floatList;
-        int int1 = PlayerPrefs.GetInt(str + "NumAttributesValues");
-        Dictionary<Rule.EAttribute, float> dictionary = new Dictionary<Rule.EAttribute, float>();
-        for (int index1 = 0; index1 < int1; ++index1)
+        savedInfoArray[index].RulesValues = rulesValues;
+        int numAttributesValues = PlayerPrefs.GetInt(key + "NumAttributesValues");
+        Dictionary<Rule.EAttribute, float> attributesValues = new Dictionary<Rule.EAttribute, float>();
+        for (int valueIdx = 0; valueIdx < numAttributesValues; ++valueIdx)
         {
           // Attributes are stored by their enum's integer value, so renumbering EAttribute would
           // corrupt saved progress.
-          Rule.EAttribute int2 = (Rule.EAttribute) PlayerPrefs.GetInt(str + "Attribute:Idx:" + index1.ToString());
-          float float1 = PlayerPrefs.GetFloat(str + "Attribute:Value:" + index1.ToString());
-          dictionary[int2] = float1;
+          Rule.EAttribute attribute = (Rule.EAttribute) PlayerPrefs.GetInt(key + "Attribute:Idx:" + valueIdx.ToString());
+          float attributeValue = PlayerPrefs.GetFloat(key + "Attribute:Value:" + valueIdx.ToString());
+          attributesValues[attribute] = attributeValue;
         }
-        savedInfoArray[index].AttributesValues = dictionary;
+        savedInfoArray[index].AttributesValues = attributesValues;
       }
     }
     return savedInfoArray;
@@ -224,44 +224,39 @@ public class ChallengeManager : DataManagerSingleton<ChallengeManager, Challenge
 
   private void SaveInfo(int idx)
   {
-    string str1 = this.BuildKey(idx);
+    string key = this.BuildKey(idx);
     Challenge.InProgress inProgress = this.inProgress[idx] as Challenge.InProgress;
     // An empty slot (no template was eligible) drops the base key, so the slot is not saved.
     if (inProgress == null)
     {
-      PlayerPrefs.DeleteKey(str1);
+      PlayerPrefs.DeleteKey(key);
       PlayerPrefs.Save();
       return;
     }
-    PlayerPrefs.SetString(str1, inProgress.Id);
-    PlayerPrefs.SetString(str1 + "Id", inProgress.Id);
-    PlayerPrefs.SetInt(str1 + "Reward", inProgress.Reward);
-    PlayerPrefs.SetInt(str1 + "Completed", inProgress.Completed ? 1 : 0);
-    int index1 = 0;
+    PlayerPrefs.SetString(key, inProgress.Id);
+    PlayerPrefs.SetString(key + "Id", inProgress.Id);
+    PlayerPrefs.SetInt(key + "Reward", inProgress.Reward);
+    PlayerPrefs.SetInt(key + "Completed", inProgress.Completed ? 1 : 0);
+    int numRulesValues = 0;
     for (int blockIdx = 0; blockIdx < inProgress.NumRulesBlocks; ++blockIdx)
     {
       foreach (Rule rule in inProgress.GetRulesByIdx(blockIdx))
       {
-        string str2 = str1 + "Rule:Value:" + index1.ToString();
-        PlayerPrefs.SetFloat(str2, rule.Value);
-        ++index1;
+        PlayerPrefs.SetFloat(key + "Rule:Value:" + numRulesValues.ToString(), rule.Value);
+        ++numRulesValues;
       }
     }
     // The counts are written after the values. Leftover entries with higher indexes from a longer
     // earlier challenge are ignored on load.
-    PlayerPrefs.SetInt(str1 + "NumRulesValues", index1);
-    int num = 0;
-    using (Dictionary<Rule.EAttribute, float>.KeyCollection.Enumerator enumerator = inProgress.AttributeValues.Keys.GetEnumerator())
+    PlayerPrefs.SetInt(key + "NumRulesValues", numRulesValues);
+    int numAttributesValues = 0;
+    foreach (Rule.EAttribute attribute in inProgress.AttributeValues.Keys)
     {
-      while (enumerator.MoveNext())
-      {
-        Rule.EAttribute current = enumerator.Current;
-        PlayerPrefs.SetInt(str1 + "Attribute:Idx:" + num.ToString(), (int) current);
-        PlayerPrefs.SetFloat(str1 + "Attribute:Value:" + num.ToString(), inProgress.AttributeValues[current]);
-        ++num;
-      }
+      PlayerPrefs.SetInt(key + "Attribute:Idx:" + numAttributesValues.ToString(), (int) attribute);
+      PlayerPrefs.SetFloat(key + "Attribute:Value:" + numAttributesValues.ToString(), inProgress.AttributeValues[attribute]);
+      ++numAttributesValues;
     }
-    PlayerPrefs.SetInt(str1 + "NumAttributesValues", num);
+    PlayerPrefs.SetInt(key + "NumAttributesValues", numAttributesValues);
     PlayerPrefs.Save();
   }
 
@@ -289,40 +284,40 @@ public class ChallengeManager : DataManagerSingleton<ChallengeManager, Challenge
 
   private Challenge.InProgress CreateRandomChallenge(int replacingIdx = -1)
   {
-    Challenge.InProgress inProgress = replacingIdx != -1 ? this.inProgress[replacingIdx] as Challenge.InProgress : (Challenge.InProgress) null;
-    List<ChallengeDataModel> challengeDataModelList = new List<ChallengeDataModel>();
+    Challenge.InProgress replaced = replacingIdx != -1 ? this.inProgress[replacingIdx] as Challenge.InProgress : (Challenge.InProgress) null;
+    List<ChallengeDataModel> candidates = new List<ChallengeDataModel>();
     foreach (ChallengeDataModel challengeDataModel in this.itemList)
     {
-      bool flag = true;
+      bool eligible = true;
       // Types already held by the other slots are excluded so that no two active challenges share
       // a Type. The slot being replaced does not count.
       for (int index = 0; index < 3; ++index)
       {
         if (this.inProgress[index] != null && index != replacingIdx && (this.inProgress[index] as Challenge.InProgress).Template.Type == challengeDataModel.Type)
         {
-          flag = false;
+          eligible = false;
           break;
         }
       }
-      if (inProgress != null && inProgress.Id == challengeDataModel.Id)
-        flag = false;
-      if (inProgress != null && inProgress.Template.Type == challengeDataModel.Type)
-        flag = false;
+      if (replaced != null && replaced.Id == challengeDataModel.Id)
+        eligible = false;
+      if (replaced != null && replaced.Template.Type == challengeDataModel.Type)
+        eligible = false;
       if (!this.IsAllUnlocked(challengeDataModel))
-        flag = false;
+        eligible = false;
       // A weight-loss challenge is not offered when the player is already at the minimum weight.
       if (challengeDataModel.Type.Equals("lose_weight") && MonoBehaviourSingleton<FitnessManager>.Instance.CurrentWeight == MonoBehaviourSingleton<FitnessManager>.Instance.AbsoluteMinWeight)
-        flag = false;
-      if (flag)
-        challengeDataModelList.Add(challengeDataModel);
+        eligible = false;
+      if (eligible)
+        candidates.Add(challengeDataModel);
     }
-    if (challengeDataModelList.Count > 0)
+    if (candidates.Count > 0)
     {
       // The new challenge is not yet stored in its slot when Evaluate runs, so only the existing
       // challenges are evaluated here.
-      Challenge.InProgress inProgress1 = new Challenge.InProgress(challengeDataModelList[UnityEngine.Random.Range(0, challengeDataModelList.Count)]);
+      Challenge.InProgress challenge = new Challenge.InProgress(candidates[UnityEngine.Random.Range(0, candidates.Count)]);
       this.Evaluate();
-      return inProgress1;
+      return challenge;
     }
     // Returns null when no template is eligible, and the caller stores that null in the slot.
     return (Challenge.InProgress) null;
@@ -346,13 +341,13 @@ public class ChallengeManager : DataManagerSingleton<ChallengeManager, Challenge
     HashSet<Rule.EAttribute> attributeSet = new HashSet<Rule.EAttribute>();
     rules = rules.Replace("[", string.Empty);
     rules = rules.Replace("]", string.Empty);
-    string[] strArray = rules.Split('&');
-    if (strArray.Length > 0)
+    string[] blocks = rules.Split('&');
+    if (blocks.Length > 0)
     {
-      foreach (string str in strArray)
+      foreach (string block in blocks)
       {
-        foreach (string s in str.Split('|'))
-          attributeSet.Add((Rule.EAttribute) int.Parse(s.Split(':')[0]));
+        foreach (string rule in block.Split('|'))
+          attributeSet.Add((Rule.EAttribute) int.Parse(rule.Split(':')[0]));
       }
     }
     else
