@@ -20,7 +20,7 @@ public class ChallengeManager : DataManagerSingleton<ChallengeManager, Challenge
 
   public override void Awake()
   {
-    MonoBehaviourSingleton<GameEngine>.Instance.AddManager((ManagerInterface) this);
+    MonoBehaviourSingleton<GameEngine>.Instance.AddManager(this);
     base.Awake();
   }
 
@@ -97,7 +97,7 @@ public class ChallengeManager : DataManagerSingleton<ChallengeManager, Challenge
   public BaseInProgress DismissChallenge(int idx)
   {
     if (!this.CanDismissChallenge)
-      return (BaseInProgress) null;
+      return null;
     // The cloud call records the dismissal date, and the local swap below happens at once without
     // waiting for it. If the call fails, the swap has still happened locally.
     PlayFabClientAPI.ExecuteCloudScript(new ExecuteCloudScriptRequest()
@@ -106,19 +106,19 @@ public class ChallengeManager : DataManagerSingleton<ChallengeManager, Challenge
       GeneratePlayStreamEvent = new bool?(true),
       RevisionSelection = new CloudScriptRevisionOption?(CloudScriptRevisionOption.Specific),
       SpecificRevision = new int?(MonoBehaviourSingleton<VersionManager>.Instance.GetData(CurrentBundleVersion.version).CloudScript)
-    }, (Action<ExecuteCloudScriptResult>) (result =>
+    }, result =>
     {
-      Utils.DebugLog.Info("[ChallengeManager] dismissed challenge succesfully {0}", (object) PlayFabManager.PrintLog(result.Logs));
+      Utils.DebugLog.Info("[ChallengeManager] dismissed challenge succesfully {0}", PlayFabManager.PrintLog(result.Logs));
       MonoBehaviourSingleton<PlayFabManager>.Instance.ProcessCloudScriptResult(result.FunctionResult, null, true);
-    }), (Action<PlayFabError>) (error =>
+    }, error =>
     {
       MonoBehaviourSingleton<GUIManager>.Instance.HUDConfigSocialViewController.HideSocialChallengesView(new Action(() =>
       {
         string localizedEntry = MonoBehaviourSingleton<LocalizationManager>.Instance.GetLocalizedEntry("$save.connection.error.text");
         MonoBehaviourSingleton<GUIManager>.Instance.ShowError(false, localizedEntry, (Action) null, (Action) null, (string) null);
       }));
-      Utils.DebugLog.Error("[ChallengeManager] dismissed challenge with error {0}", (object) error.ErrorMessage);
-    }), (object) null);
+      Utils.DebugLog.Error("[ChallengeManager] dismissed challenge with error {0}", error.ErrorMessage);
+    }, null);
     // The replaced challenge is excluded from the draw, both by its Id and by its Type.
     this.inProgress[idx] = this.CreateRandomChallenge(replacingIdx: idx);
     this.SaveInfo(idx);
@@ -177,14 +177,14 @@ public class ChallengeManager : DataManagerSingleton<ChallengeManager, Challenge
           this.SaveInfo(index);
         }
         else
-          this.inProgress[index] = (BaseInProgress) new Challenge.InProgress(templateById, savedInfo[index]);
+          this.inProgress[index] = new Challenge.InProgress(templateById, savedInfo[index]);
       }
     }
   }
 
   private ChallengeDataModel GetTemplateById(string id)
   {
-    return this.itemList.Find((Predicate<ChallengeDataModel>) (x => x.Id == id));
+    return this.itemList.Find(x => x.Id == id);
   }
 
   private Challenge.SavedInfo[] GetSavedInfo()
@@ -274,7 +274,7 @@ public class ChallengeManager : DataManagerSingleton<ChallengeManager, Challenge
           {
             ChallengeInfo = inProgress
           });
-          DebugLog.Info("[ChallengeManager] Challenge {0} completed!", (object) inProgress.Id);
+          DebugLog.Info("[ChallengeManager] Challenge {0} completed!", inProgress.Id);
           inProgress.Completed = true;
         }
       }
@@ -284,7 +284,7 @@ public class ChallengeManager : DataManagerSingleton<ChallengeManager, Challenge
 
   private Challenge.InProgress CreateRandomChallenge(int replacingIdx = -1)
   {
-    Challenge.InProgress replaced = replacingIdx != -1 ? this.inProgress[replacingIdx] as Challenge.InProgress : (Challenge.InProgress) null;
+    Challenge.InProgress replaced = replacingIdx != -1 ? this.inProgress[replacingIdx] as Challenge.InProgress : null;
     List<ChallengeDataModel> candidates = new List<ChallengeDataModel>();
     foreach (ChallengeDataModel challengeDataModel in this.itemList)
     {
@@ -320,7 +320,7 @@ public class ChallengeManager : DataManagerSingleton<ChallengeManager, Challenge
       return challenge;
     }
     // Returns null when no template is eligible, and the caller stores that null in the slot.
-    return (Challenge.InProgress) null;
+    return null;
   }
 
   private bool IsAllUnlocked(ChallengeDataModel template)
@@ -357,6 +357,6 @@ public class ChallengeManager : DataManagerSingleton<ChallengeManager, Challenge
 
   private string BuildKey(int idx)
   {
-    return string.Format("challenge.{0}", (object) idx);
+    return string.Format("challenge.{0}", idx);
   }
 }
