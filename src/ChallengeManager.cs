@@ -12,7 +12,7 @@ public class ChallengeManager : DataManagerSingleton<ChallengeManager, Challenge
   /// Holds exactly three active challenge slots, which are saved under keys challenge.0 to
   /// challenge.2.
   /// </summary>
-  private BaseInProgress[] inProgress = new BaseInProgress[3];
+  private BaseInProgress[] inProgress = new BaseInProgress[numActiveChallanges];
   private const string challengesKey = "challengesLastDismissDate";
   private const int numActiveChallanges = 3;
   private bool ready;
@@ -36,7 +36,7 @@ public class ChallengeManager : DataManagerSingleton<ChallengeManager, Challenge
   public override void OnDestroy()
   {
     base.OnDestroy();
-    for (int idx = 0; idx < 3; ++idx)
+    for (int idx = 0; idx < numActiveChallanges; ++idx)
     {
       if (this.inProgress[idx] != null)
         this.SaveInfo(idx);
@@ -48,7 +48,7 @@ public class ChallengeManager : DataManagerSingleton<ChallengeManager, Challenge
     base.OnApplicationPause(paused);
     if (!paused)
       return;
-    for (int idx = 0; idx < 3; ++idx)
+    for (int idx = 0; idx < numActiveChallanges; ++idx)
     {
       if (this.inProgress[idx] != null)
         this.SaveInfo(idx);
@@ -83,9 +83,9 @@ public class ChallengeManager : DataManagerSingleton<ChallengeManager, Challenge
       // With no stored date, the default is two days ago, so dismissal is allowed. An unparsable
       // date also leaves the result at its default.
       DateTime result = DateTime.Now.AddDays(-2.0);
-      if (MonoBehaviourSingleton<PlayFabManager>.Instance.HasReadOnlyData("challengesLastDismissDate"))
+      if (MonoBehaviourSingleton<PlayFabManager>.Instance.HasReadOnlyData(challengesKey))
       {
-        if (!DateTime.TryParse(MonoBehaviourSingleton<PlayFabManager>.Instance.GetReadOnlyData<string>("challengesLastDismissDate"), out result))
+        if (!DateTime.TryParse(MonoBehaviourSingleton<PlayFabManager>.Instance.GetReadOnlyData<string>(challengesKey), out result))
           DebugLog.Warning("[ChallengeManager] Dismiss Date is invalid!");
       }
       // Requires at least one full 24-hour period since the last dismissal, not a new calendar
@@ -159,7 +159,7 @@ public class ChallengeManager : DataManagerSingleton<ChallengeManager, Challenge
 
   private void StartControl(Challenge.SavedInfo[] savedInfo)
   {
-    for (int index = 0; index < 3; ++index)
+    for (int index = 0; index < numActiveChallanges; ++index)
     {
       // Missing saves, or saves whose template no longer exists, get a fresh random challenge,
       // which is saved immediately.
@@ -189,8 +189,8 @@ public class ChallengeManager : DataManagerSingleton<ChallengeManager, Challenge
 
   private Challenge.SavedInfo[] GetSavedInfo()
   {
-    Challenge.SavedInfo[] savedInfoArray = new Challenge.SavedInfo[3];
-    for (int index = 0; index < 3; ++index)
+    Challenge.SavedInfo[] savedInfoArray = new Challenge.SavedInfo[numActiveChallanges];
+    for (int index = 0; index < numActiveChallanges; ++index)
     {
       string key = this.BuildKey(index);
       // The base key, which holds the Id, marks the slot as saved. All the other fields use the
@@ -262,7 +262,7 @@ public class ChallengeManager : DataManagerSingleton<ChallengeManager, Challenge
 
   private void Evaluate()
   {
-    for (int index = 0; index < 3; ++index)
+    for (int index = 0; index < numActiveChallanges; ++index)
     {
       // Completed challenges are skipped, so ChallengeComplete fires only once per challenge.
       if (this.inProgress[index] != null && !(this.inProgress[index] as Challenge.InProgress).Completed)
@@ -291,7 +291,7 @@ public class ChallengeManager : DataManagerSingleton<ChallengeManager, Challenge
       bool eligible = true;
       // Types already held by the other slots are excluded so that no two active challenges share
       // a Type. The slot being replaced does not count.
-      for (int index = 0; index < 3; ++index)
+      for (int index = 0; index < numActiveChallanges; ++index)
       {
         if (this.inProgress[index] != null && index != replacingIdx && (this.inProgress[index] as Challenge.InProgress).Template.Type == challengeDataModel.Type)
         {
