@@ -16,17 +16,17 @@ public class BaseInProgress
     // dropped first so they don't end up inside a rule string.
     rulesEncoded = rulesEncoded.Replace("[", string.Empty);
     rulesEncoded = rulesEncoded.Replace("]", string.Empty);
-    string[] strArray = rulesEncoded.Split('&');
+    string[] blocks = rulesEncoded.Split('&');
     // Split always returns at least one element, so this branch is always taken and the else never
     // runs.
-    if (strArray.Length > 0)
+    if (blocks.Length > 0)
     {
-      foreach (string str in strArray)
+      foreach (string block in blocks)
       {
         List<Rule> ruleList = new List<Rule>();
-        foreach (string rulesEncoded1 in str.Split('|'))
+        foreach (string ruleEncoded in block.Split('|'))
         {
-          Rule rule = new Rule(rulesEncoded1);
+          Rule rule = new Rule(ruleEncoded);
           ruleList.Add(rule);
           // Every attribute a rule mentions gets a value slot. Events for attributes with no slot
           // are ignored, because SetValue and IncValue return false for them.
@@ -50,30 +50,29 @@ public class BaseInProgress
       case Resource.ResourceType.COINS:
         // Only coins earned in play count here. Bought coins and zero or negative amounts are
         // skipped.
-        if ((double) ev.Amount > 0.0 && !ev.Bought)
+        if (ev.Amount > 0.0 && !ev.Bought)
           return this.IncValue(Rule.EAttribute.coins, ev.Amount);
         break;
       case Resource.ResourceType.LEVEL:
-        return this.SetValue(Rule.EAttribute.XPLevel, (float) ev.CurrentValue);
+        return this.SetValue(Rule.EAttribute.XPLevel, ev.CurrentValue);
     }
     return false;
   }
 
   public bool OnActivityLevelEvent(GameEvents.ActivityLevel ev)
   {
-    return this.SetValue(Rule.GetAttributeByName(ev.ItemId), (float) ev.Level);
+    return this.SetValue(Rule.GetAttributeByName(ev.ItemId), ev.Level);
   }
 
   public bool OnWeightUpdateEvent(GameEvents.WeightUpdateEvent ev)
   {
     if (!this.values.ContainsKey(Rule.EAttribute.weightLost))
       return false;
-    float val = this.values[Rule.EAttribute.weightLost];
-    float num = val + ev.LbsLost;
+    float weightLost = this.values[Rule.EAttribute.weightLost] + ev.LbsLost;
     // Weight gain can lower the total but never below zero. For example, 2 lbs lost and then -3
     // gives 0, not -1.
-    if ((double) num > 0.0)
-      return this.SetValue(Rule.EAttribute.weightLost, num);
+    if (weightLost > 0.0)
+      return this.SetValue(Rule.EAttribute.weightLost, weightLost);
     return this.SetValue(Rule.EAttribute.weightLost, 0.0f);
   }
 
@@ -93,14 +92,14 @@ public class BaseInProgress
       }
     }
     // Only items with known food details are counted, so unrecognised prefabs add nothing.
-    int num = 0;
+    int itemsEaten = 0;
     foreach (GameObject foodItem in ev.FoodItems)
     {
       FoodItemDataModel foodDetailsByPrefab = MonoBehaviourSingleton<FoodItemsManager>.Instance.GetFoodDetailsByPrefab(foodItem.name);
       if (foodDetailsByPrefab != null)
-        ++num;
+        ++itemsEaten;
     }
-    return this.IncValue(Rule.EAttribute.foodEaten, (float) num);
+    return this.IncValue(Rule.EAttribute.foodEaten, itemsEaten);
   }
 
   public bool OnSleepTimeUpdateEvent(GameEvents.SleepTimeUpdate ev)
@@ -183,18 +182,18 @@ public class BaseInProgress
   {
     foreach (List<Rule> rulesBlock in this.rulesBlocks)
     {
-      bool flag = false;
+      bool blockPasses = false;
       foreach (Rule rule in rulesBlock)
       {
         if (!this.values.ContainsKey(rule.Attribute))
           Utils.DebugLog.Info("Error: rule cant find inprogress attribute");
         else if (rule.Evaluate(this.values[rule.Attribute]))
         {
-          flag = true;
+          blockPasses = true;
           break;
         }
       }
-      if (!flag)
+      if (!blockPasses)
         return false;
     }
     return true;
@@ -209,7 +208,7 @@ public class BaseInProgress
     if (this.values.ContainsKey(rule.Attribute))
       return;
     if (rule.Attribute == Rule.EAttribute.XPLevel)
-      this.values.Add(rule.Attribute, (float) MonoBehaviourSingleton<PlayerManager>.Instance.Level);
+      this.values.Add(rule.Attribute, MonoBehaviourSingleton<PlayerManager>.Instance.Level);
     else
       this.values.Add(rule.Attribute, 0.0f);
   }
@@ -228,9 +227,7 @@ public class BaseInProgress
   {
     if (this.values.ContainsKey(attr))
     {
-      Dictionary<Rule.EAttribute, float> dictionary;
-      Rule.EAttribute index;
-      (dictionary = this.values)[index = attr] = dictionary[index] + val;
+      this.values[attr] += val;
       return true;
     }
     return false;
