@@ -50,22 +50,18 @@ public class Challenge
       this.Template = template;
       // Saved values are applied in flattened rule order. Rules the template gained since saving
       // have no saved value and keep the template's.
-      int index1 = 0;
+      int valueIdx = 0;
       for (int idx = 0; idx < this.NumRulesBlocks; ++idx)
       {
         List<Rule> rulesByIdx = this.GetRulesByIdx(idx);
         foreach (Rule rule in rulesByIdx)
-          rule.Value = index1 < savedInfo.RulesValues.Count ? savedInfo.RulesValues[index1++] : rule.Value;
+          rule.Value = valueIdx < savedInfo.RulesValues.Count ? savedInfo.RulesValues[valueIdx++] : rule.Value;
       }
-      using (Dictionary<Rule.EAttribute, float>.KeyCollection.Enumerator enumerator = savedInfo.AttributesValues.Keys.GetEnumerator())
+      foreach (Rule.EAttribute attribute in savedInfo.AttributesValues.Keys)
       {
-        while (enumerator.MoveNext())
-        {
-          Rule.EAttribute current = enumerator.Current;
-          // This overwrites the fresh defaults, including XPLevel, and can also add attributes the
-          // current rules no longer use.
-          this.values[current] = savedInfo.AttributesValues[current];
-        }
+        // This overwrites the fresh defaults, including XPLevel, and can also add attributes the
+        // current rules no longer use.
+        this.values[attribute] = savedInfo.AttributesValues[attribute];
       }
     }
 
@@ -87,7 +83,7 @@ public class Challenge
         int index = 0;
         string oldValue = "{0}";
         string localizedEntry = MonoBehaviourSingleton<LocalizationManager>.Instance.GetLocalizedEntry("$" + this.Template.Description);
-        for (int length = localizedEntry.IndexOf(oldValue); length != -1; length = localizedEntry.IndexOf(oldValue))
+        for (int placeholderAt = localizedEntry.IndexOf(oldValue); placeholderAt != -1; placeholderAt = localizedEntry.IndexOf(oldValue))
         {
           Rule ruleByIdx = this.GetRuleByIdx(index);
           localizedEntry = localizedEntry.Replace(oldValue, ruleByIdx.Value.ToString());
@@ -110,15 +106,15 @@ public class Challenge
           Rule.EAttribute attribute = ruleByIdx.Attribute;
           if (this.values.ContainsKey(attribute))
           {
-            float num = 1f;
+            float scale = 1f;
             switch (attribute)
             {
               case Rule.EAttribute.sleepTime:
               case Rule.EAttribute.healthyEating:
-                num = 1f;
+                scale = 1f;
                 break;
             }
-            return this.values[attribute] / num;
+            return this.values[attribute] / scale;
           }
         }
         return 0.0f;
@@ -148,7 +144,7 @@ public class Challenge
           return this.rulesBlocks[index][idx];
         idx -= this.rulesBlocks[index].Count;
       }
-      return (Rule) null;
+      return null;
     }
   }
 }
