@@ -277,7 +277,7 @@ public class ShopItemViewPresenter : BaseViewPresenter
                 _playerHUD.SetWardrobe(propName);
             }
 
-            ModelObject.SetLayerRecursively((int)LayerMask.NameToLayer("ShopHUD"));
+            ModelObject.SetLayerRecursively(LayerMask.NameToLayer("ShopHUD"));
         }
         else
         {

@@ -107,7 +107,7 @@ public class ShopSubContainerViewPresenter : BaseViewPresenter
                     ItemsScrollView.AddChild(itemView);
                     if (itemView.ModelObject == null)
                         continue;
-                    itemView.ModelObject.SetLayerRecursively((int)LayerMask.NameToLayer("ShopHUD"));
+                    itemView.ModelObject.SetLayerRecursively(LayerMask.NameToLayer("ShopHUD"));
                 }
             }
         }
