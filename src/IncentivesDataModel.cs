@@ -113,7 +113,7 @@ public class IncentivesDataModel : BaseDataModel {
 		return new UnityEngine.Vector3(x, y, z);
 	}
 
-	public UnityEngine.Vector3 GifSecondaryPosition()
+	public UnityEngine.Vector3 GiftSecondaryPosition()
 	{
 		float x = Convert.ToSingle(SecondaryScreenPosition[1], CultureInfo.InvariantCulture);
 		float y = Convert.ToSingle(SecondaryScreenPosition[3], CultureInfo.InvariantCulture);

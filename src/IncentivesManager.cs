@@ -422,13 +422,13 @@ public class IncentivesManager : DataManagerSingleton<IncentivesManager, Incenti
         DontDestroyOnLoad(go);
 
         if (MonoBehaviourSingleton<PlayerManager>.Instance.IsSleeping) {
-            go.transform.position = newIncentive.GifSecondaryPosition();
+            go.transform.position = newIncentive.GiftSecondaryPosition();
         } else if (newIncentive.EPlaceType == IncentivesDataModel.EnumPlaceType.BEDROOM) {
             go.transform.position = newIncentive.GiftRegularPosition();
         } else {
             // Bedroom gifts use the regular spot; other rooms pick either spot with equal odds.
             int random = UnityEngine.Random.Range(0, 2);
-            go.transform.position = random == 0 ? newIncentive.GiftRegularPosition() : newIncentive.GifSecondaryPosition();
+            go.transform.position = random == 0 ? newIncentive.GiftRegularPosition() : newIncentive.GiftSecondaryPosition();
         }
 
         currentGift = go.GetComponent<GiftIncentive>();
