@@ -149,10 +149,10 @@ public class GiftIncentive : MonoBehaviour
 		PopupFreeGiftViewController.ActionType eType = PopupFreeGiftViewController.ActionType.WATCH_GIFT_VIDEO;
 		// True when Facebook was already shown or the Facebook incentive is disabled. In that case
 		// FACEBOOK_LINK is never chosen.
-		bool isFacebookActive = MonoBehaviourSingleton<UserDataManager>.Instance.GetUserData<bool>("FacebookShown", false) || !MonoBehaviourSingleton<SettingsGlobalsManager>.Instance.GetSettings("FacebookIncentive").GetProperty<bool>("Enabled");
+		bool facebookUnavailable = MonoBehaviourSingleton<UserDataManager>.Instance.GetUserData<bool>("FacebookShown", false) || !MonoBehaviourSingleton<SettingsGlobalsManager>.Instance.GetSettings("FacebookIncentive").GetProperty<bool>("Enabled");
 
 
-		if (isFacebookActive) {
+		if (facebookUnavailable) {
 			if (MonoBehaviourSingleton<IncentivesManager>.Instance.ShareSelfieCounter < MonoBehaviourSingleton<IncentivesManager>.Instance.LimitGiftShareUser) {
 				int iType = UnityEngine.Random.Range(0, 2);
 				eType = iType == 0 ? PopupFreeGiftViewController.ActionType.SELFIE : PopupFreeGiftViewController.ActionType.WATCH_GIFT_VIDEO;
