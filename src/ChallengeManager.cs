@@ -103,20 +103,20 @@ public class ChallengeManager : DataManagerSingleton<ChallengeManager, Challenge
     PlayFabClientAPI.ExecuteCloudScript(new ExecuteCloudScriptRequest()
     {
       FunctionName = "onSetChallengeDismissDate",
-      GeneratePlayStreamEvent = new bool?(true),
-      RevisionSelection = new CloudScriptRevisionOption?(CloudScriptRevisionOption.Specific),
-      SpecificRevision = new int?(MonoBehaviourSingleton<VersionManager>.Instance.GetData(CurrentBundleVersion.version).CloudScript)
+      GeneratePlayStreamEvent = true,
+      RevisionSelection = CloudScriptRevisionOption.Specific,
+      SpecificRevision = MonoBehaviourSingleton<VersionManager>.Instance.GetData(CurrentBundleVersion.version).CloudScript
     }, result =>
     {
       Utils.DebugLog.Info("[ChallengeManager] dismissed challenge succesfully {0}", PlayFabManager.PrintLog(result.Logs));
       MonoBehaviourSingleton<PlayFabManager>.Instance.ProcessCloudScriptResult(result.FunctionResult, null, true);
     }, error =>
     {
-      MonoBehaviourSingleton<GUIManager>.Instance.HUDConfigSocialViewController.HideSocialChallengesView(new Action(() =>
+      MonoBehaviourSingleton<GUIManager>.Instance.HUDConfigSocialViewController.HideSocialChallengesView(() =>
       {
         string localizedEntry = MonoBehaviourSingleton<LocalizationManager>.Instance.GetLocalizedEntry("$save.connection.error.text");
         MonoBehaviourSingleton<GUIManager>.Instance.ShowError(false, localizedEntry, (Action) null, (Action) null, (string) null);
-      }));
+      });
       Utils.DebugLog.Error("[ChallengeManager] dismissed challenge with error {0}", error.ErrorMessage);
     }, null);
     // The replaced challenge is excluded from the draw, both by its Id and by its Type.
