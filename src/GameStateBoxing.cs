@@ -48,7 +48,7 @@ public class GameStateBoxing : GameStateActivity<ActivityPropPunchingBag>
 	/// </summary>
 	protected override float efficiencyRating
 	{
-		get { return totalGeneratedPunches >= minNumberOfPunches ? (float)totalPunchCount / (float)totalGeneratedPunches : 0.0f; }
+		get { return totalGeneratedPunches >= minNumberOfPunches ? (float)totalPunchCount / totalGeneratedPunches : 0.0f; }
 	}
 
 	protected override int tutorialIndex
@@ -239,9 +239,9 @@ public class GameStateBoxing : GameStateActivity<ActivityPropPunchingBag>
 	{
 		// The punch type's enum value is fed to ActivitySpeed, which the animator uses to pick the
 		// punch.
-		playerAnimator.SetFloat( AnimationConstants.Parameters.ActivitySpeed , (float)(int)punch );
+		playerAnimator.SetFloat( AnimationConstants.Parameters.ActivitySpeed , (int)punch );
 		playerAnimator.SetTrigger( AnimationConstants.Triggers.ActivityTrigger );
-		DebugLog.Info("[GameStateBoxing] Punch {0} {1}", punch, (float)(int)punch);
+		DebugLog.Info("[GameStateBoxing] Punch {0} {1}", punch, (int)punch);
 	}
 	
 	public bool PunchUnlocked(AnimationConstants.PunchType punch)
