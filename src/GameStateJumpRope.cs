@@ -106,7 +106,7 @@ public class GameStateJumpRope : GameStateActivity<ActivityPropJumpRope>
             if (divisor <= minNumberOfTurns)
                 return 0f;
 
-            return ((float)propObject.Turns - (float)numberOfFails) / divisor;
+            return ((float)propObject.Turns - numberOfFails) / divisor;
         }
     }
 
@@ -208,8 +208,7 @@ public class GameStateJumpRope : GameStateActivity<ActivityPropJumpRope>
         {
             // Random.Range with ints excludes the max, so the +1 makes every value from 0 up to
             // unlockedJumps a possible jump type.
-            int intRange = (int)unlockedJumps;
-            var jumpTypeIndex = UnityEngine.Random.Range(0, intRange + 1);
+            var jumpTypeIndex = UnityEngine.Random.Range(0, (int)unlockedJumps + 1);
             playerAnimator.SetFloat(AnimationConstants.Parameters.ActivitySpeed, jumpTypeIndex);
             playerAnimator.SetTrigger(AnimationConstants.Triggers.ActivityTrigger);
 
