@@ -80,9 +80,7 @@ public class PropDataModel : DurableShopItemDataModel {
             // Cached only once built; with no "Modifiers" key this returns null on every read.
             if (mModifiers == null && parsedData.ContainsKey("Modifiers"))
             {
-                JsonArray jarray = parsedData["Modifiers"] as JsonArray;
-
-                mModifiers = ProcessModifiers(jarray);
+                mModifiers = ProcessModifiers(parsedData["Modifiers"] as JsonArray);
             }
             return mModifiers;
         }
