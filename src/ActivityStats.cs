@@ -20,8 +20,7 @@ public class ActivityStats
         // Modifiers are not part of a copy.
         foreach (BaseStat stat in statList)
         {
-            BaseStat newStat = stat.DeepCopy();
-            stats.Add(newStat);
+            stats.Add(stat.DeepCopy());
         }
     }
 }
