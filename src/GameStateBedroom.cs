@@ -137,7 +137,7 @@ public class GameStateBedroom : GameStateDrinkPowerup
 			if(loadRequest != null && loadRequest.isDone)
 			{
 				GameObject propObj = loadRequest.asset as GameObject;
-				GameObject propInstance = GameObject.Instantiate(propObj) as GameObject;
+				GameObject propInstance = GameObject.Instantiate(propObj);
 				bedProp = propInstance.GetComponent<ActivityProp>();
 				bedProp.DataModel = sleepActivityModel.GetPropData( currentLevel );
 				
@@ -195,7 +195,7 @@ public class GameStateBedroom : GameStateDrinkPowerup
 			if(player.TryGetBone(HumanBodyBones.RightHand, out rightHand) && attachedFoodObject == null)
 			{
 				GameObject hamburger = Resources.Load<GameObject>("Shop/Food/HamburguerCheatMeal");
-				attachedFoodObject = GameObject.Instantiate(hamburger) as GameObject;
+				attachedFoodObject = GameObject.Instantiate(hamburger);
 				
 				attachedFoodObject.transform.parent = rightHand;
 				attachedFoodObject.transform.localScale = Vector3.one * 0.6f;

@@ -66,7 +66,7 @@ public class GameStateEatandDrink : GameStateDrinkPowerup
 				if (loadRequest.isDone)
 				{
 					GameObject prefab = loadRequest.asset as GameObject;
-					GameObject propInstance = GameObject.Instantiate(prefab) as GameObject;
+					GameObject propInstance = GameObject.Instantiate(prefab);
 					propObject = propInstance.GetComponent<ActivityPropEatObject>();
 					propObject.DataModel = activityModel.GetPropData(ActivityManager.Instance.GetActivityLevel(activityModel.ItemId));
 					loadRequest = null;

@@ -38,7 +38,7 @@ public class GenerateFood : MonoBehaviour {
 		// Reads the asset right after LoadAsync without waiting for the request to complete.
 		GameObject loadedBundle = loadRequest.asset as GameObject;
 
-		foodObj = Instantiate(loadedBundle) as GameObject;
+		foodObj = Instantiate(loadedBundle);
         foodObj.transform.parent = foodPlacer.transform;
 
 		if (foodObj.tag == "DrinkingProp") {
