@@ -306,14 +306,14 @@ public class GameStateBedroom : GameStateDrinkPowerup
 		}
 		
 		RaycastHit hit;
-		Ray r = Camera.main.ScreenPointToRay (Input.mousePosition);
-		if(Physics.Raycast(r, out hit))
+		Ray ray = Camera.main.ScreenPointToRay (Input.mousePosition);
+		if(Physics.Raycast(ray, out hit))
 		{
 			if(hit.collider.tag == "InteractiveObject")
 			{
-				InteractiveObject interObj = hit.collider.GetComponent<InteractiveObject>();
+				InteractiveObject interactiveObject = hit.collider.GetComponent<InteractiveObject>();
 				
-				if(interObj.Type == InteractiveObject.InteractiveType.BED)
+				if(interactiveObject.Type == InteractiveObject.InteractiveType.BED)
 				{
 					// The first bed tap starts the sleep tutorial instead of sleep, while no
 					// tutorial is running and the sleep tutorial is unfinished.
