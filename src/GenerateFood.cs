@@ -36,9 +36,9 @@ public class GenerateFood : MonoBehaviour {
 
 		loadRequest = Resources.LoadAsync<GameObject>(propName);
 		// Reads the asset right after LoadAsync without waiting for the request to complete.
-		GameObject loadedBundle = loadRequest.asset as GameObject;
+		GameObject loadedPrefab = loadRequest.asset as GameObject;
 
-		foodObj = Instantiate(loadedBundle);
+		foodObj = Instantiate(loadedPrefab);
         foodObj.transform.parent = foodPlacer.transform;
 
 		if (foodObj.tag == "DrinkingProp") {
