@@ -49,41 +49,41 @@ public class DynamicStat : BaseStat
 
         // Only whole points of overflow carry over. An overflow below 1 truncates to 0, and no
         // level-up happens.
-        int _currentXP = actualProgress > _maxXPLevel ? (int)(actualProgress - _maxXPLevel) : 0;
+        int overflowXP = actualProgress > _maxXPLevel ? (int)(actualProgress - _maxXPLevel) : 0;
         
-        float map;
+        float xpPercent;
         if (PlayerManager.Instance.Level > 1)
         {
-            PlayerLevelDataModel playerLevelDataMapPrevious = MonoBehaviourSingleton<PlayerManager>.Instance.GetLevelData(PlayerManager.Instance.Level - 1);
+            PlayerLevelDataModel previousLevelData = MonoBehaviourSingleton<PlayerManager>.Instance.GetLevelData(PlayerManager.Instance.Level - 1);
 
             // The stored value is treated as relative to the previous level threshold whenever it
             // is below that threshold.
-            if (adjustedProgress < playerLevelDataMapPrevious.XP)
+            if (adjustedProgress < previousLevelData.XP)
             {
-                adjustedProgress += playerLevelDataMapPrevious.XP;
+                adjustedProgress += previousLevelData.XP;
             }
 
-            map = MathUtils.Map(adjustedProgress, playerLevelDataMapPrevious.XP, playerLevelData.XP, 0f, 1f);
+            xpPercent = MathUtils.Map(adjustedProgress, previousLevelData.XP, playerLevelData.XP, 0f, 1f);
 
         }
         else
         {
-            map = MathUtils.Map(adjustedProgress, 0, playerLevelData.XP, 0f, 1f);
+            xpPercent = MathUtils.Map(adjustedProgress, 0, playerLevelData.XP, 0f, 1f);
         }
 
-        PlayerManager.Instance.XpPercent = map;
+        PlayerManager.Instance.XpPercent = xpPercent;
 
         MonoBehaviourSingleton<GameEngine>.Instance.EventManager.Raise(new GameEvents.XPUpdateEvent
         {
-            Delay = map < 1f ? 1 : 0
+            Delay = xpPercent < 1f ? 1 : 0
         });
 
         // This recursion stops at MaxLevels or when the overflow reaches 0. The carried XP is not
         // written back to Value here.
-        if (_currentXP > 0 && PlayerManager.Instance.Level < PlayerManager.Instance.MaxLevels)
+        if (overflowXP > 0 && PlayerManager.Instance.Level < PlayerManager.Instance.MaxLevels)
         {
             MonoBehaviourSingleton<PlayerManager>.Instance.IncrementLevel();
-            SetXpPercent(_currentXP);
+            SetXpPercent(overflowXP);
         }
 
     }
