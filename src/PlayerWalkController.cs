@@ -180,11 +180,11 @@ public class PlayerWalkController : MonoBehaviour
 	}
 	float Rotate(float angleToBeRotated)
 	{
-		Vector3 cameraAngle = transform.localEulerAngles;
+		Vector3 angle = transform.localEulerAngles;
 		// LerpAngle takes the shortest way around the circle.
-		cameraAngle.y = Mathf.LerpAngle(cameraAngle.y, angleToBeRotated, rotateSpeed * Time.deltaTime);
-		transform.localEulerAngles = cameraAngle;
-		return cameraAngle.y;
+		angle.y = Mathf.LerpAngle(angle.y, angleToBeRotated, rotateSpeed * Time.deltaTime);
+		transform.localEulerAngles = angle;
+		return angle.y;
 	}
 
 	void DetectionController(Transform detectionObj, bool active)
