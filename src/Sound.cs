@@ -120,15 +120,15 @@ public class Sound : MonoBehaviour
         }
     }
 
-    public void Play(AudioClip clip, OnSoundEnds callback, float volume, bool loop, float fadeIn, Type t)
+    public void Play(AudioClip clip, OnSoundEnds callback, float volume, bool loop, float fadeIn, Type soundType)
     {
         desiredVolume = volume;
-        type = t;
+        type = soundType;
 		
         Clip = clip;
 
         // Music follows the music setting, effects and UI follow the audio setting.
-        if( t == Type.Music && MonoBehaviourSingleton<PlayerManager>.Instance.MusicEnabled == false || t != Type.Music && MonoBehaviourSingleton<PlayerManager>.Instance.AudioEnabled == false )
+        if( soundType == Type.Music && MonoBehaviourSingleton<PlayerManager>.Instance.MusicEnabled == false || soundType != Type.Music && MonoBehaviourSingleton<PlayerManager>.Instance.AudioEnabled == false )
         {
             globalMultiplier = 0f;
         }
@@ -138,7 +138,7 @@ public class Sound : MonoBehaviour
         }
 
         // UI sounds always pass the manager's mute-all-except-UI setting.
-        if( t != Type.UI && MonoBehaviourSingleton<SoundManager>.Instance.MuteAllExceptUI == true )
+        if( soundType != Type.UI && MonoBehaviourSingleton<SoundManager>.Instance.MuteAllExceptUI == true )
         {
             multiplier = 0f;
         }
