@@ -110,9 +110,9 @@ public class StatsManager : DataManagerSingleton<StatsManager, StatDataModel>, M
         return initializedData.Find((t) => { return name.ToLowerInvariant().Equals(t.Name.ToLowerInvariant()); });
 	}
 
-    public BaseStat GetStat(StatDataModel.EnumStatsType name)
+    public BaseStat GetStat(StatDataModel.EnumStatsType statType)
     {
-        return initializedData.Find((t) => { return t.StatType == name; });
+        return initializedData.Find((t) => { return t.StatType == statType; });
     }
 
 	/// <summary>
