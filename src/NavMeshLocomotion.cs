@@ -41,8 +41,7 @@ public class NavMeshLocomotion : MonoBehaviour
             // Walk speed eases in over about one second and is capped at 1 within one unit of the
             // target; at distance 0.5 and speedupTime 0.5 it is 0.25.
             float walkSpeed = Mathf.Lerp(0, Mathf.Clamp01(distance), speedupTime);
-            float speed = Mathf.Lerp(0, agentDesiredSpeed, speedupTime);
-            agent.speed = speed;
+            agent.speed = Mathf.Lerp(0, agentDesiredSpeed, speedupTime);
             agent.SetDestination(target.transform.position);
 
             // normalize 
