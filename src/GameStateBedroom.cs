@@ -137,7 +137,7 @@ public class GameStateBedroom : GameStateDrinkPowerup
 			if(loadRequest != null && loadRequest.isDone)
 			{
 				GameObject propObj = loadRequest.asset as GameObject;
-				GameObject propInstance = GameObject.Instantiate(propObj) as GameObject;
+				GameObject propInstance = GameObject.Instantiate(propObj);
 				bedProp = propInstance.GetComponent<ActivityProp>();
 				bedProp.DataModel = sleepActivityModel.GetPropData( currentLevel );
 				
@@ -195,7 +195,7 @@ public class GameStateBedroom : GameStateDrinkPowerup
 			if(player.TryGetBone(HumanBodyBones.RightHand, out rightHand) && attachedFoodObject == null)
 			{
 				GameObject hamburger = Resources.Load<GameObject>("Shop/Food/HamburguerCheatMeal");
-				attachedFoodObject = GameObject.Instantiate(hamburger) as GameObject;
+				attachedFoodObject = GameObject.Instantiate(hamburger);
 				
 				attachedFoodObject.transform.parent = rightHand;
 				attachedFoodObject.transform.localScale = Vector3.one * 0.6f;
@@ -306,14 +306,14 @@ public class GameStateBedroom : GameStateDrinkPowerup
 		}
 		
 		RaycastHit hit;
-		Ray r = Camera.main.ScreenPointToRay (Input.mousePosition);
-		if(Physics.Raycast(r, out hit))
+		Ray ray = Camera.main.ScreenPointToRay (Input.mousePosition);
+		if(Physics.Raycast(ray, out hit))
 		{
 			if(hit.collider.tag == "InteractiveObject")
 			{
-				InteractiveObject interObj = hit.collider.GetComponent<InteractiveObject>();
+				InteractiveObject interactiveObject = hit.collider.GetComponent<InteractiveObject>();
 				
-				if(interObj.Type == InteractiveObject.InteractiveType.BED)
+				if(interactiveObject.Type == InteractiveObject.InteractiveType.BED)
 				{
 					// The first bed tap starts the sleep tutorial instead of sleep, while no
 					// tutorial is running and the sleep tutorial is unfinished.
