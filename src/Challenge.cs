@@ -53,8 +53,8 @@ public class Challenge
       int valueIdx = 0;
       for (int idx = 0; idx < this.NumRulesBlocks; ++idx)
       {
-        List<Rule> rulesByIdx = this.GetRulesByIdx(idx);
-        foreach (Rule rule in rulesByIdx)
+        List<Rule> blockRules = this.GetRulesByIdx(idx);
+        foreach (Rule rule in blockRules)
           rule.Value = valueIdx < savedInfo.RulesValues.Count ? savedInfo.RulesValues[valueIdx++] : rule.Value;
       }
       foreach (Rule.EAttribute attribute in savedInfo.AttributesValues.Keys)
@@ -81,16 +81,16 @@ public class Challenge
         // rules flattened across blocks. Replacement stops at the first index that does not
         // appear.
         int index = 0;
-        string oldValue = "{0}";
-        string localizedEntry = MonoBehaviourSingleton<LocalizationManager>.Instance.GetLocalizedEntry("$" + this.Template.Description);
-        for (int placeholderAt = localizedEntry.IndexOf(oldValue); placeholderAt != -1; placeholderAt = localizedEntry.IndexOf(oldValue))
+        string placeholder = "{0}";
+        string description = MonoBehaviourSingleton<LocalizationManager>.Instance.GetLocalizedEntry("$" + this.Template.Description);
+        for (int placeholderAt = description.IndexOf(placeholder); placeholderAt != -1; placeholderAt = description.IndexOf(placeholder))
         {
-          Rule ruleByIdx = this.GetRuleByIdx(index);
-          localizedEntry = localizedEntry.Replace(oldValue, ruleByIdx.Value.ToString());
+          Rule rule = this.GetRuleByIdx(index);
+          description = description.Replace(placeholder, rule.Value.ToString());
           ++index;
-          oldValue = "{" + index.ToString() + "}";
+          placeholder = "{" + index.ToString() + "}";
         }
-        return localizedEntry;
+        return description;
       }
     }
 
@@ -100,10 +100,10 @@ public class Challenge
       {
         // Progress shown is that of the first rule's attribute only, even for multi-rule
         // challenges.
-        Rule ruleByIdx = this.GetRuleByIdx(0);
-        if (ruleByIdx != null)
+        Rule firstRule = this.GetRuleByIdx(0);
+        if (firstRule != null)
         {
-          Rule.EAttribute attribute = ruleByIdx.Attribute;
+          Rule.EAttribute attribute = firstRule.Attribute;
           if (this.values.ContainsKey(attribute))
           {
             float scale = 1f;
@@ -125,9 +125,9 @@ public class Challenge
     {
       get
       {
-        Rule ruleByIdx = this.GetRuleByIdx(0);
-        if (ruleByIdx != null)
-          return ruleByIdx.Value;
+        Rule firstRule = this.GetRuleByIdx(0);
+        if (firstRule != null)
+          return firstRule.Value;
         return 0.0f;
       }
     }
