@@ -83,8 +83,8 @@ public class BaseInProgress
     {
       foreach (GameObject foodItem in ev.FoodItems)
       {
-        FoodItemDataModel foodDetailsByPrefab = MonoBehaviourSingleton<FoodItemsManager>.Instance.GetFoodDetailsByPrefab(foodItem.name);
-        if (!(foodDetailsByPrefab == null) && foodDetailsByPrefab.EFoodType == FoodItemDataModel.EnumFoodType.FAST)
+        FoodItemDataModel food = MonoBehaviourSingleton<FoodItemsManager>.Instance.GetFoodDetailsByPrefab(foodItem.name);
+        if (food != null && food.EFoodType == FoodItemDataModel.EnumFoodType.FAST)
         {
           this.values[Rule.EAttribute.healthyEating] = 0.0f;
           break;
@@ -95,8 +95,8 @@ public class BaseInProgress
     int itemsEaten = 0;
     foreach (GameObject foodItem in ev.FoodItems)
     {
-      FoodItemDataModel foodDetailsByPrefab = MonoBehaviourSingleton<FoodItemsManager>.Instance.GetFoodDetailsByPrefab(foodItem.name);
-      if (foodDetailsByPrefab != null)
+      FoodItemDataModel food = MonoBehaviourSingleton<FoodItemsManager>.Instance.GetFoodDetailsByPrefab(foodItem.name);
+      if (food != null)
         ++itemsEaten;
     }
     return this.IncValue(Rule.EAttribute.foodEaten, itemsEaten);
@@ -213,21 +213,21 @@ public class BaseInProgress
       this.values.Add(rule.Attribute, 0.0f);
   }
 
-  private bool SetValue(Rule.EAttribute attr, float val)
+  private bool SetValue(Rule.EAttribute attribute, float value)
   {
-    if (this.values.ContainsKey(attr))
+    if (this.values.ContainsKey(attribute))
     {
-      this.values[attr] = val;
+      this.values[attribute] = value;
       return true;
     }
     return false;
   }
 
-  private bool IncValue(Rule.EAttribute attr, float val)
+  private bool IncValue(Rule.EAttribute attribute, float value)
   {
-    if (this.values.ContainsKey(attr))
+    if (this.values.ContainsKey(attribute))
     {
-      this.values[attr] += val;
+      this.values[attribute] += value;
       return true;
     }
     return false;
