@@ -69,7 +69,7 @@ public class ChallengeManager : DataManagerSingleton<ChallengeManager, Challenge
   public void Initialize()
   {
     this.StartControl(this.GetSavedInfo());
-    this.listener.Initialize(this.inProgress, new CounterListener.Callback(this.Evaluate));
+    this.listener.Initialize(this.inProgress, this.Evaluate);
   }
 
   public void PostInitialize()
@@ -170,14 +170,14 @@ public class ChallengeManager : DataManagerSingleton<ChallengeManager, Challenge
       }
       else
       {
-        ChallengeDataModel templateById = this.GetTemplateById(savedInfo[index].Id);
-        if (templateById == null)
+        ChallengeDataModel template = this.GetTemplateById(savedInfo[index].Id);
+        if (template == null)
         {
           this.inProgress[index] = this.CreateRandomChallenge();
           this.SaveInfo(index);
         }
         else
-          this.inProgress[index] = new Challenge.InProgress(templateById, savedInfo[index]);
+          this.inProgress[index] = new Challenge.InProgress(template, savedInfo[index]);
       }
     }
   }
