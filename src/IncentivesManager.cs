@@ -416,7 +416,7 @@ public class IncentivesManager : DataManagerSingleton<IncentivesManager, Incenti
             newIncentive = GetRandomIncentiveByCategory(category);
         }
 
-        GameObject go = Instantiate(giftPrefab) as GameObject;
+        GameObject go = Instantiate(giftPrefab);
         // The gift survives scene loads, so only one should be created while HasFreeGiftOnScreen
         // is true.
         DontDestroyOnLoad(go);
