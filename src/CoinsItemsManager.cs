@@ -25,15 +25,14 @@ public class CoinsItemsManager : DataManagerSingleton<CoinsItemsManager, CoinsDa
 
 	public CoinsDataModel GetCoinsDetails(string coinsName)
 	{
-		CoinsDataModel coinsDataModel = itemList.Find((CoinsDataModel e) => e.ItemId == coinsName);
-		return coinsDataModel;
+		return itemList.Find((CoinsDataModel e) => e.ItemId == coinsName);
 	}
 
 	public CoinsDataModel GetCoinsByAmount(int amount)
 	{
 		// Relies on the ascending sort from Initialize, so the first match is the smallest package
 		// covering amount.
-		CoinsDataModel coinsDataModel = itemList.Find((CoinsDataModel e) => (long)e.CoinAward >= amount);
+		CoinsDataModel coinsDataModel = itemList.Find((CoinsDataModel e) => e.CoinAward >= amount);
 		if (coinsDataModel == null)
 		{
 			// Nothing covers amount, so the last, largest package is used; throws if itemList is
@@ -46,7 +45,6 @@ public class CoinsItemsManager : DataManagerSingleton<CoinsItemsManager, CoinsDa
 	public List<CoinsDataModel> GetCoinsSubset(int elements, int offset)
 	{
 		// An offset past the end yields an empty list.
-		List<CoinsDataModel> result = itemList.Skip(offset).Take(elements).ToList();
-		return result;
+		return itemList.Skip(offset).Take(elements).ToList();
 	}
 }
