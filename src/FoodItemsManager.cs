@@ -21,25 +21,21 @@ public class FoodItemsManager : DataManagerSingleton<FoodItemsManager, FoodItemD
 	}
 
 	public FoodItemDataModel GetFoodDetails(string itemId) {
-		FoodItemDataModel data = itemList.Find(e => e.ItemId == itemId);
-		return data;
+		return itemList.Find(e => e.ItemId == itemId);
 	}
 
     public FoodItemDataModel GetFoodDetailsByPrefab(string foodPrefabName)
     {
-        FoodItemDataModel data = itemList.Find(e => e.PrefabName == foodPrefabName);
-        return data;
+        return itemList.Find(e => e.PrefabName == foodPrefabName);
     }
 
 	public List<FoodItemDataModel> GetFoodByPlayerLevelAndLocked(uint playerLevel) {
 	    // Returns foods the player's level already allows that are still locked.
-	    List<FoodItemDataModel> foodList = itemList.Where(e=>e.PlayerLevel <= playerLevel && !e.Unlocked()).ToList();
-		return foodList;
+	    return itemList.Where(e=>e.PlayerLevel <= playerLevel && !e.Unlocked()).ToList();
 	}
 
 	public List<FoodItemDataModel> GetFoodsByType(FoodItemDataModel.EnumFoodType type) {
-	    List<FoodItemDataModel> foodByType = itemList.Where(e=>e.EFoodType == type).ToList();
-		return foodByType;
+	    return itemList.Where(e=>e.EFoodType == type).ToList();
 	}
 
 	public uint GetCoinsFoodCPL(string foodName)
