@@ -257,11 +257,11 @@ public class ShopItemViewPresenter : BaseViewPresenter
     public void SetContainer(ShopContainerViewPresenter containerViewPresenter)
     {
         // Adds the carrousel as scroll parent to the information button to make it responsive on drag.
-        UIDragScrollView uIDragScrollView = InfoButton.GetComponent<UIDragScrollView>();
-        uIDragScrollView.scrollView = containerViewPresenter.ScrollListView.ScrollView;
+        UIDragScrollView dragScrollView = InfoButton.GetComponent<UIDragScrollView>();
+        dragScrollView.scrollView = containerViewPresenter.ScrollListView.ScrollView;
     }
 
-    public virtual void SetButtons(string type, string displayName, string propName, float amount, string OfferTag, string freeCoins = "")
+    public virtual void SetButtons(string type, string displayName, string propName, float amount, string offerTag, string freeCoins = "")
     {
         OriginalScale = PropDummy.transform.localScale;
         _coins = amount;
@@ -288,9 +288,9 @@ public class ShopItemViewPresenter : BaseViewPresenter
         ItemNameLabel.text = displayName;
         CoinsLabel.text = amount.ToString();
 
-        if (!string.IsNullOrEmpty(OfferTag))
+        if (!string.IsNullOrEmpty(offerTag))
         {
-            OfferTagLabel.text = MonoBehaviourSingleton<LocalizationManager>.Instance.GetLocalizedEntry("$" + OfferTag);
+            OfferTagLabel.text = MonoBehaviourSingleton<LocalizationManager>.Instance.GetLocalizedEntry("$" + offerTag);
             OfferTagLabel.gameObject.SetActive(true);
         }
 
