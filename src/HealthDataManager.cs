@@ -248,8 +248,8 @@ public class HealthDataManager : MonoBehaviourSingleton<HealthDataManager>, Mana
 		if (!PlayerPrefs.HasKey("AppliedBonus")) {
 			// This converts kilos lost into negative FAT points. With FatKiloPerPoint = 0.5, 1 kg
 			// lost gives -2 points.
-			float value = 1/FitnessManager.FatKiloPerPoint;
-			float points = - weightLost * value;
+			float pointsPerKilo = 1/FitnessManager.FatKiloPerPoint;
+			float points = - weightLost * pointsPerKilo;
 			MonoBehaviourSingleton<StatsManager>.Instance.AddResource(StatDataModel.EnumStatsType.FAT, points);
 			PlayerPrefs.SetString("AppliedBonus", Convert.ToString(true));
 			PlayerPrefs.DeleteKey("HasHealthkitReward");
