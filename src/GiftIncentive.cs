@@ -18,7 +18,7 @@ public class GiftIncentive : MonoBehaviour
 	private bool _isInActivity;
 	private bool _isFingerDown;
 	private Utils.AnimationEventDispatcher _animationEventDispatcher;
-	private PopupFreeGiftViewController GiftViewController;
+	private PopupFreeGiftViewController _giftViewController;
 	private ParticleSystem _glowParticleSystem;
 	private IncentivesDataModel _incentiveDataModel;
 	private bool _giftActive = true;
@@ -119,8 +119,8 @@ public class GiftIncentive : MonoBehaviour
 			}
 			
 			MonoBehaviourSingleton<GameEngine>.Instance.EventManager.Raise(new GameEvents.IncentiveGiftUpdate {Quantity = 1});
-			GiftViewController = PopupFreeGiftViewController.Create();
-			GiftViewController.ShowView();
+			_giftViewController = PopupFreeGiftViewController.Create();
+			_giftViewController.ShowView();
 			PopupFreeGiftViewController.ActionType eAction = GetActionType();
 			IncentivesDataModel.EnumIncentiveType type = DataModel.EIncentiveType;
 			string description = DataModel.DisplayDescription;
@@ -134,8 +134,8 @@ public class GiftIncentive : MonoBehaviour
 				amount = Random.Range(minCoins, maxCoins);
 			}
 			
-			GiftViewController.SetButtons(amount, type, eAction, description);
-			MonoBehaviourSingleton<IncentivesManager>.Instance.giftPopup = GiftViewController;
+			_giftViewController.SetButtons(amount, type, eAction, description);
+			MonoBehaviourSingleton<IncentivesManager>.Instance.giftPopup = _giftViewController;
 			StopParticle();
 			MonoBehaviourSingleton<IncentivesManager>.Instance.GiftOpened();
 			UnityEngine.Object.Destroy(gameObject);
