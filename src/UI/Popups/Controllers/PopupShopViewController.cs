@@ -286,7 +286,7 @@ namespace UI.Popups.Controllers
 
 		private void ShowNoCoins(uint cost, Action retry)
 		{
-			_noCoins.Init((float)cost);
+			_noCoins.Init(cost);
 			_noCoins.ShowView();
 			_noCoins.PopupNoCoinsView.SkipVideoButton.ButtonClicked += (s, e) => retry();
 		}
