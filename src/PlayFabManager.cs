@@ -125,9 +125,9 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>, ManagerInt
         {
             SettingsGlobalsDataModel settings = MonoBehaviourSingleton<SettingsGlobalsManager>.Instance.GetGameSettings();
             // "1.0" is the fallback when the settings hold no RequiredVersion.
-            var RequiredVersion = settings.GetProperty<string>("1.0", "RequiredVersion");
+            var requiredVersion = settings.GetProperty<string>("1.0", "RequiredVersion");
 
-            MonoBehaviourSingleton<GUIManager>.Instance.ShowAlert(false, String.Format(MonoBehaviourSingleton<LocalizationManager>.Instance.GetLocalizedEntry("$requiredversion.error.text"), RequiredVersion),
+            MonoBehaviourSingleton<GUIManager>.Instance.ShowAlert(false, String.Format(MonoBehaviourSingleton<LocalizationManager>.Instance.GetLocalizedEntry("$requiredversion.error.text"), requiredVersion),
                 MonoBehaviourSingleton<LocalizationManager>.Instance.GetLocalizedEntry("$error.update.text"), () =>
                 {
                 });
