@@ -1047,33 +1047,33 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>, ManagerInt
 
             if (jsonResult.ContainsKey("CurrencyBalance"))
             {
-                JsonObject obj = jsonResult["CurrencyBalance"] as JsonObject;
+                JsonObject currencyBalance = jsonResult["CurrencyBalance"] as JsonObject;
                 Dictionary<string, int> balances = new Dictionary<string, int>();
 
-                foreach (string key in obj.Keys) { balances[key] = System.Convert.ToInt32(obj[key]); }
+                foreach (string key in currencyBalance.Keys) { balances[key] = System.Convert.ToInt32(currencyBalance[key]); }
 
                 MonoBehaviourSingleton<InventoryManager>.Instance.SetVirtualCurrencies(balances);
             }
 
             if (jsonResult.ContainsKey("UserData"))
             {
-                JsonObject obj = jsonResult["UserData"] as JsonObject;
-                uint newVersion = System.Convert.ToUInt32(obj["DataVersion"]);
+                JsonObject userDataResult = jsonResult["UserData"] as JsonObject;
+                uint newVersion = System.Convert.ToUInt32(userDataResult["DataVersion"]);
 
                 // only process if its a newer version that holds the data
-                if (newVersion > this.userDataVersion && obj.ContainsKey("UserData"))
+                if (newVersion > this.userDataVersion && userDataResult.ContainsKey("UserData"))
                 {
                     // The incoming set replaces the whole cache; keys it leaves out are dropped
                     // locally.
-                    JsonObject dic = obj["UserData"] as JsonObject;
+                    JsonObject dic = userDataResult["UserData"] as JsonObject;
                     Dictionary<string, UserDataRecord> records = new Dictionary<string, UserDataRecord>();
 
                     foreach (string key in dic.Keys)
                     {
-                        JsonObject val = dic[key] as JsonObject;
+                        JsonObject recordData = dic[key] as JsonObject;
                         UserDataRecord rec = new UserDataRecord();
-                        rec.Value = (string)System.Convert.ChangeType(val["Value"], typeof(string));
-                        rec.LastUpdated = (DateTime)System.Convert.ChangeType(val["LastUpdated"], typeof(DateTime));
+                        rec.Value = (string)System.Convert.ChangeType(recordData["Value"], typeof(string));
+                        rec.LastUpdated = (DateTime)System.Convert.ChangeType(recordData["LastUpdated"], typeof(DateTime));
                         records[key] = rec;
                     }
 
@@ -1084,21 +1084,21 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>, ManagerInt
 
             if (jsonResult.ContainsKey("ReadOnlyData"))
             {
-                JsonObject obj = jsonResult["ReadOnlyData"] as JsonObject;
-                uint newVersion = System.Convert.ToUInt32(obj["DataVersion"]);
+                JsonObject readOnlyDataResult = jsonResult["ReadOnlyData"] as JsonObject;
+                uint newVersion = System.Convert.ToUInt32(readOnlyDataResult["DataVersion"]);
 
                 // only process if its a newer version that holds the data
-                if (newVersion > this.userReadOnlyDataVersion && obj.ContainsKey("ReadOnlyData"))
+                if (newVersion > this.userReadOnlyDataVersion && readOnlyDataResult.ContainsKey("ReadOnlyData"))
                 {
-                    JsonObject dic = obj["ReadOnlyData"] as JsonObject;
+                    JsonObject dic = readOnlyDataResult["ReadOnlyData"] as JsonObject;
                     Dictionary<string, UserDataRecord> records = new Dictionary<string, UserDataRecord>();
 
                     foreach (string key in dic.Keys)
                     {
-                        JsonObject val = dic[key] as JsonObject;
+                        JsonObject recordData = dic[key] as JsonObject;
                         UserDataRecord rec = new UserDataRecord();
-                        rec.Value = (string)System.Convert.ChangeType(val["Value"], typeof(string));
-                        rec.LastUpdated = (DateTime)System.Convert.ChangeType(val["LastUpdated"], typeof(DateTime));
+                        rec.Value = (string)System.Convert.ChangeType(recordData["Value"], typeof(string));
+                        rec.LastUpdated = (DateTime)System.Convert.ChangeType(recordData["LastUpdated"], typeof(DateTime));
                         records[key] = rec;
                     }
 
@@ -1122,8 +1122,8 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>, ManagerInt
 
             if (jsonResult.ContainsKey("UnlockedItems"))
             {
-                JsonArray array = jsonResult["UnlockedItems"] as JsonArray;
-                foreach (string itemId in array)
+                JsonArray unlockedItemIds = jsonResult["UnlockedItems"] as JsonArray;
+                foreach (string itemId in unlockedItemIds)
                 {
                     FoodItemDataModel food = MonoBehaviourSingleton<FoodItemsManager>.Instance.GetFoodDetails(itemId);
 
@@ -1142,8 +1142,8 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>, ManagerInt
 
             if (jsonResult.ContainsKey("GrantedItems"))
             {
-                JsonArray array = jsonResult["GrantedItems"] as JsonArray;
-                foreach (JsonObject grantedItem in array)
+                JsonArray grantedItemsData = jsonResult["GrantedItems"] as JsonArray;
+                foreach (JsonObject grantedItem in grantedItemsData)
                 {
                     var itemId = grantedItem["ItemId"].ToString();
 
