@@ -259,8 +259,7 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>, ManagerInt
             }
         }
 
-        string detail = builder.ToString();
-        DebugLog.Error(detail);
+        DebugLog.Error(builder.ToString());
     }
 
     private void OnCreateNewAccountScript(ExecuteCloudScriptResult result)
@@ -511,8 +510,7 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>, ManagerInt
             }
         }
 
-        string detail = builder.ToString();
-        DebugLog.Error(detail);
+        DebugLog.Error(builder.ToString());
     }
 
     public static string PrintErrorList(List<string> errors)
