@@ -107,12 +107,12 @@ public class AnalyticsManager : MonoBehaviourSingleton<AnalyticsManager>, Manage
             // Later purchases skip this block because hasBought stays true.
             if(!hasBought)
             {
-                TimeSpan playedTime = DateTime.Now - shopOpenedDate;
+                TimeSpan timeUntilPurchase = DateTime.Now - shopOpenedDate;
                 
-                double playedSeconds = playedTime.TotalSeconds;
+                double secondsUntilPurchase = timeUntilPurchase.TotalSeconds;
 
                 Answers.LogCustom("TimeUntilPurchase", new Dictionary<string, object>{
-                    {"Time", playedSeconds}
+                    {"Time", secondsUntilPurchase}
                 });
 
                 hasBought = true;
