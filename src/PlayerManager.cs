@@ -311,18 +311,18 @@ public class PlayerManager : DataManagerSingleton<PlayerManager, PlayerLevelData
 		/// give 200. Level 1 returns its own XP. A missing level entry throws.
 		/// </summary>
 		public int GetPercentXPLevelData(int playerLevel) {
-			int xpPercent = 0;
+			int xpNeeded = 0;
 
 			PlayerLevelDataModel loadedLevel = itemList.Find(l => l.Level == playerLevel);
 
 			if (playerLevel > 1) {
 				PlayerLevelDataModel previousLoadedLevel = itemList.Find(l => l.Level == playerLevel - 1);
-				xpPercent = loadedLevel.XP - previousLoadedLevel.XP;
+				xpNeeded = loadedLevel.XP - previousLoadedLevel.XP;
 			} else {
-				xpPercent = loadedLevel.XP;
+				xpNeeded = loadedLevel.XP;
 			}
 
-			return xpPercent;
+			return xpNeeded;
 		}
 
 		/// <summary>
