@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: reads a prefab file (JSON, format in DESIGN.md) into a template object kept outside the scene.
+// Stand-in for the Unity engine: reads a prefab file (JSON) into a template object kept outside the scene.
 using System;
 using System.Collections;
 using System.Collections.Generic;
